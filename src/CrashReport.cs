@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace AppMarket
+{
+    public class CrashReport
+    {
+
+        private static readonly CrashReport sm_CrashReport = new CrashReport();
+
+        public static CrashReport Instance()
+        {
+            return sm_CrashReport;
+        }
+        /// <summary>
+        /// Waits 3 s, then posts crash.dat as the request body. The file is deleted when the
+        /// response callback runs, before the response is read, so a failed post still loses the
+        /// log. Exceptions inside the request-stream callback are not caught.
+        /// </summary>
+        void ReportThread()
+        {
+            Thread.Sleep(3000);
+            try
+            {
+                IsolatedStorageFile userStore = IsolatedStorageFile.GetUserStoreForApplication();
+
+                if (userStore.FileExists("crash.dat"))
+                {
+                    IsolatedStorageFileStream file = userStore.OpenFile("crash.dat", FileMode.Open);
+                    // The buffer is sized now, but the bytes are read only once the request stream
+                    // opens; the file stays open until then.
+                    byte[] strData = new byte[file.Length];
+                    string strRequest = "http://api.appstore.example/myapp/api.php?optype=5&version=" + Config.Instance().GetVersion();
+                    HttpWebRequest pRequest = (HttpWebRequest)(WebRequest.CreateHttp(new Uri(strRequest)));
+                    pRequest.Method = "POST";
+                    pRequest.ContentType = "application/x-www-form-urlencoded";
+                    pRequest.BeginGetRequestStream((ar) =>
+                    {
+                        Stream postData = pRequest.EndGetRequestStream(ar);
+                        file.Read(strData, 0, strData.Length);
+                        file.Close();
+                        postData.Write(strData, 0, strData.Length);
+                        postData.Flush();
+                        postData.Close();
+                        pRequest.BeginGetResponse(new AsyncCallback((arr) =>
+                        {
+                            try
+                            {
+                                userStore.DeleteFile("crash.dat");
+                                HttpWebResponse response = (HttpWebResponse)pRequest.EndGetResponse(arr);
+                            }
+                            catch (System.Exception ex)
+                            {
+
+                            }
+                        }), null);
+                    }, null);
+                }
+            }
+            catch (System.Exception ex)
+            {
+               
+            }
+
+        }
+        /// <summary>
+        /// Runs the upload on its own thread so the sleep does not block the caller.
+        /// </summary>
+        public void ReportCrash()
+        {
+            Thread thread = new Thread(new ThreadStart(ReportThread));
+            thread.Start();
+        }
+        /// <summary>
+        /// Keeps only the latest crash; any earlier unsent log is replaced. Errors are swallowed.
+        /// </summary>
+        public void SaveCrash(string strCrash)
+        {
+            try
+            {
+                IsolatedStorageFile userStore = IsolatedStorageFile.GetUserStoreForApplication();
+                if (userStore.FileExists("crash.dat"))
+                {
+                    userStore.DeleteFile("crash.dat");
+                }
+                IsolatedStorageFileStream file = userStore.OpenFile("crash.dat", FileMode.Create);
+                byte[] strData = Encoding.UTF8.GetBytes(strCrash);
+                file.Write(strData, 0, strData.Length);
+                file.Flush();
+                file.Close();
+            }
+            catch (System.Exception ex)
+            {
+             
+            }
+        }
+    }
+   
+    
+}

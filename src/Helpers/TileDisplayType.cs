@@ -1,0 +1,10 @@
+using Microsoft.Phone.Shell;
+
+namespace AppMarket.Helpers
+{
+    public enum TileDisplayType
+    {
+        Default,
+        Dynamic
+    }
+}

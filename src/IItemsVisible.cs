@@ -1,0 +1,8 @@
+namespace AppMarket
+{
+    interface IItemsVisible
+    {
+        void ShowPage();
+        void HidePage();
+    }
+}

@@ -1,0 +1,7 @@
+using System.Windows.Resources;
+
+
+namespace AppMarket
+{
+    public enum Mode { DAY, NIGHT }
+}

@@ -1,0 +1,47 @@
+using System;
+
+namespace AppMarket
+{
+    public static class UriUtility
+    {
+        public static Uri GetXianShiUri()
+        {
+            return new Uri("/AppMarket;component/Views/XianShiView.xaml?type=1", UriKind.Relative);
+        }
+        /// <summary>
+        /// The pivot index becomes the id query value; tile lookups match on "id=" plus this
+        /// number.
+        /// </summary>
+        public static Uri GetTileUri(int pivotSelect)
+        {
+            Uri uri = new Uri("/AppMarket;component/SecondPage.xaml?id=" + pivotSelect.ToString(), UriKind.RelativeOrAbsolute);
+            return uri;
+        }
+        /// <summary>
+        /// 444 selects pivot item 1; 666 and any other id select pivot item 0.
+        /// </summary>
+        public static Uri GetSubjectPageUri(int id_)
+        {
+            int pivotItemSelectIndex = 0;
+            if (id_ == 444)
+            {
+                pivotItemSelectIndex = 1;
+            }
+            if (id_ == 666)
+            {
+                pivotItemSelectIndex = 0;
+            }
+
+            Uri uri = new Uri("/AppMarket;component/SubjectPage.xaml?pivotItemSelectIndex=" + pivotItemSelectIndex.ToString(), UriKind.RelativeOrAbsolute);
+            return uri;
+        }
+        public static Uri GetGuessPageUri(int ctrlId)
+        {
+            return new Uri("/AppMarket;component/Views/GuessLike.xaml?id=" + ctrlId.ToString(), UriKind.RelativeOrAbsolute);
+        }
+        public static Uri GetZiXunPageUri()
+        {
+            return new Uri("/AppMarket;component/Views/WebPageView.xaml", UriKind.Relative);
+        }
+    }
+}

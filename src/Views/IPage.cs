@@ -1,0 +1,8 @@
+namespace AppMarket.Views
+{
+    public interface IPage
+    {
+        void OnShow();
+        void OnHide();
+    }
+}

@@ -1,0 +1,7 @@
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Phone.Controls;
+
+namespace AppMarket.Views
+{
+}
