@@ -157,7 +157,7 @@ namespace AppMarket
         /// Only the first eight screenshots are shown, one per Image in the layout; extra indices
         /// fall through the switch.
         /// </summary>
-        private void OnRequestCompleted(ApplicationDetail detail)
+        private void OnRequestCompleted(AppDetail detail)
         {
             base.Dispatcher.BeginInvoke(
                new Action(() =>
@@ -214,8 +214,8 @@ namespace AppMarket
             {
                 XDocument xdoc = XDocument.Parse(strData);
                 XmlReader xr = xdoc.CreateReader();
-                XmlSerializer xs = new XmlSerializer(typeof(ApplicationDetail));
-                ApplicationDetail detail = xs.Deserialize(xr) as ApplicationDetail;
+                XmlSerializer xs = new XmlSerializer(typeof(AppDetail));
+                AppDetail detail = xs.Deserialize(xr) as AppDetail;
 
                 OnRequestCompleted(detail);
                 bSuccess = true;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using AppMarket.Resources;
 using System.Windows.Controls.Primitives;
 using AppMarket.Helpers;
 using Microsoft.Phone.Controls;

@@ -6,6 +6,7 @@ using System.Windows.Media;
 
 using AppMarket.Views.UserControls;
 using System.Collections.ObjectModel;
+using AppMarket.Model;
 
 namespace AppMarket
 {

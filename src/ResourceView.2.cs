@@ -12,7 +12,6 @@ using Microsoft.Phone.Tasks;
 using System.Runtime.Serialization.Json;
 using AppMarket.Views.UserControls;
 using AppMarket.Helpers;
-using AppMarket.MyDictionary;
 using System.Threading;
 using System.Windows.Ink;
 using System.Windows.Input;

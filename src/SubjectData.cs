@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
+using AppMarket.Model;
 
 namespace AppMarket
 {

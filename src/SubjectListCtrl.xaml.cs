@@ -12,6 +12,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Resources;
+using AppMarket.Model;
 
 namespace AppMarket
 {

@@ -5,10 +5,8 @@ using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 
-using AppMarket.Entity;
 using AppMarket.Helpers;
 using AppMarket.Views.UserControls;
-using AppMarket.ViewModels;
 using System.Collections.ObjectModel;
 
 using System.Xml.Serialization;
@@ -16,7 +14,6 @@ using System.Linq;
 using System.Device.Location;
 
 using Microsoft.Phone.Tasks;
-using AppMarket.Controller;
 using System.ComponentModel;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
@@ -27,6 +24,7 @@ using Coding4Fun.Phone.Controls.Data;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Windows.Resources;
+using AppMarket.Model;
 
 namespace AppMarket
 {

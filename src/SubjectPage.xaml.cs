@@ -7,7 +7,7 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Xml.Serialization;
-using AppMarket.Models;
+using AppMarket.Model;
 using Microsoft.Phone.Controls;
 
 namespace AppMarket

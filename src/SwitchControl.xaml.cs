@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.ServiceModel.Web;
 using AppMarket.Helpers;
-using AppMarket.Utils;
 using Microsoft.Phone.Controls;
 using Newtonsoft.Json;
 using AppMarket.Views;

@@ -42,7 +42,7 @@ namespace AppMarket.Views
         /// so returning to a key reuses the loaded list instead of building it again.
         /// </summary>
         static Dictionary<string, Canvas> s_mapKeyToResView = new Dictionary<string, Canvas>();
-        static Dictionary<Canvas, AppMarket.Views.ResourceView> s_mapCanvasToView = new Dictionary<Canvas, AppMarket.Views.ResourceView>();
+        static Dictionary<Canvas, AppMarket.ResourceView> s_mapCanvasToView = new Dictionary<Canvas, AppMarket.ResourceView>();
         ResourceView m_resView;
         NavigatingCancelEventArgs m_eArgs;
         protected override void OnNavigatedFrom(NavigationEventArgs e)

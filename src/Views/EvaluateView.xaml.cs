@@ -12,7 +12,6 @@ using System.ComponentModel;
 using Microsoft.Phone.Shell;
 using AppMarket.Views.UserControls;
 using AppMarket.Model;
-using AppMarket.ViewModels;
 using AppMarket.Helpers;
 using System.Windows.Media.Animation;
 using System.Xml.Linq;

@@ -20,6 +20,7 @@ using System.Windows.Media.Imaging;
 using System.Net.NetworkInformation;
 using AppMarket;
 using Coding4Fun.Phone.Controls;
+using AppMarket.Model;
 
 namespace AppMarket.Views
 {

@@ -481,7 +481,7 @@ namespace AppMarket.Views
         /// Can run on a download callback, so every control is created on the dispatcher. Pivot
         /// items 0 and 1 must exist in the XAML, because they are reached by index.
         /// </summary>
-        private void OnRequestCompleted(ApplicationDetail detail)
+        private void OnRequestCompleted(AppDetail detail)
         {
             this.Dispatcher.BeginInvoke(() =>
             {
@@ -599,7 +599,7 @@ namespace AppMarket.Views
         }
         
         /// <summary>
-        /// Returns true only when the text parses and deserializes into ApplicationDetail, and UI
+        /// Returns true only when the text parses and deserializes into AppDetail, and UI
         /// creation has been queued. Any exception, including a malformed document, gives false,
         /// and the caller treats false as a cue to try the next region.
         /// </summary>
@@ -618,8 +618,8 @@ namespace AppMarket.Views
                 var xe = XDocument.Parse(strData);
                 XmlReader xr = xe.CreateReader();
 
-                XmlSerializer xws = new XmlSerializer(typeof(ApplicationDetail));
-                ApplicationDetail ad = xws.Deserialize(xr) as ApplicationDetail;
+                XmlSerializer xws = new XmlSerializer(typeof(AppDetail));
+                AppDetail ad = xws.Deserialize(xr) as AppDetail;
                 OnRequestCompleted(ad);
                 bIsResult = true;
             }

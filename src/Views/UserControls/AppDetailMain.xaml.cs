@@ -20,14 +20,14 @@ namespace AppMarket.Views.UserControls
         private string m_strLocale;
         private string m_strAppID = "";
         private int m_nLevel;
-        private ApplicationDetail m_detail;
+        private AppDetail m_detail;
         private ResourceDetailPage m_page;
         /// <summary>
         /// Rating pictures, one for each level from 0 to 10. The index is the clamped m_nLevel.
         /// </summary>
         private System.Windows.Media.Imaging.BitmapImage[] sm_Source;
 
-        public AppDetailMain(ResourceDetailPage page, string strVersion, string strFree, string strPrice, string strAppID, ApplicationDetail detail, string strLocale, int nLevel, string m_strlanguage, string m_strSize)
+        public AppDetailMain(ResourceDetailPage page, string strVersion, string strFree, string strPrice, string strAppID, AppDetail detail, string strLocale, int nLevel, string m_strlanguage, string m_strSize)
         {
             InitializeComponent();
             ChangeTheme();

@@ -5,7 +5,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Controls;
-using AppMarket.Resources;
 using System.Windows.Navigation;
 using System.Linq;
 using Coding4Fun.Phone.Controls;
@@ -14,7 +13,7 @@ namespace AppMarket.Views.UserControls
 {
     public partial class AppDetailScreen : UserControl
     {
-        private ApplicationDetail m_detail=null;
+        private AppDetail m_detail=null;
         private string m_strLocale;
         private PhoneApplicationPage m_mainPage;
 
@@ -33,7 +32,7 @@ namespace AppMarket.Views.UserControls
             return value;
         }
 
-        public AppDetailScreen(PhoneApplicationPage page,ApplicationDetail detail,string strLocale)
+        public AppDetailScreen(PhoneApplicationPage page,AppDetail detail,string strLocale)
         {
             InitializeComponent();
 

@@ -9,7 +9,6 @@ using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Tasks;
 using System.Windows.Media.Imaging;
-using AppMarket.Entities;
 
 namespace AppMarket.Views.UserControls
 {

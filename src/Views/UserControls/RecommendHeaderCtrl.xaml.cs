@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Json;
 
-using AppMarket.Models;
+using AppMarket.Model;
 using System.Net.NetworkInformation;
 using System.IO.IsolatedStorage;
 

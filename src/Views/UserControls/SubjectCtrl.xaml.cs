@@ -11,7 +11,7 @@ using System.Windows.Resources;
 using Microsoft.Phone.Tasks;
 using System.IO.IsolatedStorage;
 using Coding4Fun.Phone.Controls.Data;
-using AppMarket.Models;
+using AppMarket.Model;
 using Microsoft.Phone.Controls;
 
 namespace AppMarket.Views.UserControls

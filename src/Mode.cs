@@ -1,7 +1,0 @@
-using System.Windows.Resources;
-
-
-namespace AppMarket
-{
-    public enum Mode { DAY, NIGHT }
-}
