@@ -36,7 +36,7 @@ namespace AppMarket
 
             
 
-            if (App.Mode == ThemeMode.Day)
+            if (App.Mode == Mode.DAY)
             {
                 this.TextForeColor = new SolidColorBrush(Color.FromArgb(0xff, 0x33, 0x33, 0x33));
             }

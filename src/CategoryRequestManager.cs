@@ -106,10 +106,10 @@ namespace AppMarket
                                 {
                                     items[0] = response.items[0];
                                     items[1] = response.items[1];
-                                    items[2] = new CategoryItem { name = "专题", id = ((UInt64)444), icon = "/Images/subjectpng.png", search = "444" };
+                                    items[2] = new CategoryItem { name = "专题", id = 444, icon = "/Images/subjectpng.png", search = "444" };
                                     items[3] = response.items[3];
                                     items[4] = response.items[2];
-                                    items[5] = new CategoryItem { name = "首发", id = ((UInt64)666), icon = "/Images/newesttilepng.png", search = "666" };
+                                    items[5] = new CategoryItem { name = "首发", id = 666, icon = "/Images/newesttilepng.png", search = "666" };
                                     response.items = items;
                                 }
                                 Helper.ObjectToJsonStream(response, writeFile);

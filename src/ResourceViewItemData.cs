@@ -237,12 +237,12 @@ namespace AppMarket
                     // m_nFree 0 uses the price colour; any other value uses the free colour.
                     if (m_nFree == 0)
                     {
-                        Color color = Helpers.ColorDef.AppPriceColorBrush.Color;
+                        Color color = ColorDef.AppPriceColorBrush.Color;
                         return color.ToString();
                     }
                     else
                     {
-                        return Helpers.ColorDef.AppMianFeiColorBrush.Color.ToString();
+                        return ColorDef.AppMianFeiColorBrush.Color.ToString();
                     }
                 }
             }

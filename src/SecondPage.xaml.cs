@@ -76,7 +76,7 @@ namespace AppMarket
             m_mustRecommend = (pivot.Items[3] as PivotItem).Content as MustRecommend;
             m_mustRecommend.Init(this);
             Helpers.ThemeSettings.GetTheme(LayoutRoot, phone);
-            if (App.Mode == Mode.DAYMODE)
+            if (App.Mode == Mode.DAY)
                 this.textBlock1.Foreground = this.textBlock1.Foreground = new SolidColorBrush(Color.FromArgb(255, 51, 51, 51));
             else
                 this.textBlock1.Foreground = this.textBlock1.Foreground = new SolidColorBrush(Color.FromArgb(255, 102, 102, 102));

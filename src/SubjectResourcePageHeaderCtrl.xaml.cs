@@ -27,7 +27,7 @@ namespace AppMarket
             // description 40 high it lands at 135, and the control is 147 high.
             System.Windows.Controls.Canvas.SetTop(this.image, 80 + textDesc.ActualHeight + 15);
             this.Height = 80 + this.textDesc.ActualHeight + 27;
-            if (App.Mode == Mode.DAYMODE)
+            if (App.Mode == Mode.DAY)
             {
                 this.textDesc.Foreground = ColorDef.SubNameInDay;
                 this.name.Foreground = ColorDef.SubNameInDay;

@@ -275,7 +275,7 @@ namespace AppMarket
  
             AppCollects data = new AppCollects();
             data.infos = XianShiInfos.ToArray();
-            data.type = AppCollectsType.XianShi;
+            data.type = 1; // 限时免费
 
             XianShiInfos = null;
 

@@ -33,7 +33,7 @@ namespace AppMarket.Helpers
 
         public static IsolatedStorageExtention Instance(IsolatedStorageType type)
         {
-             if(type == IsolatedStorageType.ISOFILE)
+             if(type == IsolatedStorageType.File)
              {
                  if (iso == null)
                  {

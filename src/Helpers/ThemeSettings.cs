@@ -165,7 +165,7 @@ namespace AppMarket.Helpers
         /// <summary>
         /// 获取主题背景画刷
         /// </summary>
-        public static bool GetTheme(Panorama layout, PhoneApplicationPage phone, Action action, Action fristAction)
+        public static bool GetTheme(Panorama layout, PhoneApplicationPage phone, Action action = null, Action fristAction = null)
         {
             //只有在 Background 报错的时候才调用此方法进行判断
             AppThemeInit();

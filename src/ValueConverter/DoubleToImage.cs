@@ -19,7 +19,7 @@ namespace AppMarket.ValueConverter {
             BitmapImage img = null;
 
             // Day and night image sets share file names and differ only by folder.
-            if (App.Mode == ProgramMode.Day)
+            if (App.Mode == Mode.DAY)
             {
                 img = new BitmapImage(new Uri(string.Format("/Images/Day/{0}fen.png", doubleamount), UriKind.Relative));
             }

@@ -27,7 +27,7 @@ namespace AppMarket.Views
             InitializeComponent();
             App.AppBarManager.ChangeThemeAction = new System.Action(ChangeThemeAction);
             AppMarket.Helpers.ThemeSettings.GetTheme(this.LayoutRoot, this.phone);
-            if (App.Mode == Mode.Day)
+            if (App.Mode == Mode.DAY)
             {
                 this.textTitle.Foreground = ColorDef.AppNameColorInDay;
             }

@@ -45,7 +45,7 @@ namespace AppMarket.Views
                 }
             );
             WiFiSet.Foreground = new SolidColorBrush(Color.FromArgb(0xff, 0x00, 0x65, 0xb5));
-            if (App.Mode == ThemeMode.Day)
+            if (App.Mode == Mode.DAY)
             {
                 appname.Foreground = ColorDef.CurBrushInDay;
                 title.Foreground = ColorDef.AppNameColorInDay; 

@@ -24,7 +24,7 @@ namespace AppMarket.Views
             IconStore.GetInstance().SetDispatcher(this.Dispatcher);
             AppMarket.Helpers.ThemeSettings.GetTheme(LayoutRoot, phone);
 
-            if(App.Mode==ColorTheme.Day)
+            if(App.Mode==Mode.DAY)
             {
                 textTitle.Foreground=ColorDef.AppNameColorInDay;
             }

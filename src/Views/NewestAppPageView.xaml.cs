@@ -48,7 +48,7 @@ namespace AppMarket.Views
             isFrist = true;
 
             Helpers.ThemeSettings.GetTheme(LayoutRoot, phone); 
-            if (App.Mode == GlobalDef.DayMode)
+            if (App.Mode == Mode.DAY)
             {
                 textBlock1.Foreground = ColorDef.HeaderNameColorInDay;
             }

@@ -28,7 +28,7 @@ using System.Threading;
 
 namespace AppMarket.Views
 {
-    public class ResourceDetailPage : PhoneApplicationPage, IDisposable
+    public partial class ResourceDetailPage : PhoneApplicationPage, IDisposable
     {
         
         bool isInPage = true;
@@ -814,46 +814,6 @@ namespace AppMarket.Views
                 Uri uri = new Uri("/Views/CheckNetwork.xaml", UriKind.Relative);
                 NavigationService.Navigate(uri);
             }
-        }
-
-        internal global::Microsoft.Phone.Controls.PhoneApplicationPage phone;
-        internal global::System.Windows.Controls.Grid LayoutRoot;
-        internal global::System.Windows.Controls.ListBox titletb;
-        internal global::System.Windows.Controls.Grid error;
-        internal global::System.Windows.Controls.Image errorImg;
-        internal global::System.Windows.Controls.HyperlinkButton setNet;
-        internal global::Microsoft.Phone.Controls.Pivot pivot;
-        internal global::Microsoft.Phone.Controls.PivotItem commentItem;
-        internal global::Microsoft.Phone.Controls.PivotItem recommentItem;
-        internal global::Microsoft.Phone.Controls.PerformanceProgressBar progressBar1;
-        internal global::AppMarket.Views.UserControls.LoginPanel loginPanel1;
-        internal global::System.Windows.Controls.TextBlock usernametb;
-        private bool _contentLoaded;
-
-        /// <summary>
-        /// Initializes the component.
-        /// </summary>
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            global::System.Windows.Application.LoadComponent(this, new global::System.Uri("/AppMarket;component/Views/ResourceDetailPage.xaml", global::System.UriKind.Relative));
-            this.phone = ((global::Microsoft.Phone.Controls.PhoneApplicationPage)(this.FindName("phone")));
-            this.LayoutRoot = ((global::System.Windows.Controls.Grid)(this.FindName("LayoutRoot")));
-            this.titletb = ((global::System.Windows.Controls.ListBox)(this.FindName("titletb")));
-            this.error = ((global::System.Windows.Controls.Grid)(this.FindName("error")));
-            this.errorImg = ((global::System.Windows.Controls.Image)(this.FindName("errorImg")));
-            this.setNet = ((global::System.Windows.Controls.HyperlinkButton)(this.FindName("setNet")));
-            this.pivot = ((global::Microsoft.Phone.Controls.Pivot)(this.FindName("pivot")));
-            this.commentItem = ((global::Microsoft.Phone.Controls.PivotItem)(this.FindName("commentItem")));
-            this.recommentItem = ((global::Microsoft.Phone.Controls.PivotItem)(this.FindName("recommentItem")));
-            this.progressBar1 = ((global::Microsoft.Phone.Controls.PerformanceProgressBar)(this.FindName("progressBar1")));
-            this.loginPanel1 = ((global::AppMarket.Views.UserControls.LoginPanel)(this.FindName("loginPanel1")));
-            this.usernametb = ((global::System.Windows.Controls.TextBlock)(this.FindName("usernametb")));
         }
     }
 }

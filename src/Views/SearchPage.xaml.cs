@@ -46,7 +46,7 @@ namespace AppMarket.Views
             }
 
             // Both themes keep a white text box; only the gray of the text brush differs.
-            if (App.Mode == ColorTheme.Day)
+            if (App.Mode == Mode.DAY)
             {
                 TextForeColor = new SolidColorBrush(Color.FromArgb(255, 51, 51, 51));
                 textBox.Background = new SolidColorBrush(Colors.White);

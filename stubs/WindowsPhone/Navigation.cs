@@ -73,6 +73,7 @@ namespace System.Windows.Navigation
         public event NavigatedEventHandler Navigated;
         public event NavigatingCancelEventHandler Navigating;
         public event NavigationFailedEventHandler NavigationFailed;
+        public event FragmentNavigationEventHandler FragmentNavigation;
 
         public bool CanGoBack { get { return m_frame.CanGoBack; } }
         public bool CanGoForward { get { return false; } }

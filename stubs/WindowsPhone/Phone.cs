@@ -192,8 +192,12 @@ namespace Microsoft.Phone.Controls
 
     public class PhoneTextBox : TextBox
     {
+        public event EventHandler ActionIconTapped;
         public string Hint { get; set; }
         public bool DisplayedMaxLength { get; set; }
+        public ImageSource ActionIcon { get; set; }
+        /// <summary>The user taps the box's action icon.</summary>
+        internal void TapActionIcon() { if (ActionIconTapped != null) ActionIconTapped(this, EventArgs.Empty); }
     }
 
     public class PerformanceProgressBar : ProgressBar
@@ -237,6 +241,34 @@ namespace Microsoft.Phone.Controls
         public ImageSource Source { get; set; }
         public bool IsFrozen { get; set; }
         public string GroupTag { get; set; }
+    }
+
+    /// <summary>A toolkit menu entry; the phone's touch raises Click.</summary>
+    public class MenuItem : ButtonBase
+    {
+        public object Header { get; set; }
+    }
+
+    /// <summary>The toolkit's context menu, opened by touch and hold.</summary>
+    public class ContextMenu : ItemsControl
+    {
+        public bool IsOpen { get; set; }
+    }
+
+    public static class ContextMenuService
+    {
+        public static void SetContextMenu(DependencyObject element, ContextMenu value)
+        {
+            element.Attached["ContextMenuService.ContextMenu"] = value;
+            UIElement e = element as UIElement;
+            if (e != null && value != null) value.m_parent = e;
+        }
+
+        public static ContextMenu GetContextMenu(DependencyObject element)
+        {
+            object v;
+            return element.Attached.TryGetValue("ContextMenuService.ContextMenu", out v) ? (ContextMenu)v : null;
+        }
     }
 
     public static class TiltEffect

@@ -62,7 +62,7 @@ namespace AppMarket.Views.UserControls
 
             m_strAppID = strAppID;
 
-            if(App.Mode == Mode.Day)
+            if(App.Mode == Mode.DAY)
             {
                 CommentDateColor = ColorDef.CommentDateColorInDay;
                 CommentContentColor = ColorDef.CommentContentColorInDay;
@@ -227,7 +227,7 @@ namespace AppMarket.Views.UserControls
             if(nState == 1)
             {
                 progressBar1.Visibility = System.Windows.Visibility.Collapsed;
-                if(App.Mode == Mode.Day)
+                if(App.Mode == Mode.DAY)
                 {
                     this.textBlock1.Foreground = ColorDef.CommentNumsColorInDay;
                 }

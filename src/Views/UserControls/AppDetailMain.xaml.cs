@@ -38,7 +38,7 @@ namespace AppMarket.Views.UserControls
                 if (sm_Source == null)
                 {
                     sm_Source = new System.Windows.Media.Imaging.BitmapImage[11];
-                    if (App.Mode == AppMode.Day)
+                    if (App.Mode == Mode.DAY)
                     {
                         sm_Source[0] = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/Images/Day/0fen.png", System.UriKind.Relative));
                         sm_Source[1] = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/Images/Day/1fen.png", System.UriKind.Relative));

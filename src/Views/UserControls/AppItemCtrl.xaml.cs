@@ -34,7 +34,7 @@ namespace AppMarket.Views.UserControls
         public AppItemCtrl(ResourceViewItemData data)
             : this()
         {
-            if (App.Mode == ApplicationMode.DayMode)
+            if (App.Mode == Mode.DAY)
             {
                 name.Foreground = ColorDef.AppNameColorInDay;
                 size.Foreground = ColorDef.AppSizeColorInDay;
@@ -65,7 +65,7 @@ namespace AppMarket.Views.UserControls
         public void SetData(ResourceViewItemData data, Action action,Action action1)
         {
             //Data里面存储的图标地址为旧版本，需要重新赋值          
-            if (App.Mode == ApplicationMode.DayMode)
+            if (App.Mode == Mode.DAY)
             {
                 if (data.LevelSource.UriSource.OriginalString.Contains("Night"))
                 {

@@ -57,7 +57,7 @@ namespace AppMarket.Views.UserControls
             ctrlDes.Text = des;
             // The colour follows App.Mode at the time of the call, so text added earlier keeps its
             // old colour if the mode changes later.
-            if (App.Mode == AppMode.Day)
+            if (App.Mode == Mode.DAY)
             {
                 ctrlDes.Foreground = ColorDef.EvaluateContentColorInDay;
             }

@@ -45,7 +45,7 @@ namespace AppMarket.Views.UserControls
             #region 根据模式来判定文本的前景色
             // The color is fixed when the text is added, so text already shown keeps the old color
             // after a theme change.
-            if (App.Mode == Mode.Day)
+            if (App.Mode == Mode.DAY)
             {
                 text.Foreground = ColorDef.EvaluateContentColorInDay;
             }
