@@ -89,6 +89,7 @@ namespace System.Windows.Controls
         public object Content { get; set; }
     }
 
+    [ContentProperty("Content")]
     public class UserControl : Control
     {
         UIElement m_content;

@@ -103,6 +103,9 @@ namespace System.Windows
             Current = this;
             Resources = new ResourceDictionary();
             Host = new SilverlightHost();
+            // what the phone's theme (dark) puts in every app's resources
+            Resources["PhoneDarkThemeVisibility"] = Visibility.Visible;
+            Resources["PhoneLightThemeVisibility"] = Visibility.Collapsed;
         }
 
         public static Application Current { get; internal set; }

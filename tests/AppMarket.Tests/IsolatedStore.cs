@@ -1,0 +1,22 @@
+using System.IO.IsolatedStorage;
+using System.Reflection;
+
+namespace AppMarket.Tests
+{
+    /// <summary>Gives a test its own isolated-storage folder (the phone keeps one store per app).</summary>
+    static class IsolatedStore
+    {
+        public static string UseFresh()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "appmarket-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dir);
+            // .NET keeps the store's root folder once it has read it
+            Type helper = typeof(IsolatedStorageFile).Assembly.GetType("System.IO.IsolatedStorage.Helper");
+            foreach (FieldInfo f in helper.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                if (f.FieldType == typeof(string)) f.SetValue(null, null);
+            IsolatedStorageSettings.Reset();
+            return dir;
+        }
+    }
+}
