@@ -166,7 +166,7 @@ namespace System.Windows.Controls
                 Exception inner = ex is Reflection.TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
                 var failed = new NavigationFailedEventArgs(source, inner);
                 if (NavigationFailed != null) NavigationFailed(this, failed);
-                if (!m_service.RaiseFailed(failed) && !failed.Handled) throw inner;
+                if (!m_service.RaiseFailed(failed) && !failed.Handled) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(inner).Throw();
                 return;
             }
             Page old = Content as Page;
