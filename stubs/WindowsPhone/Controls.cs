@@ -210,14 +210,11 @@ namespace System.Windows.Controls
             set
             {
                 m_source = value;
-                System.Windows.Media.Imaging.BitmapImage bi = value as System.Windows.Media.Imaging.BitmapImage;
-                if (bi != null)
-                    bi.WhenDone(ok =>
-                    {
-                        if (m_source != bi) return;
-                        if (ok && ImageOpened != null) ImageOpened(this, new RoutedEventArgs { OriginalSource = this });
-                        if (!ok && ImageFailed != null) ImageFailed(this, new ExceptionRoutedEventArgs { OriginalSource = this });
-                    });
+                System.Windows.Media.Imaging.BitmapImage.WhenShown(value, () => m_source, ok =>
+                {
+                    if (ok && ImageOpened != null) ImageOpened(this, new RoutedEventArgs { OriginalSource = this });
+                    if (!ok && ImageFailed != null) ImageFailed(this, new ExceptionRoutedEventArgs { OriginalSource = this });
+                });
             }
         }
     }
@@ -603,7 +600,7 @@ namespace System.Windows.Controls.Primitives
             {
                 if (m_open == value) return;
                 m_open = value;
-                if (value && m_child != null && !m_child.m_loaded) { m_child.m_parent = this; m_child.RaiseLoaded(); }
+                if (value && m_child != null && !m_child.m_loaded) m_child.RaiseLoaded();
                 EventHandler h = value ? Opened : Closed;
                 if (h != null) h(this, EventArgs.Empty);
             }

@@ -151,28 +151,26 @@ namespace System.Windows.Interactivity
     {
         public static BehaviorCollection GetBehaviors(DependencyObject obj)
         {
-            object v;
-            if (!obj.Attached.TryGetValue("Interaction.Behaviors", out v))
-            {
-                BehaviorCollection c = new BehaviorCollection();
-                c.ItemAdded = b => b.Attach(obj);
-                c.ItemRemoved = b => b.Detach();
-                obj.Attached["Interaction.Behaviors"] = v = c;
-            }
-            return (BehaviorCollection)v;
+            return Attachments<BehaviorCollection, Behavior>(obj, "Interaction.Behaviors");
         }
 
         public static TriggerCollection GetTriggers(DependencyObject obj)
         {
+            return Attachments<TriggerCollection, EventTrigger>(obj, "Interaction.Triggers");
+        }
+
+        /// <summary>The element's collection under that key; what is added attaches to the element.</summary>
+        static C Attachments<C, T>(DependencyObject obj, string key) where C : PresentationFrameworkCollection<T>, new() where T : IAttachedObject
+        {
             object v;
-            if (!obj.Attached.TryGetValue("Interaction.Triggers", out v))
+            if (!obj.Attached.TryGetValue(key, out v))
             {
-                TriggerCollection c = new TriggerCollection();
-                c.ItemAdded = t => t.Attach(obj);
-                c.ItemRemoved = t => t.Detach();
-                obj.Attached["Interaction.Triggers"] = v = c;
+                C c = new C();
+                c.ItemAdded = a => a.Attach(obj);
+                c.ItemRemoved = a => a.Detach();
+                obj.Attached[key] = v = c;
             }
-            return (TriggerCollection)v;
+            return (C)v;
         }
     }
 }

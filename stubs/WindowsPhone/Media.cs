@@ -79,14 +79,11 @@ namespace System.Windows.Media
             set
             {
                 m_source = value;
-                Imaging.BitmapImage bi = value as Imaging.BitmapImage;
-                if (bi != null)
-                    bi.WhenDone(ok =>
-                    {
-                        if (m_source != bi) return;
-                        if (ok && ImageOpened != null) ImageOpened(this, new RoutedEventArgs());
-                        if (!ok && ImageFailed != null) ImageFailed(this, new ExceptionRoutedEventArgs());
-                    });
+                Imaging.BitmapImage.WhenShown(value, () => m_source, ok =>
+                {
+                    if (ok && ImageOpened != null) ImageOpened(this, new RoutedEventArgs());
+                    if (!ok && ImageFailed != null) ImageFailed(this, new ExceptionRoutedEventArgs());
+                });
             }
         }
     }
@@ -533,6 +530,14 @@ namespace System.Windows.Media.Imaging
         {
             if (m_done.HasValue) { bool ok = m_done.Value; System.Windows.Threading.Dispatcher.UI.BeginInvoke(() => a(ok)); }
             else m_waiting.Add(a);
+        }
+
+        /// <summary>For an element showing source: runs done(opened) once a bitmap source has opened
+        /// or failed, if the element still shows it then.</summary>
+        internal static void WhenShown(ImageSource source, Func<ImageSource> shown, Action<bool> done)
+        {
+            BitmapImage bi = source as BitmapImage;
+            if (bi != null) bi.WhenDone(ok => { if (shown() == bi) done(ok); });
         }
 
         public override string ToString() { return m_uri == null ? "" : m_uri.OriginalString; }
