@@ -329,17 +329,26 @@ namespace System.Windows
                 if (c.m_loaded) c.RaiseUnloaded();
         }
 
-        // what the phone's touch raises
-        internal void RaiseTap()
+        // what the phone's touch raises, bubbling up the tree
+        internal void RaiseMouseDown()
         {
-            var e = new System.Windows.Input.GestureEventArgs { OriginalSource = this };
             var down = new System.Windows.Input.MouseButtonEventArgs { OriginalSource = this };
             for (UIElement el = this; el != null; el = el.m_parent as UIElement)
                 if (el.MouseLeftButtonDown != null) el.MouseLeftButtonDown(el, down);
+        }
+
+        internal void RaiseMouseUp()
+        {
+            var up = new System.Windows.Input.MouseButtonEventArgs { OriginalSource = this };
+            for (UIElement el = this; el != null; el = el.m_parent as UIElement)
+                if (el.MouseLeftButtonUp != null) el.MouseLeftButtonUp(el, up);
+        }
+
+        internal void RaiseTap()
+        {
+            var e = new System.Windows.Input.GestureEventArgs { OriginalSource = this };
             for (UIElement el = this; el != null && !e.Handled; el = el.m_parent as UIElement)
                 if (el.Tap != null) el.Tap(el, e);
-            for (UIElement el = this; el != null; el = el.m_parent as UIElement)
-                if (el.MouseLeftButtonUp != null) el.MouseLeftButtonUp(el, down);
         }
 
         internal void RaiseGotFocus() { if (GotFocus != null) GotFocus(this, new RoutedEventArgs { OriginalSource = this }); }
@@ -748,6 +757,9 @@ namespace System.Windows.Threading
                 finally { lock (m_lock) { m_busy--; Monitor.PulseAll(m_lock); } }
             }
         }
+
+        /// <summary>Nothing queued and nothing running.</summary>
+        internal bool IsIdle { get { lock (m_lock) return m_queue.Count == 0 && m_busy == 0; } }
 
         /// <summary>Waits until something is queued or the time has passed; false on timeout.</summary>
         public bool WaitForWork(int milliseconds)

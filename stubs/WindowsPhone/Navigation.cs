@@ -100,7 +100,7 @@ namespace System.Windows.Controls
     {
         readonly List<JournalEntry> m_back = new List<JournalEntry>();
         readonly NavigationService m_service;
-        bool m_pending;
+        Uri m_pending;
 
         public event NavigatedEventHandler Navigated;
         public event NavigatingCancelEventHandler Navigating;
@@ -122,9 +122,10 @@ namespace System.Windows.Controls
         /// <summary>Queues a navigation to the page that the URI's XAML names.</summary>
         public bool Navigate(Uri source)
         {
-            if (m_pending) throw new InvalidOperationException("Navigation is not allowed when the task is not in the foreground.");
-            m_pending = true;
-            Dispatcher.BeginInvoke(() => { m_pending = false; NavigateNow(source); });
+            // a newer request replaces one that has not started yet
+            bool queued = m_pending != null;
+            m_pending = source;
+            if (!queued) Dispatcher.BeginInvoke(() => { Uri target = m_pending; m_pending = null; NavigateNow(target); });
             return true;
         }
 

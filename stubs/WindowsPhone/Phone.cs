@@ -69,7 +69,9 @@ namespace Microsoft.Phone.Controls
 
     public class PhoneApplicationFrame : Frame
     {
-        public PhoneApplicationFrame() { }
+        /// <summary>The frame the app created, which the phone navigates to the start page.</summary>
+        internal static PhoneApplicationFrame Created;
+        public PhoneApplicationFrame() { Created = this; }
         public PageOrientation Orientation { get { return PageOrientation.PortraitUp; } }
         public event EventHandler<CancelEventArgs> BackKeyPress;
         internal void RaiseBackKeyPress(CancelEventArgs e) { if (BackKeyPress != null) BackKeyPress(this, e); }

@@ -1,0 +1,291 @@
+// Stand-in for the phone itself (OS, screen, touch): starts an app from its install folder and
+// runs its UI thread; takes the typed commands of the console phone (stubs/Phone) and the tests.
+// What the phone shows on its own is printed as "[phone] ..." lines.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media.Imaging;
+using System.Windows.Navigation;
+using System.Windows.Threading;
+using System.Xml.Linq;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+
+namespace WindowsPhone.Host
+{
+    public sealed class Phone : IDisposable
+    {
+        readonly TextWriter m_out;
+        Thread m_ui;
+        volatile bool m_stop, m_closed;
+
+        public Phone(TextWriter output) { m_out = TextWriter.Synchronized(output); }
+
+        /// <summary>The app has closed (Back on its first page, quit) or stopped on an exception.</summary>
+        public bool Closed { get { return m_closed; } }
+
+        PhoneApplicationFrame Frame { get { return PhoneApplicationFrame.Created; } }
+        Page CurrentPage { get { return Frame == null ? null : Frame.Content as Page; } }
+
+        /// <summary>Starts the app as the phone does: install folder current, App created, Launching, start page.</summary>
+        public void Start(Func<Application> createApp, string installFolder)
+        {
+            Directory.SetCurrentDirectory(installFolder);
+            string start = "/" + XDocument.Load(Path.Combine(installFolder, "WMAppManifest.xml")).Descendants("DefaultTask").First().Attribute("NavigationPage").Value;
+            Device.Reset();
+            Device.Output = m_out.WriteLine;
+            Dispatcher.Reset();
+            Dispatcher.Crashed = e => { Device.Print("the app stopped: " + e.GetType().Name + ": " + e.Message); m_closed = true; };
+            IsolatedStorageSettings.Reset();
+            PhoneApplicationFrame.Created = null;
+            m_ui = new Thread(Loop) { IsBackground = true, Name = "UI" };
+            m_ui.Start();
+            Run(() =>
+            {
+                createApp();
+                PhoneApplicationService.Current.RaiseLaunching();
+                Frame.Navigate(new Uri(start, UriKind.Relative));
+            });
+        }
+
+        void Loop()
+        {
+            Dispatcher ui = Dispatcher.UI;
+            while (!m_stop)
+            {
+                ui.WaitForWork(50);
+                ui.RunPending();
+            }
+        }
+
+        /// <summary>Runs a on the UI thread and waits until the app is idle or shows a message box.</summary>
+        void Run(Action a)
+        {
+            if (m_closed) return;
+            Dispatcher.UI.BeginInvoke(a);
+            Settle();
+        }
+
+        void Settle()
+        {
+            DateTime limit = DateTime.Now.AddSeconds(10);
+            int quiet = 0;
+            while (!m_closed && Device.ShowingMessageBox == null && quiet < 3 && DateTime.Now < limit)
+            {
+                Thread.Sleep(10);
+                quiet = Dispatcher.UI.IsIdle ? quiet + 1 : 0;
+            }
+        }
+
+        /// <summary>Runs one typed command (see README).</summary>
+        public void Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || m_closed) return;
+            m_out.WriteLine("> " + line);
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            string arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0])
+            {
+                case "screen": Screen(); break;
+                case "tap": Run(() => { UIElement e = Find(arg); if (e == null) Say("nothing to tap: " + arg); else Touch(e); }); break;
+                case "type":
+                    string[] nt = arg.Split(new[] { ' ' }, 2);
+                    Run(() => Type(nt[0], nt.Length > 1 ? nt[1] : ""));
+                    break;
+                case "select":
+                    string[] ni = arg.Split(' ');
+                    Run(() => Select(ni[0], int.Parse(ni[1])));
+                    break;
+                case "appbar": Run(() => AppBar(arg)); break;
+                case "back": Run(Back); break;
+                case "go": Run(() => Frame.Navigate(new Uri(arg, UriKind.Relative))); break;
+                case "wait":
+                    Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)));
+                    Settle();
+                    break;
+                case "ok": Answer(MessageBoxResult.OK); break;
+                case "cancel": Answer(MessageBoxResult.Cancel); break;
+                case "network": Device.NetworkOn = arg == "on"; break;
+                case "away":
+                    Run(() => { PhoneApplicationService.Current.RaiseDeactivated(); Device.Print("Start screen"); });
+                    Run(() => PhoneApplicationService.Current.RaiseActivated(true));
+                    break;
+                case "quit": Close(); break;
+                default: Say("unknown command: " + parts[0]); break;
+            }
+        }
+
+        void Say(string text) { m_out.WriteLine(text); }
+
+        void Answer(MessageBoxResult r)
+        {
+            if (Device.ShowingMessageBox == null) { Say("no message box is showing"); return; }
+            Device.Answer(r);
+            Thread.Sleep(20);
+            Settle();
+        }
+
+        /// <summary>The hardware Back key: the page may cancel it; on the first page the app closes.</summary>
+        void Back()
+        {
+            var page = CurrentPage as PhoneApplicationPage;
+            if (page != null && page.PressBack()) return;
+            var e = new CancelEventArgs();
+            Frame.RaiseBackKeyPress(e);
+            if (e.Cancel) return;
+            if (Frame.CanGoBack) Frame.GoBack();
+            else Closing();
+        }
+
+        /// <summary>Closes the app (Closing), as Back on its first page or the end of input does.</summary>
+        public void Close()
+        {
+            Run(Closing);
+        }
+
+        void Closing()
+        {
+            if (m_closed) return;
+            PhoneApplicationService.Current.RaiseClosing();
+            Device.Print("the app closed");
+            m_closed = true;
+        }
+
+        public void Dispose()
+        {
+            if (!m_closed && Device.ShowingMessageBox == null) Close();
+            m_stop = true;
+            if (Device.ShowingMessageBox != null) Device.Answer(MessageBoxResult.Cancel);
+            if (m_ui != null) m_ui.Join(2000);
+        }
+
+        // ---- touch and keyboard ----
+
+        static void Touch(UIElement element)
+        {
+            element.RaiseMouseDown();
+            for (UIElement e = element; e != null; e = e.m_parent as UIElement)
+            {
+                if (e is ButtonBase) { ((ButtonBase)e).OnClick(); break; }
+                if (e is ToggleSwitch) { ((ToggleSwitch)e).Toggle(); break; }
+            }
+            element.RaiseMouseUp();
+            for (UIElement e = element; e != null; e = e.m_parent as UIElement)
+            {
+                var item = e as ListBoxItem;
+                var list = item == null ? null : item.m_parent as Selector;
+                if (list != null) { list.Select(list.m_containers.IndexOf(item)); break; }
+            }
+            element.RaiseTap();
+            for (UIElement e = element; e != null; e = e.m_parent as UIElement)
+            {
+                object listener;
+                if (e.Attached.TryGetValue("GestureService.GestureListener", out listener)) ((GestureListener)listener).RaiseTap(e);
+            }
+        }
+
+        void Type(string name, string text)
+        {
+            UIElement e = Find(name);
+            if (e is TextBox) { e.RaiseGotFocus(); ((TextBox)e).Text = text; }
+            else if (e is PasswordBox) { e.RaiseGotFocus(); ((PasswordBox)e).Password = text; }
+            else Say("no text box: " + name);
+        }
+
+        void Select(string name, int index)
+        {
+            UIElement e = Find(name);
+            if (e is Selector) ((Selector)e).Select(index);
+            else if (e is Panorama) ((Panorama)e).Select(index, true);
+            else Say("no list: " + name);
+        }
+
+        void AppBar(string text)
+        {
+            var page = CurrentPage as PhoneApplicationPage;
+            IApplicationBar bar = page == null ? null : page.ApplicationBar;
+            var item = bar == null || !bar.IsVisible ? null
+                : bar.Buttons.Cast<IApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<IApplicationBarMenuItem>()).FirstOrDefault(i => i.Text == text) as ApplicationBarMenuItem;
+            if (item == null) Say("no application bar item: " + text);
+            else item.PerformClick();
+        }
+
+        // ---- the screen ----
+
+        /// <summary>The visible element named X, or else the first visible one whose text is X.</summary>
+        UIElement Find(string x)
+        {
+            List<UIElement> all = Visible(CurrentPage).ToList();
+            return all.FirstOrDefault(e => e is FrameworkElement && ((FrameworkElement)e).Name == x) ?? all.FirstOrDefault(e => TextOf(e) == x);
+        }
+
+        static IEnumerable<UIElement> Visible(UIElement root)
+        {
+            if (root == null || root.Visibility != Visibility.Visible) yield break;
+            if (root is Popup && !((Popup)root).IsOpen) yield break;
+            yield return root;
+            foreach (UIElement c in root.VisualChildren())
+                foreach (UIElement e in Visible(c)) yield return e;
+        }
+
+        void Screen()
+        {
+            var sb = new StringBuilder();
+            Action print = () =>
+            {
+                Page page = CurrentPage;
+                if (page == null) { sb.AppendLine("(no page)"); return; }
+                sb.AppendLine("page " + Frame.CurrentSource);
+                Print(page, 1, sb);
+                var phonePage = page as PhoneApplicationPage;
+                IApplicationBar bar = phonePage == null ? null : phonePage.ApplicationBar;
+                if (bar != null && bar.IsVisible)
+                    sb.AppendLine("  application bar: " + string.Join(" | ", bar.Buttons.Cast<IApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<IApplicationBarMenuItem>()).Select(i => i.Text)));
+            };
+            if (Device.ShowingMessageBox != null) { sb.AppendLine("MessageBox " + Device.ShowingMessageBox); print(); } // the UI thread waits for the answer
+            else Run(print);
+            m_out.Write(sb.ToString());
+        }
+
+        static void Print(UIElement e, int depth, StringBuilder sb)
+        {
+            if (e.Visibility != Visibility.Visible || (e is Popup && !((Popup)e).IsOpen)) return;
+            string name = e is FrameworkElement ? ((FrameworkElement)e).Name : null;
+            string text = TextOf(e);
+            bool shown = name != null || text != null || e is Control;
+            if (shown)
+            {
+                sb.Append(' ', depth * 2).Append(e.GetType().Name);
+                if (name != null) sb.Append(" #").Append(name);
+                if (text != null) sb.Append(" \"").Append(text).Append('"');
+                var panorama = e.m_parent as Panorama;
+                if (panorama != null && panorama.SelectedItem == e) sb.Append(" (in view)");
+                sb.AppendLine();
+            }
+            foreach (UIElement c in e.VisualChildren()) Print(c, shown ? depth + 1 : depth, sb);
+        }
+
+        static string TextOf(UIElement e)
+        {
+            if (e is TextBlock) return ((TextBlock)e).Text;
+            if (e is TextBox) return ((TextBox)e).Text;
+            if (e is PasswordBox) return new string('*', (((PasswordBox)e).Password ?? "").Length);
+            if (e is ToggleSwitch) return ((ToggleSwitch)e).Header + (((ToggleSwitch)e).IsChecked == true ? " [on]" : " [off]");
+            if (e is HubTile) return ((HubTile)e).Title;
+            if (e is PanoramaItem) return ((PanoramaItem)e).Header as string;
+            if (e is PivotItem) return ((PivotItem)e).Header as string;
+            if (e is ContentControl) return ((ContentControl)e).Content as string;
+            var image = e is Image ? ((Image)e).Source as BitmapImage : null;
+            return image != null && image.UriSource != null ? image.UriSource.OriginalString : null;
+        }
+    }
+}
