@@ -162,9 +162,9 @@ namespace WindowsPhone.Host
 
         public void Dispose()
         {
-            if (!m_closed && Device.ShowingMessageBox == null) Close();
+            if (Device.ShowingMessageBox != null) Answer(MessageBoxResult.Cancel);
+            Close();
             m_stop = true;
-            if (Device.ShowingMessageBox != null) Device.Answer(MessageBoxResult.Cancel);
             if (m_ui != null) m_ui.Join(2000);
         }
 
