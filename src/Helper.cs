@@ -111,7 +111,11 @@ namespace AppMarket
                         {
                             try
                             {
-                                Stream responseStream = response.GetResponseStream();
+                                // The phone's HTTP stack hands over the whole reply at once
+                                // (AllowReadStreamBuffering), so the one read below gets all of it.
+                                Stream responseStream = new MemoryStream();
+                                response.GetResponseStream().CopyTo(responseStream);
+                                responseStream.Position = 0;
                                 int nLen = (int)response.ContentLength;
                                 byte[] bBuf = new byte[nLen];
 

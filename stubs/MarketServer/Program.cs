@@ -1,0 +1,154 @@
+// Replaces the store's servers for AppMarket. It serves on 127.0.0.1 (--port, default 8088); the
+// app's process reaches it through http_proxy=http://127.0.0.1:<port>, so every request arrives
+// with its full URL and is routed on its path, whatever the host name. Every answer is computed
+// from data.json (--data, default beside the program) and from what the app sent.
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace MarketServer
+{
+    public static class Program
+    {
+        static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { IncludeFields = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+        public static void Main(string[] args)
+        {
+            int port = 8088;
+            string data = Path.Combine(AppContext.BaseDirectory, "data.json");
+            for (int i = 0; i + 1 < args.Length; i++)
+            {
+                if (args[i] == "--port") port = int.Parse(args[i + 1]);
+                if (args[i] == "--data") data = args[i + 1];
+            }
+            WebApplication app = Start(port, data, Console.Out);
+            Console.WriteLine("market server on " + app.Urls.First() + " (data: " + data + ")");
+            app.WaitForShutdown();
+        }
+
+        /// <summary>Starts serving; port 0 takes a free one (see the returned app's Urls).</summary>
+        public static WebApplication Start(int port, string dataFile, TextWriter log)
+        {
+            StoreData store = JsonSerializer.Deserialize<StoreData>(File.ReadAllText(dataFile), s_json);
+            byte[] blank = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "blank.png"));
+            WebApplicationBuilder builder = WebApplication.CreateBuilder();
+            builder.Logging.ClearProviders();
+            builder.WebHost.UseUrls("http://127.0.0.1:" + port);
+            WebApplication app = builder.Build();
+            log = TextWriter.Synchronized(log);
+            app.Run(async ctx =>
+            {
+                string body = null;
+                if (ctx.Request.Method == "POST")
+                    using (var reader = new StreamReader(ctx.Request.Body, Encoding.UTF8)) body = await reader.ReadToEndAsync();
+                object reply;
+                byte[] bytes;
+                lock (store) reply = Answer(store, ctx.Request, body);
+                if (reply == null) { ctx.Response.StatusCode = 404; bytes = new byte[0]; }
+                else bytes = reply as byte[] ?? (reply == Image ? blank : JsonSerializer.SerializeToUtf8Bytes(reply, s_json));
+                log.WriteLine("{0} {1}{2}{3} -> {4} ({5} bytes)", ctx.Request.Method, ctx.Request.Host, ctx.Request.Path, ctx.Request.QueryString, ctx.Response.StatusCode, bytes.Length);
+                ctx.Response.Headers.CacheControl = "no-cache";
+                ctx.Response.ContentLength = bytes.Length;
+                await ctx.Response.Body.WriteAsync(bytes);
+            });
+            app.StartAsync().Wait();
+            return app;
+        }
+
+        static readonly object Image = new object();
+
+        /// <summary>The reply to one request: an object sent as JSON, Image, or null for 404.</summary>
+        static object Answer(StoreData s, HttpRequest request, string body)
+        {
+            string path = request.Path.Value ?? "";
+            if (!path.StartsWith("/myapp/")) return null;
+            path = path.Substring("/myapp/".Length);
+            IQueryCollection q = request.Query;
+            switch (path)
+            {
+                case "config/resource.xml": return Hub(s, false);
+                case "config/resource_free.xml": return Hub(s, true);
+                case "config/newestshoufa.xml": return s.firstReleases.OrderByDescending(f => f.date).Select(f => FirstReleaseInfo(s, f)).First();
+                case "config/shoufasubject.xml": return s.firstReleases.OrderByDescending(f => f.date).Select(f => FirstReleaseInfo(s, f)).ToList();
+                case "config/subject.xml": return Topics(s);
+                case "config-evaluation/evaluationinfo.xml":
+                    return s.reviews.OrderByDescending(r => r.date).Select(r => new
+                    {
+                        SubjectImgStr = r.cover, CommentNumbers = s.comments.Count(c => c.appid == r.id), ResourceInfos = r.apps.Select(id => Info(s.App(id))).ToList(),
+                        ReadNumbers = r.reads, EvaluationName = r.title, Date = r.date, Des = r.text, Intro = r.intro, EvaluateID = r.id
+                    }).ToList();
+                case "api_query_msg.php":
+                    {
+                        List<Comment> all = s.comments.Where(c => c.appid == q["appid"]).ToList();
+                        int index = q.ContainsKey("index") ? int.Parse(q["index"]) : 0;
+                        int count = q.ContainsKey("count") ? int.Parse(q["count"]) : all.Count;
+                        return new { errcode = 0, maxcount = all.Count, msg = all.Skip(index).Take(count).Select(c => new { uname = c.user, date = c.date, msg = c.text }).ToList() };
+                    }
+                case "guesslike.php": return new { bbspath = s.bbspath };
+                case "api.php":
+                    if (q["optype"] == "4")
+                    {
+                        Version sent;
+                        bool newer = Version.TryParse(q["version"], out sent) && new Version(s.update.version) > sent;
+                        if (!newer) return new { errcode = 0, update = 0 };
+                        return new { errcode = 0, update = 1, title = s.update.title, version = s.update.version, desc = s.update.desc, appid = s.update.appid };
+                    }
+                    if (q["optype"] == "5" && body != null) { s.Crashes.Add(body); return new { errcode = 0 }; }
+                    return null;
+                case "clickapi.php": s.Stats.Add(request.QueryString.Value.TrimStart('?')); return new { };
+                case "notification.php": s.Channels.Add(q["uid"] + " " + q["uri"]); return new { nError = 0 };
+            }
+            foreach (string images in new[] { "softimg/", "cateimg/", "subjectimg/", "shoufasubjectimg/", "config-evaluation/" })
+                if (path.StartsWith(images) && path.Length > images.Length) return Image;
+            return null;
+        }
+
+        /// <summary>One app as the app's ResourceInfo: free 0 = free, 2 = paid, 1 = limited-time free.</summary>
+        static object Info(StoreApp a, string subdesc = null, int? free = null)
+        {
+            return new
+            {
+                id = a.id, level = a.rating, appid = a.appid, publisher = a.publisher, name = a.name, version = a.version, size = a.size,
+                free = free ?? (a.free ? 0 : 2), price = a.price, picurl = a.icon, system = a.system, language = a.chinese ? 100 : 1, subdesc = subdesc ?? ""
+            };
+        }
+
+        /// <summary>The hub's lists (type 1 recommend, 2 hot, 3 new; apps and games) and its topics.</summary>
+        static object Hub(StoreData s, bool freeOnly)
+        {
+            var lists = new List<object>();
+            foreach (bool app in new[] { true, false })
+            {
+                IEnumerable<StoreApp> pool = s.apps.Where(a => a.game != app && (a.free || !freeOnly));
+                lists.Add(new { type = 1, app, infos = pool.OrderByDescending(a => a.rating).ThenByDescending(a => a.downloads).Take(10).Select(a => Info(a)).ToList() });
+                lists.Add(new { type = 2, app, infos = pool.OrderByDescending(a => a.downloads).Take(10).Select(a => Info(a)).ToList() });
+                lists.Add(new { type = 3, app, infos = pool.OrderByDescending(a => a.date).ThenByDescending(a => a.id).Take(10).Select(a => Info(a)).ToList() });
+            }
+            return new { resInfo = lists, subInfo = s.topics.OrderByDescending(t => t.date).Select(Subject).ToList(), SubjectList = Topics(s) };
+        }
+
+        static object Subject(Topic t) { return new { name = t.name, imgUrl = t.image, id = t.id, date = t.date, viewnum = t.views, info = t.info }; }
+
+        static object Topics(StoreData s)
+        {
+            return new
+            {
+                app = s.topics.Where(t => !t.game).OrderByDescending(t => t.date).Select(Subject).ToList(),
+                game = s.topics.Where(t => t.game).OrderByDescending(t => t.date).Select(Subject).ToList()
+            };
+        }
+
+        static object FirstReleaseInfo(StoreData s, FirstRelease f)
+        {
+            StoreApp a = s.App(f.app);
+            return new
+            {
+                ViewNum = f.views, Visiable = f.visible, NewestDes = f.description, ShouFaDate = f.date, ImageAddress = f.banner, AppImageAddress = a.icon,
+                ShouFaName = f.title, ItemId = a.id, ShouFaId = f.id, AppId = a.appid, Level = a.rating, IsFree = a.free ? 0 : 2, Price = a.price,
+                AppVersion = a.version, AppName = a.name, Size = a.size, Publisher = a.publisher
+            };
+        }
+    }
+}
