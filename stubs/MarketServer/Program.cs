@@ -70,8 +70,8 @@ namespace MarketServer
             {
                 case "config/resource.xml": return Hub(s, false);
                 case "config/resource_free.xml": return Hub(s, true);
-                case "config/newestshoufa.xml": return s.firstReleases.OrderByDescending(f => f.date).Select(f => FirstReleaseInfo(s, f)).First();
-                case "config/shoufasubject.xml": return s.firstReleases.OrderByDescending(f => f.date).Select(f => FirstReleaseInfo(s, f)).ToList();
+                case "config/newestshoufa.xml": return FirstReleases(s).First();
+                case "config/shoufasubject.xml": return FirstReleases(s);
                 case "config/subject.xml": return Topics(s);
                 case "config-evaluation/evaluationinfo.xml":
                     return s.reviews.OrderByDescending(r => r.date).Select(r => new
@@ -139,6 +139,9 @@ namespace MarketServer
                 game = s.topics.Where(t => t.game).OrderByDescending(t => t.date).Select(Subject).ToList()
             };
         }
+
+        /// <summary>The first releases, newest first.</summary>
+        static List<object> FirstReleases(StoreData s) { return s.firstReleases.OrderByDescending(f => f.date).Select(f => FirstReleaseInfo(s, f)).ToList(); }
 
         static object FirstReleaseInfo(StoreData s, FirstRelease f)
         {

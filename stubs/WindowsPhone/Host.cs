@@ -129,7 +129,6 @@ namespace WindowsPhone.Host
         {
             if (Device.ShowingMessageBox == null) { Say("no message box is showing"); return; }
             Device.Answer(r);
-            Thread.Sleep(20);
             Settle();
         }
 
@@ -210,15 +209,23 @@ namespace WindowsPhone.Host
 
         void AppBar(string text)
         {
-            var page = CurrentPage as PhoneApplicationPage;
-            IApplicationBar bar = page == null ? null : page.ApplicationBar;
-            var item = bar == null || !bar.IsVisible ? null
-                : bar.Buttons.Cast<IApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<IApplicationBarMenuItem>()).FirstOrDefault(i => i.Text == text) as ApplicationBarMenuItem;
+            var item = BarItems().FirstOrDefault(i => i.Text == text) as ApplicationBarMenuItem;
             if (item == null) Say("no application bar item: " + text);
             else item.PerformClick();
         }
 
+        /// <summary>The buttons and menu items of the page's application bar, when it shows.</summary>
+        IEnumerable<IApplicationBarMenuItem> BarItems()
+        {
+            var page = CurrentPage as PhoneApplicationPage;
+            IApplicationBar bar = page == null ? null : page.ApplicationBar;
+            if (bar == null || !bar.IsVisible) return Enumerable.Empty<IApplicationBarMenuItem>();
+            return bar.Buttons.Cast<IApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<IApplicationBarMenuItem>());
+        }
+
         // ---- the screen ----
+
+        static bool Shown(UIElement e) { return e.Visibility == Visibility.Visible && !(e is Popup && !((Popup)e).IsOpen); }
 
         /// <summary>The visible element named X, or else the first visible one whose text is X.</summary>
         UIElement Find(string x)
@@ -229,8 +236,7 @@ namespace WindowsPhone.Host
 
         static IEnumerable<UIElement> Visible(UIElement root)
         {
-            if (root == null || root.Visibility != Visibility.Visible) yield break;
-            if (root is Popup && !((Popup)root).IsOpen) yield break;
+            if (root == null || !Shown(root)) yield break;
             yield return root;
             foreach (UIElement c in root.VisualChildren())
                 foreach (UIElement e in Visible(c)) yield return e;
@@ -245,10 +251,8 @@ namespace WindowsPhone.Host
                 if (page == null) { sb.AppendLine("(no page)"); return; }
                 sb.AppendLine("page " + Frame.CurrentSource);
                 Print(page, 1, sb);
-                var phonePage = page as PhoneApplicationPage;
-                IApplicationBar bar = phonePage == null ? null : phonePage.ApplicationBar;
-                if (bar != null && bar.IsVisible)
-                    sb.AppendLine("  application bar: " + string.Join(" | ", bar.Buttons.Cast<IApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<IApplicationBarMenuItem>()).Select(i => i.Text)));
+                List<string> bar = BarItems().Select(i => i.Text).ToList();
+                if (bar.Count > 0) sb.AppendLine("  application bar: " + string.Join(" | ", bar));
             };
             if (Device.ShowingMessageBox != null) { sb.AppendLine("MessageBox " + Device.ShowingMessageBox); print(); } // the UI thread waits for the answer
             else Run(print);
@@ -257,7 +261,7 @@ namespace WindowsPhone.Host
 
         static void Print(UIElement e, int depth, StringBuilder sb)
         {
-            if (e.Visibility != Visibility.Visible || (e is Popup && !((Popup)e).IsOpen)) return;
+            if (!Shown(e)) return;
             string name = e is FrameworkElement ? ((FrameworkElement)e).Name : null;
             string text = TextOf(e);
             bool shown = name != null || text != null || e is Control;

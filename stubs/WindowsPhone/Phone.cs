@@ -33,7 +33,7 @@ namespace WindowsPhone.Host
         public static void Print(string line) { if (Output != null) Output("[phone] " + line); }
 
         /// <summary>The user's answer to the message box that is showing.</summary>
-        public static void Answer(MessageBoxResult r) { s_answers.Add(r); }
+        public static void Answer(MessageBoxResult r) { ShowingMessageBox = null; s_answers.Add(r); }
 
         /// <summary>Clears what a previous run of an app left (answers, tiles, network state).</summary>
         public static void Reset()
