@@ -86,6 +86,16 @@ namespace MarketServer
                         int count = q.ContainsKey("count") ? int.Parse(q["count"]) : all.Count;
                         return new { errcode = 0, maxcount = all.Count, msg = all.Skip(index).Take(count).Select(c => new { uname = c.user, date = c.date, msg = c.text }).ToList() };
                     }
+                case "api_getresource_30.php":
+                    {
+                        IEnumerable<StoreApp> list = List(s, int.Parse(q["type"]), q["search"]).Where(a => (a.game ? q["game"] == "1" : q["app"] == "1") && (a.free || q["free"] != "1"));
+                        int index = int.Parse(q["index"]);
+                        return new
+                        {
+                            errcode = 0, maxcount = list.Count(), index, update = s.apps.Max(a => a.date).Replace("-", ""),
+                            resourceinfo = list.Skip(index).Take(int.Parse(q["count"])).Select(a => Info(a)).ToList()
+                        };
+                    }
                 case "guesslike.php": return new { bbspath = s.bbspath };
                 case "api.php":
                     if (q["optype"] == "4")
@@ -115,16 +125,34 @@ namespace MarketServer
             };
         }
 
+        /// <summary>The paged list of a type: 2 new, 3 hot, 8 recommend (in the hub's orders), 9 a category's or a special
+        /// list's apps, 11 the apps of the category of the app whose guid is searched, 7 the apps whose name or publisher
+        /// holds the text.</summary>
+        static IEnumerable<StoreApp> List(StoreData s, int type, string search)
+        {
+            switch (type)
+            {
+                case 2: return s.apps.OrderByDescending(a => a.date).ThenByDescending(a => a.id);
+                case 3: return s.apps.OrderByDescending(a => a.downloads);
+                case 8: return s.apps.OrderByDescending(a => a.rating).ThenByDescending(a => a.downloads);
+                case 7: return s.apps.Where(a => a.name.Contains(search, StringComparison.OrdinalIgnoreCase) || a.publisher.Contains(search, StringComparison.OrdinalIgnoreCase));
+                case 11:
+                    StoreApp of = s.apps.FirstOrDefault(a => a.appid == search);
+                    return s.apps.Where(a => of != null && a.category == of.category && a != of).OrderByDescending(a => a.downloads);
+            }
+            return Enumerable.Empty<StoreApp>();
+        }
+
         /// <summary>The hub's lists (type 1 recommend, 2 hot, 3 new; apps and games) and its topics.</summary>
         static object Hub(StoreData s, bool freeOnly)
         {
             var lists = new List<object>();
             foreach (bool app in new[] { true, false })
             {
-                IEnumerable<StoreApp> pool = s.apps.Where(a => a.game != app && (a.free || !freeOnly));
-                lists.Add(new { type = 1, app, infos = pool.OrderByDescending(a => a.rating).ThenByDescending(a => a.downloads).Take(10).Select(a => Info(a)).ToList() });
-                lists.Add(new { type = 2, app, infos = pool.OrderByDescending(a => a.downloads).Take(10).Select(a => Info(a)).ToList() });
-                lists.Add(new { type = 3, app, infos = pool.OrderByDescending(a => a.date).ThenByDescending(a => a.id).Take(10).Select(a => Info(a)).ToList() });
+                Func<int, List<object>> first = type => List(s, type, "").Where(a => a.game != app && (a.free || !freeOnly)).Take(10).Select(a => Info(a)).ToList();
+                lists.Add(new { type = 1, app, infos = first(8) });
+                lists.Add(new { type = 2, app, infos = first(3) });
+                lists.Add(new { type = 3, app, infos = first(2) });
             }
             return new { resInfo = lists, subInfo = s.topics.OrderByDescending(t => t.date).Select(Subject).ToList(), SubjectList = Topics(s) };
         }

@@ -493,7 +493,11 @@ namespace System.Windows.Controls
 
     public class ListBox : Selector
     {
-        public ListBox() { }
+        /// <summary>The vertical scroll bar of the list's template; its Maximum is the number of rows.</summary>
+        internal readonly ScrollBar m_vertical = new ScrollBar { Orientation = Orientation.Vertical };
+        public ListBox() { AttachChild(m_vertical); }
+        internal override IEnumerable<UIElement> VisualChildren() { return base.VisualChildren().Concat(new[] { m_vertical }); }
+        internal override void OnItemsChanged() { base.OnItemsChanged(); m_vertical.Maximum = m_containers.Count; }
         public SelectionMode SelectionMode { get; set; }
         public void ScrollIntoView(object item) { }
 
@@ -658,7 +662,7 @@ namespace System.Windows.Controls.Primitives
             set { Select(View.IndexOf(value)); }
         }
 
-        internal void Select(int index)
+        internal void Select(int index, bool raise = true)
         {
             if (index < -1 || index >= View.Count) throw new ArgumentOutOfRangeException("value");
             if (index == m_index) return;
@@ -669,7 +673,7 @@ namespace System.Windows.Controls.Primitives
                 ListBoxItem li = m_containers[i] as ListBoxItem;
                 if (li != null) li.IsSelected = i == index;
             }
-            if (SelectionChanged != null)
+            if (raise && SelectionChanged != null)
                 SelectionChanged(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, index < 0 ? new object[0] : new[] { SelectedItem }) { OriginalSource = this });
         }
 

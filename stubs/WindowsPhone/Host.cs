@@ -42,7 +42,7 @@ namespace WindowsPhone.Host
             Device.Reset();
             Device.Output = m_out.WriteLine;
             Dispatcher.Reset();
-            Dispatcher.Crashed = e => { Device.Print("the app stopped: " + e.GetType().Name + ": " + e.Message); m_closed = true; };
+            Dispatcher.Crashed = e => { Device.Print("the app stopped: " + e.GetType().Name + ": " + e.Message); Console.Error.WriteLine(e); m_closed = true; };
             IsolatedStorageSettings.Reset();
             PhoneApplicationFrame.Created = null;
             m_ui = new Thread(Loop) { IsBackground = true, Name = "UI" };
@@ -104,6 +104,7 @@ namespace WindowsPhone.Host
                     string[] ni = arg.Split(' ');
                     Run(() => Select(ni[0], int.Parse(ni[1])));
                     break;
+                case "scroll": Run(() => Scroll(arg)); break;
                 case "appbar": Run(() => AppBar(arg)); break;
                 case "back": Run(Back); break;
                 case "go": Run(() => Frame.Navigate(new Uri(arg, UriKind.Relative))); break;
@@ -207,6 +208,15 @@ namespace WindowsPhone.Host
             else Say("no list: " + name);
         }
 
+        /// <summary>Scrolls the list named X, or the list that holds the element X, to its end.</summary>
+        void Scroll(string x)
+        {
+            UIElement e = Find(x);
+            while (e != null && !(e is ListBox)) e = e.m_parent as UIElement;
+            if (e == null) Say("no list: " + x);
+            else ((ListBox)e).m_vertical.Value = ((ListBox)e).m_vertical.Maximum;
+        }
+
         void AppBar(string text)
         {
             var item = BarItems().FirstOrDefault(i => i.Text == text) as ApplicationBarMenuItem;
@@ -261,7 +271,7 @@ namespace WindowsPhone.Host
 
         static void Print(UIElement e, int depth, StringBuilder sb)
         {
-            if (!Shown(e)) return;
+            if (!Shown(e) || e is ScrollBar) return;
             string name = e is FrameworkElement ? ((FrameworkElement)e).Name : null;
             string text = TextOf(e);
             bool shown = name != null || text != null || e is Control;

@@ -476,7 +476,7 @@ namespace System.Windows.Media.Imaging
                 m_done = null;
                 if (value == null) return;
                 Uri uri = value;
-                ThreadPool.QueueUserWorkItem(_ => Fetch(uri));
+                new Thread(() => Fetch(uri)) { IsBackground = true }.Start(); // its own thread: a blocking fetch must not starve the pool the replies come back on
             }
         }
 

@@ -144,7 +144,7 @@ namespace Microsoft.Phone.Controls
         internal override void OnItemsChanged()
         {
             base.OnItemsChanged();
-            if (SelectedIndex < 0 && View.Count > 0) Select(0);
+            if (SelectedIndex < 0 && View.Count > 0) Select(0, m_loaded); // the first item is selected silently while the page is built
         }
 
         internal override void RaiseLoaded()

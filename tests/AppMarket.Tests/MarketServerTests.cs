@@ -8,46 +8,16 @@ namespace AppMarket.Tests
 {
     /// <summary>The app against the store replacement, started in-process on a free loopback port.</summary>
     [Collection("isolated storage")]
-    public class MarketServerTests : IDisposable
+    public class MarketServerTests : StoreSession
     {
-        readonly WebApplication m_server;
-        readonly string m_url;
-        readonly JsonElement m_data = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"))).RootElement;
-
-        public MarketServerTests()
-        {
-            m_server = MarketServer.Program.Start(0, Path.Combine(AppContext.BaseDirectory, "data.json"), TextWriter.Null);
-            m_url = m_server.Urls.First();
-            WebRequest.DefaultWebProxy = new WebProxy(m_url); // the app's http_proxy setting
-        }
-
-        public void Dispose()
-        {
-            WebRequest.DefaultWebProxy = null;
-            m_server.StopAsync().Wait();
-        }
-
         [Fact]
         public void TheHubShowsTheStoresListsReviewsWithCommentCountsAndTheNewestFirstRelease()
         {
-            IsolatedStore.UseFresh();
-            JsonElement[] apps = m_data.GetProperty("apps").EnumerateArray().Where(a => !a.GetProperty("game").GetBoolean()).ToArray();
-            string mostDownloaded = apps.OrderByDescending(a => a.GetProperty("downloads").GetInt32()).First().GetProperty("name").GetString();
-            string newest = apps.OrderByDescending(a => a.GetProperty("date").GetString()).First().GetProperty("name").GetString();
-            var output = new StringWriter();
-            string screen = "";
-            using (var phone = new Phone(output))
-            {
-                phone.Start(() => new App(), AppContext.BaseDirectory);
-                phone.Execute("tap 开始使用");
-                for (int i = 0; i < 20 && !screen.Contains("TextBlock \"3\""); i++)
-                {
-                    output.GetStringBuilder().Clear();
-                    phone.Execute("wait 0.5");
-                    phone.Execute("screen");
-                    screen = output.ToString();
-                }
-            }
+            string mostDownloaded = Name(Apps(false).OrderByDescending(a => a.GetProperty("downloads").GetInt32()).First());
+            string newest = Name(Apps(false).OrderByDescending(a => a.GetProperty("date").GetString()).First());
+            string screen;
+            using (Phone phone = StartOnHub())
+                screen = Run(phone, "wait 1", "screen");
             Assert.True(Update.Instance().HasUpdate()); // the app sent its version 1.0.0.0
             Assert.Contains("#appname \"" + mostDownloaded + "\"", screen);
             Assert.Contains("#appname \"" + newest + "\"", screen);

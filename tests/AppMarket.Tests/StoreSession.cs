@@ -1,0 +1,60 @@
+using System.Net;
+using System.Text.Json;
+using Microsoft.AspNetCore.Builder;
+using WindowsPhone.Host;
+
+namespace AppMarket.Tests
+{
+    /// <summary>The store replacement in-process on a free loopback port, and the app on the phone beside it.</summary>
+    public abstract class StoreSession : IDisposable
+    {
+        protected readonly WebApplication m_server;
+        protected readonly string m_url;
+        protected readonly StringWriter m_log = new StringWriter();
+        protected readonly StringWriter m_output = new StringWriter();
+        protected readonly JsonElement m_data = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"))).RootElement;
+
+        protected StoreSession()
+        {
+            IsolatedStore.UseFresh();
+            m_server = MarketServer.Program.Start(0, Path.Combine(AppContext.BaseDirectory, "data.json"), m_log);
+            m_url = m_server.Urls.First();
+            WebRequest.DefaultWebProxy = new WebProxy(m_url); // the app's http_proxy setting
+        }
+
+        public void Dispose()
+        {
+            WebRequest.DefaultWebProxy = null;
+            m_server.StopAsync().Wait();
+        }
+
+        /// <summary>Starts the app and waits until the hub shows the store's lists.</summary>
+        protected Phone StartOnHub()
+        {
+            var phone = new Phone(m_output);
+            phone.Start(() => new App(), AppContext.BaseDirectory);
+            Run(phone, "tap 开始使用");
+            for (int i = 0; i < 20 && !Run(phone, "wait 0.5", "screen").Contains("#appname"); i++) { }
+            return phone;
+        }
+
+        /// <summary>What the phone printed for these commands.</summary>
+        protected string Run(Phone phone, params string[] commands)
+        {
+            m_output.GetStringBuilder().Clear();
+            foreach (string c in commands) phone.Execute(c);
+            return m_output.ToString();
+        }
+
+        /// <summary>The part of a screen from the line holding from up to the line holding to.</summary>
+        protected static string Section(string screen, string from, string to)
+        {
+            int start = screen.IndexOf(from);
+            return screen.Substring(start, screen.IndexOf(to, start) - start);
+        }
+
+        protected IEnumerable<JsonElement> Apps(bool game) { return m_data.GetProperty("apps").EnumerateArray().Where(a => a.GetProperty("game").GetBoolean() == game); }
+
+        protected static string Name(JsonElement app) { return app.GetProperty("name").GetString(); }
+    }
+}
