@@ -9,6 +9,9 @@ namespace MarketServer
         public bool free, game, chinese, original;
         public int category, downloads, rating;
         public string[] screenshots;
+        /// <summary>The catalogue's locales that hold the app; without a list, zh-cn for a Chinese app, else en-us.</summary>
+        public string[] locales;
+        public string[] Locales { get { return locales ?? new[] { chinese ? "zh-cn" : "en-us" }; } }
     }
 
     public sealed class Category { public int id; public string name, icon; }

@@ -5,6 +5,7 @@
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Xml.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -63,6 +64,7 @@ namespace MarketServer
         static object Answer(StoreData s, HttpRequest request, string body)
         {
             string path = request.Path.Value ?? "";
+            if (path.StartsWith("/v3.2/")) return Catalog(s, path.Split('/'));
             if (!path.StartsWith("/myapp/")) return null;
             path = path.Substring("/myapp/".Length);
             IQueryCollection q = request.Query;
@@ -113,6 +115,21 @@ namespace MarketServer
             foreach (string images in new[] { "softimg/", "cateimg/", "subjectimg/", "shoufasubjectimg/", "config-evaluation/" })
                 if (path.StartsWith(images) && path.Length > images.Length) return Image;
             return null;
+        }
+
+        /// <summary>The phone catalogue: /v3.2/{locale}/apps/{guid} is the app's detail feed in the locales the app
+        /// has (an empty reply in the others), /v3.2/{locale}/image/{id} an app's icon or screenshot.</summary>
+        static object Catalog(StoreData s, string[] part)
+        {
+            if (part.Length != 5) return null;
+            if (part[3] == "image") return s.apps.Any(a => a.icon == part[4] + ".png" || a.screenshots.Contains(part[4] + ".png")) ? Image : null;
+            StoreApp app = s.apps.FirstOrDefault(a => a.appid == part[4]);
+            if (part[3] != "apps" || app == null || !app.Locales.Contains(part[2])) return new byte[0];
+            Func<string, string> id = file => "urn:uuid:" + Path.GetFileNameWithoutExtension(file);
+            var feed = new XElement("feed", new XElement("id", "urn:uuid:" + app.appid), new XElement("title", app.name), new XElement("publisher", app.publisher),
+                new XElement("content", app.description), new XElement("image", new XElement("id", id(app.icon))),
+                new XElement("screenshots", app.screenshots.Select(f => new XElement("screenshot", new XElement("id", id(f))))));
+            return Encoding.UTF8.GetBytes(feed.ToString());
         }
 
         /// <summary>One app as the app's ResourceInfo: free 0 = free, 2 = paid, 1 = limited-time free.</summary>

@@ -280,8 +280,8 @@ namespace WindowsPhone.Host
                 sb.Append(' ', depth * 2).Append(e.GetType().Name);
                 if (name != null) sb.Append(" #").Append(name);
                 if (text != null) sb.Append(" \"").Append(text).Append('"');
-                var panorama = e.m_parent as Panorama;
-                if (panorama != null && panorama.SelectedItem == e) sb.Append(" (in view)");
+                object inView = e.m_parent is Panorama ? ((Panorama)e.m_parent).SelectedItem : e.m_parent is Pivot ? ((Pivot)e.m_parent).SelectedItem : null;
+                if (inView == e) sb.Append(" (in view)");
                 sb.AppendLine();
             }
             foreach (UIElement c in e.VisualChildren()) Print(c, shown ? depth + 1 : depth, sb);
