@@ -24,6 +24,8 @@ namespace MarketServer
     public sealed class News { public int id, font, color, bold; public string title, text; }
     public sealed class UpdateOffer { public string version, title, appid; public string[] desc; }
 
+    public sealed class User { public int uid; public string name, password, email; }
+
     public sealed class StoreData
     {
         public UpdateOffer update;
@@ -42,5 +44,24 @@ namespace MarketServer
         public readonly List<string> Stats = new List<string>(), Crashes = new List<string>(), Channels = new List<string>();
 
         public StoreApp App(int id) { return apps.First(a => a.id == id); }
+
+        /// <summary>The users registered since the server started.</summary>
+        public readonly List<User> Users = new List<User>();
+
+        /// <summary>Registers a user: the new uid, or -1 a name not 2 to 15 long, -2 a name with other than letters, digits
+        /// and '_', -3 a name taken, -4 an e-mail address not like a@b.c, -6 an e-mail address taken.</summary>
+        public int Register(string name, string password, string email)
+        {
+            name = name ?? "";
+            email = email ?? "";
+            if (name.Length < 2 || name.Length > 15) return -1;
+            if (!name.All(c => char.IsLetterOrDigit(c) || c == '_')) return -2;
+            if (Users.Any(u => u.name == name)) return -3;
+            if (!System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")) return -4;
+            if (Users.Any(u => string.Equals(u.email, email, StringComparison.OrdinalIgnoreCase))) return -6;
+            var user = new User { uid = Users.Count + 1, name = name, password = password, email = email };
+            Users.Add(user);
+            return user.uid;
+        }
     }
 }

@@ -83,7 +83,7 @@ namespace MarketServer
                     }).ToList();
                 case "api_query_msg.php":
                     {
-                        List<Comment> all = s.comments.Where(c => c.appid == q["appid"]).ToList();
+                        List<Comment> all = s.comments.Where(c => c.appid == q["appid"]).OrderByDescending(c => c.date).ToList();
                         int index = q.ContainsKey("index") ? int.Parse(q["index"]) : 0;
                         int count = q.ContainsKey("count") ? int.Parse(q["count"]) : all.Count;
                         return new { errcode = 0, maxcount = all.Count, msg = all.Skip(index).Take(count).Select(c => new { uname = c.user, date = c.date, msg = c.text }).ToList() };
@@ -97,6 +97,23 @@ namespace MarketServer
                             errcode = 0, maxcount = list.Count(), index, update = s.apps.Max(a => a.date).Replace("-", ""),
                             resourceinfo = list.Skip(index).Take(int.Parse(q["count"])).Select(a => Info(a)).ToList()
                         };
+                    }
+                case "api_send_msg2.php":
+                    {
+                        // uname and msg are kept as the app's escape() made them, and the app unescapes what it reads. Its URI
+                        // class sent the '%' of each %uXXXX (no valid URI escape) as %25; that is undone.
+                        Dictionary<string, string> raw = request.QueryString.Value.TrimStart('?').Split('&').Select(p => p.Split('=', 2))
+                            .ToDictionary(p => p[0], p => p.Length > 1 ? p[1].Replace("%25u", "%u") : "");
+                        if (!raw.ContainsKey("msg") || raw["msg"].Length == 0) return new { errcode = 1, date = "" };
+                        var comment = new Comment { appid = q["appid"], user = raw["uname"], date = DateTime.Now.ToString("yyyy-MM-dd HH:mm"), text = raw["msg"] };
+                        s.comments.Add(comment);
+                        return new { errcode = 0, comment.date };
+                    }
+                case "api_user_register.php": return new { errcode = 0, uid = s.Register(q["user"], q["password"], q["email"]) };
+                case "api_user_login.php":
+                    {
+                        User user = s.Users.FirstOrDefault(u => u.name == q["user"]);
+                        return new { errcode = 0, uid = user == null ? -1 : user.password != q["password"] ? -2 : user.uid };
                     }
                 case "guesslike.php": return new { bbspath = s.bbspath };
                 case "api.php":

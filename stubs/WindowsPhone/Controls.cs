@@ -352,6 +352,10 @@ namespace System.Windows.Controls
     [ContentProperty("Content")]
     public sealed class ScrollViewer : ContentControl
     {
+        /// <summary>The vertical scroll bar of the viewer's template.</summary>
+        internal readonly ScrollBar m_vertical = new ScrollBar { Orientation = Orientation.Vertical };
+        public ScrollViewer() { AttachChild(m_vertical); }
+        internal override IEnumerable<UIElement> VisualChildren() { return base.VisualChildren().Concat(new[] { m_vertical }); }
         public double VerticalOffset { get; private set; }
         public double HorizontalOffset { get; private set; }
         public double ScrollableHeight { get { return 0; } }

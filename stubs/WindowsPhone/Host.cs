@@ -195,6 +195,7 @@ namespace WindowsPhone.Host
         void Type(string name, string text)
         {
             UIElement e = Find(name);
+            if (e != null && !(e is TextBox) && !(e is PasswordBox)) e = Visible(e).FirstOrDefault(c => c is TextBox || c is PasswordBox) ?? e; // a control that holds the box
             if (e is TextBox) { e.RaiseGotFocus(); ((TextBox)e).Text = text; }
             else if (e is PasswordBox) { e.RaiseGotFocus(); ((PasswordBox)e).Password = text; }
             else Say("no text box: " + name);
@@ -208,13 +209,19 @@ namespace WindowsPhone.Host
             else Say("no list: " + name);
         }
 
-        /// <summary>Scrolls the list named X, or the list that holds the element X, to its end.</summary>
+        /// <summary>Scrolls the list or scroll viewer named X, or the one that holds the element X, to its end.</summary>
         void Scroll(string x)
         {
             UIElement e = Find(x);
-            while (e != null && !(e is ListBox)) e = e.m_parent as UIElement;
-            if (e == null) Say("no list: " + x);
-            else ((ListBox)e).m_vertical.Value = ((ListBox)e).m_vertical.Maximum;
+            while (e != null && !(e is ListBox) && !(e is ScrollViewer)) e = e.m_parent as UIElement;
+            if (e == null) { Say("nothing to scroll: " + x); return; }
+            ScrollBar bar = e is ListBox ? ((ListBox)e).m_vertical : ((ScrollViewer)e).m_vertical;
+            if (e is ScrollViewer) // there is no layout here: the end lies below what was scrolled to before
+            {
+                var content = ((ScrollViewer)e).Content as FrameworkElement;
+                bar.Maximum = Math.Max(bar.Value + 1, content == null || double.IsNaN(content.Height) ? 0 : content.Height);
+            }
+            bar.Value = bar.Maximum;
         }
 
         void AppBar(string text)

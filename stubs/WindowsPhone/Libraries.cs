@@ -60,7 +60,7 @@ namespace System.Windows.Input
         public bool Handled { get; set; }
     }
 
-    public enum InputScopeNameValue { Default = 0, Url = 1, EmailSmtpAddress = 5, Number = 29, Text = 49, Chat = 50, Search = 51, TelephoneNumber = 32, NumberFullWidth = 39, Password = 31 }
+    public enum InputScopeNameValue { Default = 0, Url = 1, EmailSmtpAddress = 5, Number = 29, Text = 49, Chat = 50, Search = 51, TelephoneNumber = 32, NumberFullWidth = 39, Password = 31, EmailNameOrAddress = 45 }
 
     public class InputScopeName : DependencyObject
     {

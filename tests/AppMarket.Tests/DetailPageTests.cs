@@ -29,7 +29,8 @@ namespace AppMarket.Tests
                 string go = Run(phone, "go /Views/ResourceDetailPage.xaml?guid=04fcd555-5daf-106d-b8de-e081179a071e&appname=围棋入门", "wait 1", "screen");
                 Assert.Contains("#title \"围棋入门\"", go); // found in zh-hk only, the last locale asked
             }
-            Assert.Matches("zh-cn/apps/" + NotePad + ".*-> 200 \\(0 bytes\\)\\s+GET catalog.zune.net/v3.2/en-us/apps/" + NotePad + ".*-> 200", m_log.ToString());
+            foreach (string locale in new[] { "zh-cn", "en-us", "zh-tw" })
+                Assert.Contains("GET catalog.zune.net/v3.2/" + locale + "/apps/04fcd555-5daf-106d-b8de-e081179a071e?clientType=WinMobile%207.1 -> 200 (0 bytes)", m_log.ToString());
         }
 
         [Fact]

@@ -17,9 +17,20 @@ namespace AppMarket.Tests
         protected StoreSession()
         {
             IsolatedStore.UseFresh();
+            NewProcess();
             m_server = MarketServer.Program.Start(0, Path.Combine(AppContext.BaseDirectory, "data.json"), m_log);
             m_url = m_server.Urls.First();
             WebRequest.DefaultWebProxy = new WebProxy(m_url); // the app's http_proxy setting
+        }
+
+        /// <summary>What a new process of the app starts without: a login, the pages of the last one listening to it, and
+        /// the catalogue texts the detail page keeps.</summary>
+        protected static void NewProcess()
+        {
+            var texts = (System.Collections.IDictionary)typeof(Views.ResourceDetailPage).GetField("sm_dictIDToInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            texts.Clear();
+            typeof(LoginController).GetField("sm_login", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, Activator.CreateInstance(typeof(LoginController), true));
         }
 
         public void Dispose()
