@@ -232,6 +232,7 @@ namespace AppMarket
                 }
 
                 // Gives the cached items to listeners right away, while the server refresh runs.
+                requestInfo.items = response.items;
                 Fire_RequestCompleted(requestInfo);
                 RequestCategory(requestInfo, response.servicedate);
             }

@@ -39,6 +39,8 @@ namespace MarketServer
         public LimitedFree[] limitedFree;
         public News[] news;
         public string[] hotSearchKeys;
+        /// <summary>The store's own lists by their search key: 60 must-have, 61 Chinese classics.</summary>
+        public Dictionary<string, int[]> specialLists;
 
         /// <summary>What the app has reported: click statistics, crash reports, push channels.</summary>
         public readonly List<string> Stats = new List<string>(), Crashes = new List<string>(), Channels = new List<string>();

@@ -115,6 +115,18 @@ namespace MarketServer
                         User user = s.Users.FirstOrDefault(u => u.name == q["user"]);
                         return new { errcode = 0, uid = user == null ? -1 : user.password != q["password"] ? -2 : user.uid };
                     }
+                case "api_getcategory_20.php":
+                    {
+                        // catid 20 is all apps, 1 all games; update 1 when the app's copy (its servicedate) is older
+                        Category[] cats = q["catid"] == "20" ? s.categories.apps : q["catid"] == "1" ? s.categories.games : null;
+                        if (cats == null) return new { errcode = 1 };
+                        string date = s.apps.Max(a => a.date).Replace("-", "");
+                        return new
+                        {
+                            errcode = 0, update = q["update"] == date ? 0 : 1, servicedate = date,
+                            items = cats.Select(c => new { c.name, c.id, num = s.apps.Count(a => a.category == c.id), search = c.id.ToString(), c.icon, subcatnum = 0 }).ToList()
+                        };
+                    }
                 case "guesslike.php": return new { bbspath = s.bbspath };
                 case "api.php":
                     if (q["optype"] == "4")
@@ -170,6 +182,10 @@ namespace MarketServer
                 case 3: return s.apps.OrderByDescending(a => a.downloads);
                 case 8: return s.apps.OrderByDescending(a => a.rating).ThenByDescending(a => a.downloads);
                 case 7: return s.apps.Where(a => a.name.Contains(search, StringComparison.OrdinalIgnoreCase) || a.publisher.Contains(search, StringComparison.OrdinalIgnoreCase));
+                case 9: // a category's apps by its id, or a special list (60 must-have, 61 Chinese classics) in the store's order
+                    int[] special;
+                    if (s.specialLists.TryGetValue(search, out special)) return special.Select(s.App);
+                    return s.apps.Where(a => a.category.ToString() == search).OrderByDescending(a => a.downloads);
                 case 11:
                     StoreApp of = s.apps.FirstOrDefault(a => a.appid == search);
                     return s.apps.Where(a => of != null && a.category == of.category && a != of).OrderByDescending(a => a.downloads);

@@ -414,6 +414,7 @@ namespace System.Windows.Controls
         {
             m_items.ItemAdded = v => Regenerate();
             m_items.ItemRemoved = v => Regenerate();
+            m_items.ItemReplaced = i => { if (m_lastView != null && i < m_lastView.Count) m_lastView[i] = null; Regenerate(); }; // a new container, bound again
             ItemContainerGenerator = new ItemContainerGenerator(this);
         }
 
@@ -677,8 +678,15 @@ namespace System.Windows.Controls.Primitives
                 ListBoxItem li = m_containers[i] as ListBoxItem;
                 if (li != null) li.IsSelected = i == index;
             }
-            if (raise && SelectionChanged != null)
-                SelectionChanged(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, index < 0 ? new object[0] : new[] { SelectedItem }) { OriginalSource = this });
+            if (raise) RaiseSelectionChanged(old == null ? new object[0] : new[] { old }, index < 0 ? new object[0] : new[] { SelectedItem });
+        }
+
+        internal bool m_raised;
+
+        internal void RaiseSelectionChanged(IList removed, IList added)
+        {
+            m_raised = true;
+            if (SelectionChanged != null) SelectionChanged(this, new SelectionChangedEventArgs(removed, added) { OriginalSource = this });
         }
 
         internal override void OnItemsChanged()

@@ -351,6 +351,17 @@ namespace System.Windows
                 if (el.Tap != null) el.Tap(el, e);
         }
 
+        /// <summary>Touch and hold: ManipulationStarted, then Hold, bubbling.</summary>
+        internal void RaiseHold()
+        {
+            var started = new System.Windows.Input.ManipulationStartedEventArgs { OriginalSource = this };
+            for (UIElement el = this; el != null; el = el.m_parent as UIElement)
+                if (el.ManipulationStarted != null) el.ManipulationStarted(el, started);
+            var e = new System.Windows.Input.GestureEventArgs { OriginalSource = this };
+            for (UIElement el = this; el != null && !e.Handled; el = el.m_parent as UIElement)
+                if (el.Hold != null) el.Hold(el, e);
+        }
+
         internal void RaiseGotFocus() { if (GotFocus != null) GotFocus(this, new RoutedEventArgs { OriginalSource = this }); }
         internal void RaiseLostFocus() { if (LostFocus != null) LostFocus(this, new RoutedEventArgs { OriginalSource = this }); }
         internal void RaiseKey(System.Windows.Input.Key key)
@@ -626,6 +637,8 @@ namespace System.Windows
         readonly List<T> m_list = new List<T>();
         internal Action<T> ItemAdded;
         internal Action<T> ItemRemoved;
+        /// <summary>When set, told of an item set in place instead of a removal and an addition.</summary>
+        internal Action<int> ItemReplaced;
 
         void Added(T v) { if (ItemAdded != null) ItemAdded(v); }
         void Removed(T v) { if (ItemRemoved != null) ItemRemoved(v); }
@@ -633,7 +646,11 @@ namespace System.Windows
         public T this[int index]
         {
             get { return m_list[index]; }
-            set { Removed(m_list[index]); m_list[index] = value; Added(value); }
+            set
+            {
+                if (ItemReplaced != null) { m_list[index] = value; ItemReplaced(index); return; }
+                Removed(m_list[index]); m_list[index] = value; Added(value);
+            }
         }
         public int Count { get { return m_list.Count; } }
         public bool IsReadOnly { get { return false; } }

@@ -105,6 +105,8 @@ namespace WindowsPhone.Host
                     Run(() => Select(ni[0], int.Parse(ni[1])));
                     break;
                 case "scroll": Run(() => Scroll(arg)); break;
+                case "hold": Run(() => Hold(arg)); break;
+                case "menu": Run(() => Menu(arg)); break;
                 case "appbar": Run(() => AppBar(arg)); break;
                 case "back": Run(Back); break;
                 case "go": Run(() => Frame.Navigate(new Uri(arg, UriKind.Relative))); break;
@@ -207,6 +209,31 @@ namespace WindowsPhone.Host
             if (e is Selector) ((Selector)e).Select(index);
             else if (e is Panorama) ((Panorama)e).Select(index, true);
             else Say("no list: " + name);
+        }
+
+        ContextMenu m_menu;
+
+        /// <summary>Touch and hold on X: opens the context menu of X or of an element holding it, and lists its items.</summary>
+        void Hold(string x)
+        {
+            UIElement e = Find(x);
+            if (e == null) { Say("nothing to hold: " + x); return; }
+            e.RaiseHold();
+            object menu = null;
+            for (UIElement el = e; el != null && menu == null; el = el.m_parent as UIElement) el.Attached.TryGetValue("ContextMenuService.ContextMenu", out menu);
+            m_menu = menu as ContextMenu;
+            if (m_menu == null) return;
+            m_menu.IsOpen = true;
+            Device.Print("menu: " + string.Join(" | ", m_menu.Items.OfType<MenuItem>().Select(i => i.Header + (i.IsEnabled ? "" : " (off)"))));
+        }
+
+        /// <summary>Clicks the item of the open context menu with that header.</summary>
+        void Menu(string header)
+        {
+            MenuItem item = m_menu == null || !m_menu.IsOpen ? null : m_menu.Items.OfType<MenuItem>().FirstOrDefault(i => i.Header as string == header);
+            if (item == null) { Say("no menu item: " + header); return; }
+            m_menu.IsOpen = false;
+            item.OnClick();
         }
 
         /// <summary>Scrolls the list or scroll viewer named X, or the one that holds the element X, to its end.</summary>

@@ -147,10 +147,12 @@ namespace Microsoft.Phone.Controls
             if (SelectedIndex < 0 && View.Count > 0) Select(0, m_loaded); // the first item is selected silently while the page is built
         }
 
+        /// <summary>A pivot announces the item it opens on once it is loaded, unless a selection was announced before.</summary>
         internal override void RaiseLoaded()
         {
             base.RaiseLoaded();
-            RaiseLoadedItem(SelectedItem);
+            if (!m_raised && SelectedItem != null) RaiseSelectionChanged(new object[0], new[] { SelectedItem });
+            else RaiseLoadedItem(SelectedItem);
         }
     }
 
