@@ -117,10 +117,10 @@ namespace MarketServer
                     }
                 case "api_getcategory_20.php":
                     {
-                        // catid 20 is all apps, 1 all games; update 1 when the app's copy (its servicedate) is older
+                        // catid 20 is all apps, 1 all games; update 1 when the app's copy (its servicedate) is not the store's
                         Category[] cats = q["catid"] == "20" ? s.categories.apps : q["catid"] == "1" ? s.categories.games : null;
                         if (cats == null) return new { errcode = 1 };
-                        string date = s.apps.Max(a => a.date).Replace("-", "");
+                        string date = s.apps.Max(a => a.date).Replace("-", "") + "-" + s.apps.Length; // changes when an app comes
                         return new
                         {
                             errcode = 0, update = q["update"] == date ? 0 : 1, servicedate = date,
