@@ -127,6 +127,11 @@ namespace MarketServer
                             items = cats.Select(c => new { c.name, c.id, num = s.apps.Count(a => a.category == c.id), search = c.id.ToString(), c.icon, subcatnum = 0 }).ToList()
                         };
                     }
+                case "request_subject_resource.php":
+                    {
+                        Topic topic = s.topics.FirstOrDefault(t => t.id.ToString() == q["subid"]);
+                        return topic == null ? null : topic.apps.Select(id => Info(s.App(id))).ToList();
+                    }
                 case "guesslike.php": return new { bbspath = s.bbspath };
                 case "api.php":
                     if (q["optype"] == "4")

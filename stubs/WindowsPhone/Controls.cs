@@ -301,6 +301,11 @@ namespace System.Windows.Controls
     public sealed class RichTextBox : Control
     {
         public RichTextBox() { Blocks = new BlockCollection(); }
+        /// <summary>The elements shown inline in the paragraphs.</summary>
+        internal override IEnumerable<UIElement> VisualChildren()
+        {
+            return Blocks.OfType<Paragraph>().SelectMany(p => p.Inlines.OfType<InlineUIContainer>()).Select(c => c.Child).Where(c => c != null);
+        }
         public BlockCollection Blocks { get; private set; }
         public string Xaml { get; set; }
         public TextWrapping TextWrapping { get; set; }

@@ -271,11 +271,12 @@ namespace WindowsPhone.Host
 
         static bool Shown(UIElement e) { return e.Visibility == Visibility.Visible && !(e is Popup && !((Popup)e).IsOpen); }
 
-        /// <summary>The visible element named X, or else the first visible one whose text is X.</summary>
+        /// <summary>The visible element named X, or else the first visible one whose text is X, or else of type X.</summary>
         UIElement Find(string x)
         {
             List<UIElement> all = Visible(CurrentPage).ToList();
-            return all.FirstOrDefault(e => e is FrameworkElement && ((FrameworkElement)e).Name == x) ?? all.FirstOrDefault(e => TextOf(e) == x);
+            return all.FirstOrDefault(e => e is FrameworkElement && ((FrameworkElement)e).Name == x) ?? all.FirstOrDefault(e => TextOf(e) == x)
+                ?? all.FirstOrDefault(e => e.GetType().Name == x);
         }
 
         static IEnumerable<UIElement> Visible(UIElement root)

@@ -366,15 +366,21 @@ namespace System.IO.IsolatedStorage
             return s;
         }
 
+        static readonly object s_save = new object();
+
+        /// <summary>Writes the settings; the app saves from more than one thread.</summary>
         public void Save()
         {
-            var doc = new Dictionary<string, object>();
-            foreach (var kv in m_d)
-                doc[kv.Key] = new Dictionary<string, object> { { "t", kv.Value == null ? typeof(object).AssemblyQualifiedName : kv.Value.GetType().AssemblyQualifiedName }, { "v", kv.Value } };
-            byte[] bytes = System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(doc); // made before the file is emptied
-            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
-            using (Stream f = store.OpenFile(FileName, FileMode.Create, FileAccess.Write))
-                f.Write(bytes, 0, bytes.Length);
+            lock (s_save)
+            {
+                var doc = new Dictionary<string, object>();
+                foreach (var kv in m_d)
+                    doc[kv.Key] = new Dictionary<string, object> { { "t", kv.Value == null ? typeof(object).AssemblyQualifiedName : kv.Value.GetType().AssemblyQualifiedName }, { "v", kv.Value } };
+                byte[] bytes = System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(doc); // made before the file is emptied
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                using (Stream f = store.OpenFile(FileName, FileMode.Create, FileAccess.Write))
+                    f.Write(bytes, 0, bytes.Length);
+            }
         }
 
         public object this[string key] { get { return m_d[key]; } set { m_d[key] = value; } }

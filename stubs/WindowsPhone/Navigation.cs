@@ -175,24 +175,22 @@ namespace System.Windows.Controls
             Show(page, source, NavigationMode.New);
         }
 
-        /// <summary>Asks the current page whether it may be left; tells it that it is left.</summary>
+        /// <summary>Asks the current page whether it may be left.</summary>
         bool Leave(Uri target, NavigationMode mode)
         {
             var e = new NavigatingCancelEventArgs(target, mode);
             if (Navigating != null) Navigating(this, e);
             if (e.Cancel || !m_service.RaiseNavigating(e)) return false;
             Page old = Content as Page;
-            if (old != null)
-            {
-                old.CallNavigatingFrom(e);
-                if (e.Cancel) return false;
-                old.CallNavigatedFrom(new NavigationEventArgs(null, target, mode));
-            }
-            return true;
+            if (old != null) old.CallNavigatingFrom(e);
+            return !e.Cancel;
         }
 
+        /// <summary>Tells the page left that it is left for page (the new content), then shows page.</summary>
         void Show(Page page, Uri source, NavigationMode mode)
         {
+            Page old = Content as Page;
+            if (old != null) old.CallNavigatedFrom(new NavigationEventArgs(page, source, mode));
             CurrentSource = source;
             page.NavigationService = m_service;
             page.NavigationContext = new NavigationContext(ParseQuery(source));

@@ -16,6 +16,9 @@ namespace AppMarket.Tests
             foreach (FieldInfo f in helper.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                 if (f.FieldType == typeof(string)) f.SetValue(null, null);
             IsolatedStorageSettings.Reset();
+            // and so does the app's own store helper, once per process
+            foreach (string name in new[] { "iso", "set" })
+                typeof(Helpers.IsolatedStorageExtention).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             return dir;
         }
     }

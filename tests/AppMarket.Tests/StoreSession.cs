@@ -23,14 +23,14 @@ namespace AppMarket.Tests
             WebRequest.DefaultWebProxy = new WebProxy(m_url); // the app's http_proxy setting
         }
 
-        /// <summary>What a new process of the app starts without: a login, the pages of the last one listening to it, and
-        /// the catalogue texts the detail page keeps.</summary>
+        /// <summary>What a new process of the app starts without: a login and the config with the pages of the last
+        /// process listening to them, and the catalogue texts the detail page keeps.</summary>
         protected static void NewProcess()
         {
-            var texts = (System.Collections.IDictionary)typeof(Views.ResourceDetailPage).GetField("sm_dictIDToInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-            texts.Clear();
-            typeof(LoginController).GetField("sm_login", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .SetValue(null, Activator.CreateInstance(typeof(LoginController), true));
+            const System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            ((System.Collections.IDictionary)typeof(Views.ResourceDetailPage).GetField("sm_dictIDToInfo", statics).GetValue(null)).Clear();
+            typeof(LoginController).GetField("sm_login", statics).SetValue(null, Activator.CreateInstance(typeof(LoginController), true));
+            typeof(Config).GetField("config", statics).SetValue(null, Activator.CreateInstance(typeof(Config), true));
         }
 
         public void Dispose()
