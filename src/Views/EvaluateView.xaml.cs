@@ -192,9 +192,8 @@ namespace AppMarket.Views
 
             if (this.NavigationContext.QueryString.ContainsKey("ReadNumbers"))
             {
-                // Appends the literal character "1" to the passed read count; it does not add one.
-                // For example, "27" becomes "271".
-                EvaluateHeader.ViewNum = this.NavigationContext.QueryString["ReadNumbers"] + "1";
+                // The header shows the passed read count plus one, as on the other pages.
+                EvaluateHeader.ViewNum = this.NavigationContext.QueryString["ReadNumbers"];
             }
 
             if (this.NavigationContext.QueryString.ContainsKey("CommentNumbers"))

@@ -101,6 +101,8 @@ namespace AppMarket.Views
 
         private void ApplicationBarMenuItem_ToStart(object sender, EventArgs e)
         {
+            // 与首页“猜我喜欢”磁贴相同的图片和链接；已固定时 PinToStart 不再固定
+            SecondTileHelper.PinToStart("猜我喜欢", new Uri("/Images/faves.png", UriKind.Relative), UriUtility.GetGuessPageUri(99999998));
         }
 
         private void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)

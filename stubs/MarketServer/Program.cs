@@ -75,6 +75,8 @@ namespace MarketServer
                 case "config/newestshoufa.xml": return FirstReleases(s).First();
                 case "config/shoufasubject.xml": return FirstReleases(s);
                 case "config/subject.xml": return Topics(s);
+                case "config/xianshi.xml": // free for a time: free code 1, the note and the old price as subdesc
+                    return s.limitedFree.Select(f => Info(s.App(f.app), f.note + "（原价" + s.App(f.app).price + "）", 1)).ToList();
                 case "config-evaluation/evaluationinfo.xml":
                     return s.reviews.OrderByDescending(r => r.date).Select(r => new
                     {
@@ -177,7 +179,7 @@ namespace MarketServer
         }
 
         /// <summary>The paged list of a type: 2 new, 3 hot, 8 recommend (in the hub's orders), 9 a category's or a special
-        /// list's apps, 11 the apps of the category of the app whose guid is searched, 7 the apps whose name or publisher
+        /// list's apps, 10 guess you like, 11 the apps of the category of the app whose guid is searched, 7 the apps whose name or publisher
         /// holds the text.</summary>
         static IEnumerable<StoreApp> List(StoreData s, int type, string search)
         {
@@ -191,6 +193,13 @@ namespace MarketServer
                     int[] special;
                     if (s.specialLists.TryGetValue(search, out special)) return special.Select(s.App);
                     return s.apps.Where(a => a.category.ToString() == search).OrderByDescending(a => a.downloads);
+                case 10: // guess you like: the apps of the categories whose apps this user (search) tapped, as the statistics
+                    // tell (keys like "tacl1003"), the tapped ones left out; the recommended list before any tap
+                    HashSet<int> tapped = s.Stats.Where(st => st.Contains("uid=" + search))
+                        .SelectMany(st => System.Text.RegularExpressions.Regex.Matches(st, @"cl(\d+)=").Select(m => int.Parse(m.Groups[1].Value))).ToHashSet();
+                    HashSet<int> liked = s.apps.Where(a => tapped.Contains(a.id)).Select(a => a.category).ToHashSet();
+                    if (liked.Count == 0) return List(s, 8, "");
+                    return s.apps.Where(a => liked.Contains(a.category) && !tapped.Contains(a.id)).OrderByDescending(a => a.downloads);
                 case 11:
                     StoreApp of = s.apps.FirstOrDefault(a => a.appid == search);
                     return s.apps.Where(a => of != null && a.category == of.category && a != of).OrderByDescending(a => a.downloads);

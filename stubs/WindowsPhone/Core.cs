@@ -106,6 +106,7 @@ namespace System.Windows
             // what the phone's theme (dark) puts in every app's resources
             Resources["PhoneDarkThemeVisibility"] = Visibility.Visible;
             Resources["PhoneLightThemeVisibility"] = Visibility.Collapsed;
+            Resources["PhoneForegroundBrush"] = new Media.SolidColorBrush(Media.Colors.White);
         }
 
         public static Application Current { get; internal set; }
@@ -805,6 +806,15 @@ namespace System.Windows.Threading
 
     public sealed class DispatcherOperation
     {
+    }
+
+    /// <summary>The UI thread's context: what is posted to it runs on the dispatcher (WebClient raises its events there).</summary>
+    public sealed class DispatcherSynchronizationContext : SynchronizationContext
+    {
+        readonly Dispatcher m_dispatcher;
+        public DispatcherSynchronizationContext(Dispatcher dispatcher) { m_dispatcher = dispatcher; }
+        public override void Post(SendOrPostCallback d, object state) { m_dispatcher.BeginInvoke(() => d(state)); }
+        public override SynchronizationContext CreateCopy() { return this; }
     }
 }
 

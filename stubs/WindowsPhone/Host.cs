@@ -58,6 +58,7 @@ namespace WindowsPhone.Host
         void Loop()
         {
             Dispatcher ui = Dispatcher.UI;
+            SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(ui));
             while (!m_stop)
             {
                 ui.WaitForWork(50);
@@ -69,7 +70,10 @@ namespace WindowsPhone.Host
         void Run(Action a)
         {
             if (m_closed) return;
-            Dispatcher.UI.BeginInvoke(a);
+            var done = new ManualResetEventSlim();
+            Dispatcher.UI.BeginInvoke(() => { try { a(); } finally { done.Set(); } });
+            DateTime limit = DateTime.Now.AddSeconds(10);
+            while (!done.Wait(10) && !m_closed && Device.ShowingMessageBox == null && DateTime.Now < limit) { }
             Settle();
         }
 
@@ -106,6 +110,7 @@ namespace WindowsPhone.Host
                     break;
                 case "scroll": Run(() => Scroll(arg)); break;
                 case "hold": Run(() => Hold(arg)); break;
+                case "flick": Run(() => Flick(arg)); break;
                 case "menu": Run(() => Menu(arg)); break;
                 case "appbar": Run(() => AppBar(arg)); break;
                 case "back": Run(Back); break;
@@ -209,6 +214,23 @@ namespace WindowsPhone.Host
             if (e is Selector) ((Selector)e).Select(index);
             else if (e is Panorama) ((Panorama)e).Select(index, true);
             else Say("no list: " + name);
+        }
+
+        /// <summary>"left [X]" or "right [X]": a horizontal flick on X, or on the first element that listens for flicks.</summary>
+        void Flick(string arg)
+        {
+            string[] dx = arg.Split(new[] { ' ' }, 2);
+            UIElement e = dx.Length > 1 ? Find(dx[1]) : Visible(CurrentPage).FirstOrDefault(v => v.Attached.ContainsKey("GestureService.GestureListener"));
+            for (; e != null; e = e.m_parent as UIElement)
+            {
+                object listener;
+                if (e.Attached.TryGetValue("GestureService.GestureListener", out listener) && ((GestureListener)listener).HandlesFlick)
+                {
+                    ((GestureListener)listener).RaiseFlick(e, dx[0] == "left");
+                    return;
+                }
+            }
+            Say("nothing to flick: " + arg);
         }
 
         ContextMenu m_menu;
@@ -333,6 +355,7 @@ namespace WindowsPhone.Host
             if (e is PivotItem) return ((PivotItem)e).Header as string;
             if (e is ContentControl) return ((ContentControl)e).Content as string;
             var image = e is Image ? ((Image)e).Source as BitmapImage : null;
+            if (image != null && image.UriSource == null) return "(a picture read from a stream)";
             return image != null && image.UriSource != null ? image.UriSource.OriginalString : null;
         }
     }

@@ -323,6 +323,14 @@ namespace Microsoft.Phone.Controls
         {
             if (Tap != null) Tap(source, new GestureEventArgs { OriginalSource = source });
         }
+
+        internal bool HandlesFlick { get { return Flick != null; } }
+
+        /// <summary>A horizontal flick: to the left is angle 180, to the right angle 0.</summary>
+        internal void RaiseFlick(object source, bool left)
+        {
+            if (Flick != null) Flick(source, new FlickGestureEventArgs { OriginalSource = source, Angle = left ? 180 : 0, HorizontalVelocity = left ? -1500 : 1500, Direction = Orientation.Horizontal });
+        }
     }
 
     public static class GestureService
