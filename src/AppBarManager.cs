@@ -24,8 +24,8 @@ namespace AppMarket
         }
 
         /// <summary>
-        /// Expects a bar with at least two menu items: index 0 goes to search and index 1 to
-        /// settings.
+        /// Expects a bar with at least three menu items: index 0 goes to search, index 1 to
+        /// settings and index 2 switches day/night.
         /// </summary>
         public AppBarManager(ApplicationBar bar)
             : this()
@@ -36,6 +36,17 @@ namespace AppMarket
 
             (bar.MenuItems[1] as ApplicationBarMenuItem).Click += (sender, args) => ((Frame)Application.Current.RootVisual).Navigate(
                 new Uri("/Views/SettingPage.xaml", UriKind.Relative));
+            // index 2 switches day/night, restyles the bar and lets the page showing it recolour itself
+            (bar.MenuItems[2] as ApplicationBarMenuItem).Click += (sender, args) =>
+            {
+                ThemeSettings.SetTheme(ThemeSettings.IsDay() == "Night" ? "Day" : "Night");
+                SetAppBarStyle(bar);
+                if (ChangeThemeAction != null)
+                {
+                    ChangeThemeAction();
+                }
+            };
+            SetAppBarStyle(bar);
         }
 
         /// <summary>

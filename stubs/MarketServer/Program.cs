@@ -64,7 +64,7 @@ namespace MarketServer
         static object Answer(StoreData s, HttpRequest request, string body)
         {
             string path = request.Path.Value ?? "";
-            if (path.StartsWith("/v3.2/")) return Catalog(s, path.Split('/'));
+            if (path.StartsWith("/v3.2/")) return Catalog(s, path.Split('/'), request.Query["q"]);
             if (!path.StartsWith("/myapp/")) return null;
             path = path.Substring("/myapp/".Length);
             IQueryCollection q = request.Query;
@@ -75,6 +75,7 @@ namespace MarketServer
                 case "config/newestshoufa.xml": return FirstReleases(s).First();
                 case "config/shoufasubject.xml": return FirstReleases(s);
                 case "config/subject.xml": return Topics(s);
+                case "config/searchkey.txt": return s.hotSearchKeys;
                 case "config/xianshi.xml": // free for a time: free code 1, the note and the old price as subdesc
                     return s.limitedFree.Select(f => Info(s.App(f.app), f.note + "（原价" + s.App(f.app).price + "）", 1)).ToList();
                 case "config-evaluation/evaluationinfo.xml":
@@ -154,9 +155,11 @@ namespace MarketServer
         }
 
         /// <summary>The phone catalogue: /v3.2/{locale}/apps/{guid} is the app's detail feed in the locales the app
-        /// has (an empty reply in the others), /v3.2/{locale}/image/{id} an app's icon or screenshot.</summary>
-        static object Catalog(StoreData s, string[] part)
+        /// has (an empty reply in the others), /v3.2/{locale}/apps?q= the apps whose name or publisher holds the text,
+        /// /v3.2/{locale}/image/{id} an app's icon or screenshot.</summary>
+        static object Catalog(StoreData s, string[] part, string search)
         {
+            if (part.Length == 4 && part[3] == "apps") return Encoding.UTF8.GetBytes(SearchFeed(List(s, 7, search ?? "")));
             if (part.Length != 5) return null;
             if (part[3] == "image") return s.apps.Any(a => a.icon == part[4] + ".png" || a.screenshots.Contains(part[4] + ".png")) ? Image : null;
             StoreApp app = s.apps.FirstOrDefault(a => a.appid == part[4]);
@@ -166,6 +169,18 @@ namespace MarketServer
                 new XElement("content", app.description), new XElement("image", new XElement("id", id(app.icon))),
                 new XElement("screenshots", app.screenshots.Select(f => new XElement("screenshot", new XElement("id", id(f))))));
             return Encoding.UTF8.GetBytes(feed.ToString());
+        }
+
+        /// <summary>The catalogue's search answer: an Atom feed of the apps, with the namespaces the app strips.</summary>
+        static string SearchFeed(IEnumerable<StoreApp> apps)
+        {
+            Func<string, string> x = System.Security.SecurityElement.Escape;
+            var feed = new StringBuilder("<a:feed xmlns:a=\"http://www.w3.org/2005/Atom\" xmlns:os=\"http://a9.com/-/spec/opensearch/1.1/\" xmlns=\"http://schemas.zune.net/catalog/apps/2008/02\">");
+            foreach (StoreApp a in apps)
+                feed.Append("<a:entry><a:title>" + x(a.name) + "</a:title><a:id>urn:uuid:" + a.appid + "</a:id><version>" + x(a.version) + "</version><averageUserRating>" + a.rating
+                    + "</averageUserRating><publisher><id>" + x(a.publisher) + "</id><name>" + x(a.publisher) + "</name></publisher><offers><offer><displayPrice>"
+                    + (a.free ? "$0.00" : x(a.price)) + "</displayPrice></offer></offers></a:entry>");
+            return feed.Append("</a:feed>").ToString();
         }
 
         /// <summary>One app as the app's ResourceInfo: free 0 = free, 2 = paid, 1 = limited-time free.</summary>

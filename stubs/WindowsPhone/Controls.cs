@@ -445,6 +445,8 @@ namespace System.Windows.Controls
                 INotifyCollectionChanged now = value as INotifyCollectionChanged;
                 if (now != null) now.CollectionChanged += SourceChanged;
                 Regenerate();
+                // the layout pass reads a list that tells no changes again, with what was added since
+                if (now == null && value != null) Dispatcher.BeginInvoke(() => { if (m_source == value) Regenerate(); });
             }
         }
 

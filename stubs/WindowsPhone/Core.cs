@@ -368,8 +368,10 @@ namespace System.Windows
         internal void RaiseKey(System.Windows.Input.Key key)
         {
             var e = new System.Windows.Input.KeyEventArgs(key) { OriginalSource = this };
-            if (KeyDown != null) KeyDown(this, e);
-            if (KeyUp != null) KeyUp(this, e);
+            for (UIElement el = this; el != null; el = el.m_parent as UIElement) // routed up to the page
+                if (el.KeyDown != null) el.KeyDown(el, e);
+            for (UIElement el = this; el != null; el = el.m_parent as UIElement)
+                if (el.KeyUp != null) el.KeyUp(el, e);
         }
     }
 

@@ -112,6 +112,7 @@ namespace WindowsPhone.Host
                 case "hold": Run(() => Hold(arg)); break;
                 case "flick": Run(() => Flick(arg)); break;
                 case "menu": Run(() => Menu(arg)); break;
+                case "enter": Run(() => { UIElement e = Find(arg); if (e == null) Say("nothing to type in: " + arg); else e.RaiseKey(System.Windows.Input.Key.Enter); }); break;
                 case "appbar": Run(() => AppBar(arg)); break;
                 case "back": Run(Back); break;
                 case "go": Run(() => Frame.Navigate(new Uri(arg, UriKind.Relative))); break;
@@ -353,7 +354,7 @@ namespace WindowsPhone.Host
             if (e is HubTile) return ((HubTile)e).Title;
             if (e is PanoramaItem) return ((PanoramaItem)e).Header as string;
             if (e is PivotItem) return ((PivotItem)e).Header as string;
-            if (e is ContentControl) return ((ContentControl)e).Content as string;
+            if (e is ContentControl && ((ContentControl)e).ContentTemplate == null) return ((ContentControl)e).Content as string; // else the template shows it
             var image = e is Image ? ((Image)e).Source as BitmapImage : null;
             if (image != null && image.UriSource == null) return "(a picture read from a stream)";
             return image != null && image.UriSource != null ? image.UriSource.OriginalString : null;

@@ -81,6 +81,7 @@ namespace AppMarket.Tests
         {
             using (Phone phone = StartOnHub()) Run(phone, "tap 全部应用", "wait 1");
             m_server.StopAsync().Wait();
+            Restart();
             using (Phone phone = StartOnHub())
             {
                 string screen = Run(phone, "tap 全部应用", "wait 1", "screen");

@@ -48,7 +48,7 @@ namespace AppMarket.Tests
                 Register(phone, "zhang_san", "secret1", "zs@mail.example");
                 Assert.Contains("#textBlock1 \"欢迎您：zhang_san\"", Run(phone, "screen"));
             }
-            NewProcess();
+            Restart();
             using (Phone phone = OpenLogin())
             {
                 Assert.Contains("PhoneTextBox #name \"zhang_san\"", Run(phone, "screen"));

@@ -46,6 +46,7 @@ namespace AppMarket.Tests
         {
             using (Phone phone = StartOnHub()) { }
             m_server.StopAsync().Wait();
+            Restart();
             using (Phone phone = StartOnHub())
                 Assert.Equal(ByDownloads(false).Take(10), Names(Section(Run(phone, "screen"), "HotItem", "NewestItem")));
         }

@@ -15,11 +15,17 @@ namespace AppMarket.Tests
             Type helper = typeof(IsolatedStorageFile).Assembly.GetType("System.IO.IsolatedStorage.Helper");
             foreach (FieldInfo f in helper.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                 if (f.FieldType == typeof(string)) f.SetValue(null, null);
+            ForgetSettings();
+            return dir;
+        }
+
+        /// <summary>The settings read so far are forgotten, as when the app's process ends.</summary>
+        public static void ForgetSettings()
+        {
             IsolatedStorageSettings.Reset();
             // and so does the app's own store helper, once per process
             foreach (string name in new[] { "iso", "set" })
                 typeof(Helpers.IsolatedStorageExtention).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            return dir;
         }
     }
 }

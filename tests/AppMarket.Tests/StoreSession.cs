@@ -23,20 +23,30 @@ namespace AppMarket.Tests
             WebRequest.DefaultWebProxy = new WebProxy(m_url); // the app's http_proxy setting
         }
 
-        /// <summary>What a new process of the app starts without: a login and the config with the pages of the last
-        /// process listening to them, and the catalogue texts the detail page keeps.</summary>
+        /// <summary>What a new process of the app starts without: the settings read, a login and the config with the
+        /// pages of the last process listening to them, and the catalogue texts the detail page keeps.</summary>
         protected static void NewProcess()
         {
+            IsolatedStore.ForgetSettings();
             const System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
             ((System.Collections.IDictionary)typeof(Views.ResourceDetailPage).GetField("sm_dictIDToInfo", statics).GetValue(null)).Clear();
             typeof(LoginController).GetField("sm_login", statics).SetValue(null, Activator.CreateInstance(typeof(LoginController), true));
             typeof(Config).GetField("config", statics).SetValue(null, Activator.CreateInstance(typeof(Config), true));
         }
 
+        /// <summary>Between two starts in one test: the closed app's last requests end (its process would be gone), and
+        /// the next start is a new process.</summary>
+        protected static void Restart()
+        {
+            Thread.Sleep(500);
+            NewProcess();
+        }
+
         public void Dispose()
         {
             WebRequest.DefaultWebProxy = null;
-            m_server.StopAsync().Wait();
+            m_server.StopAsync().Wait(); // lets the requests in flight finish
+            Thread.Sleep(300); // and the closed app write what they brought, before the next test moves the store
         }
 
         /// <summary>Starts the app and waits until the hub shows the store's lists.</summary>
