@@ -207,12 +207,8 @@ namespace AppMarket
         // 异常统计的处理,这个里面无法访问UI线程, 会引发异常
         private void Application_UnhandledException(object sender, ApplicationUnhandledExceptionEventArgs e)
         {
-            // 出现异常的时候
-            if (Debugger.IsAttached)
-            {
-                // 发生异常，统计到服务器
-                CrashReport.Instance().SaveCrash(e.ExceptionObject.StackTrace);
-            }
+            // 出现异常的时候，保存下来，下次启动时统计到服务器
+            CrashReport.Instance().SaveCrash(e.ExceptionObject.StackTrace);
         }
                 
         // 只用于避免多次初始化
@@ -264,11 +260,14 @@ namespace AppMarket
             //初始化用户信息
             Config.Instance().Init();
 
-            // Crash reports, update check and image clearing wait until the first page has
-            // navigated, so startup is not held up.
+            // Crash reports, update check, push channel and image clearing wait until the first
+            // page has navigated, so startup is not held up.
             CrashReport.Instance().ReportCrash();
 
             Update.Instance().Connect();
+
+            // 推送通道
+            Notification.Instance().Init();
 
             //清除图片
             Thread thr = new Thread(ClearImages);

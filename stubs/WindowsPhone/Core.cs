@@ -83,14 +83,15 @@ namespace System.Windows
                 dp.Metadata.Callback(this, new DependencyPropertyChangedEventArgs(dp, old, value));
         }
 
-        public Dispatcher Dispatcher { get { return Dispatcher.UI; } }
+        // the UI dispatcher of the app that made it: work a closed app posts later is not run by the next one
+        readonly Dispatcher m_dispatcher = Dispatcher.UI;
+        public Dispatcher Dispatcher { get { return m_dispatcher; } }
         public bool CheckAccess() { return Dispatcher.CheckAccess(); }
     }
 
     public class Deployment : DependencyObject
     {
-        static readonly Deployment s_current = new Deployment();
-        public static Deployment Current { get { return s_current; } }
+        public static Deployment Current { get { return new Deployment(); } } // with the running app's dispatcher
     }
 
     public class Application
@@ -791,10 +792,10 @@ namespace System.Windows.Threading
             }
         }
 
-        /// <summary>Set by the phone: what happens when an exception reaches the dispatcher unhandled.</summary>
-        public static Action<Exception> Crashed;
+        /// <summary>Set by the phone: what happens when an exception reaches this dispatcher unhandled.</summary>
+        public Action<Exception> Crashed;
 
-        static void Run(Action a)
+        void Run(Action a)
         {
             try { a(); }
             catch (Exception e)

@@ -26,6 +26,8 @@ namespace WindowsPhone.Host
         Thread m_ui;
         volatile bool m_stop, m_closed;
 
+        static int s_threadsWatched;
+
         public Phone(TextWriter output) { m_out = TextWriter.Synchronized(output); }
 
         /// <summary>The app has closed (Back on its first page, quit) or stopped on an exception.</summary>
@@ -42,7 +44,14 @@ namespace WindowsPhone.Host
             Device.Reset();
             Device.Output = m_out.WriteLine;
             Dispatcher.Reset();
-            Dispatcher.Crashed = e => { Device.Print("the app stopped: " + e.GetType().Name + ": " + e.Message); Console.Error.WriteLine(e); m_closed = true; };
+            // an exception that leaves one of the app's own threads stops the app, as on the phone, not the phone
+            if (Interlocked.Exchange(ref s_threadsWatched, 1) == 0)
+                System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e =>
+                {
+                    Dispatcher.UI.BeginInvoke(() => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw());
+                    return true;
+                });
+            Dispatcher.UI.Crashed = e => { Device.Print("the app stopped: " + e.GetType().Name + ": " + e.Message); Console.Error.WriteLine(e); m_closed = true; };
             IsolatedStorageSettings.Reset();
             PhoneApplicationFrame.Created = null;
             m_ui = new Thread(Loop) { IsBackground = true, Name = "UI" };

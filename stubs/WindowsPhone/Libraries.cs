@@ -376,10 +376,15 @@ namespace System.IO.IsolatedStorage
                 var doc = new Dictionary<string, object>();
                 foreach (var kv in m_d)
                     doc[kv.Key] = new Dictionary<string, object> { { "t", kv.Value == null ? typeof(object).AssemblyQualifiedName : kv.Value.GetType().AssemblyQualifiedName }, { "v", kv.Value } };
-                byte[] bytes = System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(doc); // made before the file is emptied
+                byte[] bytes = System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(doc);
                 using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
-                using (Stream f = store.OpenFile(FileName, FileMode.Create, FileAccess.Write))
-                    f.Write(bytes, 0, bytes.Length);
+                {
+                    // written aside and then put in place, so a process that ends meanwhile leaves a whole file
+                    using (Stream f = store.OpenFile(FileName + ".new", FileMode.Create, FileAccess.Write))
+                        f.Write(bytes, 0, bytes.Length);
+                    if (store.FileExists(FileName)) store.DeleteFile(FileName);
+                    store.MoveFile(FileName + ".new", FileName);
+                }
             }
         }
 

@@ -52,7 +52,7 @@ namespace AppMarket.Tests
         {
             using (Phone phone = StartOnHub())
             {
-                Assert.Contains("#textVersion \"版本：V1.0.0.0\"", Run(phone, "tap 关于", "wait 0.5", "screen"));
+                Assert.Contains("#textVersion \"版本：V1.0.0.0\"", Run(phone, "wait 1", "tap 关于", "wait 0.5", "screen"));
                 Assert.Contains("[phone] WebBrowserTask http://weibo.com/exampleapp", Run(phone, "tap 新浪微博"));
                 Assert.Contains("[phone] WebBrowserTask http://www.exampleapp.example", Run(phone, "tap 官方网站"));
                 Assert.Contains("[phone] EmailComposeTask to=feedback@exampleapp.example subject=示例应用 意见反馈", Run(phone, "tap 意见反馈"));

@@ -12,7 +12,12 @@ namespace AppMarket.Tests
         protected readonly string m_url;
         protected readonly StringWriter m_log = new StringWriter();
         protected readonly StringWriter m_output = new StringWriter();
+        /// <summary>All the phone printed in this test.</summary>
+        protected readonly System.Text.StringBuilder m_seen = new System.Text.StringBuilder();
         protected readonly JsonElement m_data = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"))).RootElement;
+
+        // the app's requests finish on pool threads, which its many waiting threads would otherwise keep them from for seconds
+        static StoreSession() { ThreadPool.SetMinThreads(64, 64); }
 
         protected StoreSession()
         {
@@ -23,8 +28,8 @@ namespace AppMarket.Tests
             WebRequest.DefaultWebProxy = new WebProxy(m_url); // the app's http_proxy setting
         }
 
-        /// <summary>What a new process of the app starts without: the settings read, a login and the config with the
-        /// pages of the last process listening to them, and the catalogue texts the detail page keeps.</summary>
+        /// <summary>What a new process of the app starts without: the settings read, a login, the config and the icon
+        /// store with the pages of the last process listening to them, and the catalogue texts the detail page keeps.</summary>
         protected static void NewProcess()
         {
             IsolatedStore.ForgetSettings();
@@ -32,21 +37,29 @@ namespace AppMarket.Tests
             ((System.Collections.IDictionary)typeof(Views.ResourceDetailPage).GetField("sm_dictIDToInfo", statics).GetValue(null)).Clear();
             typeof(LoginController).GetField("sm_login", statics).SetValue(null, Activator.CreateInstance(typeof(LoginController), true));
             typeof(Config).GetField("config", statics).SetValue(null, Activator.CreateInstance(typeof(Config), true));
+            typeof(IconStore).GetField("s_iconStore", statics).SetValue(null, new IconStore()); // it makes its folders in this store
         }
 
         /// <summary>Between two starts in one test: the closed app's last requests end (its process would be gone), and
         /// the next start is a new process.</summary>
-        protected static void Restart()
+        protected void Restart()
         {
-            Thread.Sleep(500);
+            AwaitTheLastRequests();
             NewProcess();
+        }
+
+        void AwaitTheLastRequests()
+        {
+            for (int quiet = 0, length = -1, i = 0; quiet < 4 && i < 40; i++, Thread.Sleep(250))
+                quiet = m_log.ToString().Length == length ? quiet + 1 : (length = m_log.ToString().Length) * 0; // the store has heard nothing for a second
+            Thread.Sleep(800); // and the closed app has written what they brought
         }
 
         public void Dispose()
         {
+            AwaitTheLastRequests(); // before the next test moves the store
             WebRequest.DefaultWebProxy = null;
-            m_server.StopAsync().Wait(); // lets the requests in flight finish
-            Thread.Sleep(300); // and the closed app write what they brought, before the next test moves the store
+            m_server.StopAsync().Wait();
         }
 
         /// <summary>Starts the app and waits until the hub shows the store's lists.</summary>
@@ -64,6 +77,7 @@ namespace AppMarket.Tests
         {
             m_output.GetStringBuilder().Clear();
             foreach (string c in commands) phone.Execute(c);
+            m_seen.Append(m_output.ToString());
             return m_output.ToString();
         }
 

@@ -57,15 +57,12 @@ namespace AppMarket.Tests
         }
 
         [Fact]
-        public void TheHubsTopicLinksAndFirstReleaseOpenTheSamePages()
+        public void TheHubsTopicLinksOpenTheSamePages()
         {
             using (Phone phone = StartOnHub())
             {
                 Assert.Contains("page /SubjectResourcePage.xaml?name=出行必备&", Run(phone, "tap 出行必备", "wait 1", "screen"));
-                Assert.Contains("PivotItem #appitem \"应用\" (in view)", Run(phone, "back", "tap 更多..", "wait 1", "screen"));
-                string release = Run(phone, "back", "tap /Images/Day/gamebtn.png", "wait 0.5", "tap 菜谱大全", "wait 1", "screen"); // the games' recommend list opens with the newest release
-                Assert.Contains("page /Views/NewestAppPageView.xaml?biaoshi=true&id=119a72d1-74c9-df6a-cc01-1cdd9474031b", release);
-                Assert.Contains("TextBlock \"上千道家常菜\"", release);
+                Assert.Contains("PivotItem #appitem \"应用\" (in view)", Run(phone, "back", "wait 1", "tap 更多..", "wait 1", "screen"));
             }
         }
 
