@@ -1,4 +1,4 @@
-// MainPage.xaml.cs
+﻿// MainPage.xaml.cs
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -1824,7 +1824,8 @@ namespace AppMarket.Views
 
         /// <summary>
         /// When no first-run guide is shown, the data request starts as soon as the loading popup
-        /// opens. Unhooking StartItem_Loaded stops a second request from there.
+        /// opens. Unhooking StartItem_Loaded and this handler stops a second request from there
+        /// (ShowData opens the popup again).
         /// </summary>
         private void loadingPopup_Opened(object sender, EventArgs e)
         {
@@ -1845,6 +1846,7 @@ namespace AppMarket.Views
                     bw.RunWorkerAsync();
                 }
                 StartItem.Loaded -= StartItem_Loaded;
+                loadingPopup.Opened -= loadingPopup_Opened;
             }
         }
 

@@ -28,15 +28,16 @@ namespace AppMarket.Tests
             WebRequest.DefaultWebProxy = new WebProxy(m_url); // the app's http_proxy setting
         }
 
-        /// <summary>What a new process of the app starts without: the settings read, a login, the config and the icon
-        /// store with the pages of the last process listening to them, and the catalogue texts the detail page keeps.</summary>
+        /// <summary>What a new process of the app starts without: the settings read, a login, the config, the counted
+        /// taps, the update answer and the icon store with the pages of the last process listening to them, and the
+        /// catalogue texts the detail page keeps.</summary>
         protected static void NewProcess()
         {
             IsolatedStore.ForgetSettings();
             const System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
             ((System.Collections.IDictionary)typeof(Views.ResourceDetailPage).GetField("sm_dictIDToInfo", statics).GetValue(null)).Clear();
-            typeof(LoginController).GetField("sm_login", statics).SetValue(null, Activator.CreateInstance(typeof(LoginController), true));
-            typeof(Config).GetField("config", statics).SetValue(null, Activator.CreateInstance(typeof(Config), true));
+            foreach (var single in new[] { Tuple.Create(typeof(LoginController), "sm_login"), Tuple.Create(typeof(Config), "config"), Tuple.Create(typeof(StatReport), "sm_StatReport"), Tuple.Create(typeof(Update), "sm_update") })
+                single.Item1.GetField(single.Item2, statics).SetValue(null, Activator.CreateInstance(single.Item1, true));
             typeof(IconStore).GetField("s_iconStore", statics).SetValue(null, new IconStore()); // it makes its folders in this store
         }
 
@@ -50,6 +51,9 @@ namespace AppMarket.Tests
 
         void AwaitTheLastRequests()
         {
+            // the closed app's process is gone, and its icon timer with it: it starts no more downloads
+            var timer = typeof(IconStore).GetField("m_timer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            ((IDisposable)timer.GetValue(IconStore.GetInstance())).Dispose();
             for (int quiet = 0, length = -1, i = 0; quiet < 4 && i < 40; i++, Thread.Sleep(250))
                 quiet = m_log.ToString().Length == length ? quiet + 1 : (length = m_log.ToString().Length) * 0; // the store has heard nothing for a second
             Thread.Sleep(800); // and the closed app has written what they brought
