@@ -105,7 +105,7 @@ namespace AppMarket
 				canvas.Height = ContentPanel.ActualHeight;
 				ContentPanel.Children.Add(canvas);
 
-				ResourceView resView = new ResourceView(this, canvas, true, 9, m_strSearchKey, true, true, "ad");
+				ResourceView resView = new ResourceView(true, null, this, canvas, true, 9, m_strSearchKey, true, true, "ad");
 				resView.OnClickApplication += new ResourceView.ClickApplicationHandler(ResView_OnClickApplication);
 				// Both maps are filled before Initialize, so the lookups below find the new view.
 				s_mapCanvasToView[canvas] = resView;

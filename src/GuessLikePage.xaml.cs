@@ -108,7 +108,7 @@ namespace AppMarket
 			if (m_resView == null)
 			{
 				// The list is keyed by the current user ID under the "gl" tag.
-				m_resView = new ResourceView(this, ContentPanel, false, 10, Config.Instance().GetUserID(), true, true, "gl");
+				m_resView = new ResourceView(true, null, this, ContentPanel, false, 10, Config.Instance().GetUserID(), true, true, "gl");
 				m_resView.OnClickApplication += new ResourceView.ClickApplicationHandler(ResView_OnClickApplication);
 				m_resView.Initialize();
 			}

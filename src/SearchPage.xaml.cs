@@ -149,7 +149,7 @@ namespace AppMarket
             { }
             ContentPanel.Children.Add(m_canvas);
 
-            m_curView = new ResourceView(this, m_canvas, false, 7, textBox.Text, true,true,"se");
+            m_curView = new ResourceView(true, null, this, m_canvas, false, 7, textBox.Text, true,true,"se");
             m_curView.OnClickApplication += new ResourceView.ClickApplicationHandler(ResView_OnClickApplication);
             m_curView.Initialize();
             m_curView.UpdateLayout(m_canvas.Width, m_canvas.Height);

@@ -16,7 +16,16 @@ namespace System.Windows.Controls
     public class Control : FrameworkElement
     {
         public Control() { IsEnabled = true; IsTabStop = true; FontSize = 20; }
-        public bool Focus() { RaiseGotFocus(); return true; }
+        [ThreadStatic] static Control s_focused; // the one with the keyboard focus (one per phone's UI thread): focusing another takes it away
+        public bool Focus()
+        {
+            Control old = s_focused;
+            if (old == this) return true;
+            s_focused = this;
+            if (old != null) old.RaiseLostFocus();
+            RaiseGotFocus();
+            return true;
+        }
         protected DependencyObject GetTemplateChild(string childName) { return null; }
         public bool ApplyTemplate() { OnApplyTemplate(); return false; }
         public Brush Background { get; set; }

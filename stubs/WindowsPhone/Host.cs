@@ -213,8 +213,8 @@ namespace WindowsPhone.Host
         {
             UIElement e = Find(name);
             if (e != null && !(e is TextBox) && !(e is PasswordBox)) e = Visible(e).FirstOrDefault(c => c is TextBox || c is PasswordBox) ?? e; // a control that holds the box
-            if (e is TextBox) { e.RaiseGotFocus(); ((TextBox)e).Text = text; }
-            else if (e is PasswordBox) { e.RaiseGotFocus(); ((PasswordBox)e).Password = text; }
+            if (e is TextBox) { ((Control)e).Focus(); ((TextBox)e).Text = text; }
+            else if (e is PasswordBox) { ((Control)e).Focus(); ((PasswordBox)e).Password = text; }
             else Say("no text box: " + name);
         }
 
@@ -360,6 +360,7 @@ namespace WindowsPhone.Host
             if (e is TextBox) return ((TextBox)e).Text;
             if (e is PasswordBox) return new string('*', (((PasswordBox)e).Password ?? "").Length);
             if (e is ToggleSwitch) return ((ToggleSwitch)e).Header + (((ToggleSwitch)e).IsChecked == true ? " [on]" : " [off]");
+            if (e is RadioButton || e is CheckBox) return ((ContentControl)e).Content + (((ToggleButton)e).IsChecked == true ? " [x]" : " [ ]");
             if (e is HubTile) return ((HubTile)e).Title;
             if (e is PanoramaItem) return ((PanoramaItem)e).Header as string;
             if (e is PivotItem) return ((PivotItem)e).Header as string;
