@@ -70,7 +70,7 @@ namespace AppMarket
         public static List<T> GetVisualChildCollection<T>(object parent) where T : UIElement
         {
             List<T> visualCollection = new List<T>();
-            GetVisualChildCollection<T>(parent as DependencyObject, visualCollection);
+            Views.UserControls.AppDetailComment.GetVisualChildCollection<T>(parent as DependencyObject, visualCollection);
             return visualCollection;
         }
 

@@ -135,6 +135,15 @@ namespace MarketServer
                         Topic topic = s.topics.FirstOrDefault(t => t.id.ToString() == q["subid"]);
                         return topic == null ? null : topic.apps.Select(id => Info(s.App(id))).ToList();
                     }
+                case "api_getnews_20.php": // the news, newest first, paged
+                    return new { errcode = 0, maxcount = s.news.Length, news = s.news.OrderByDescending(n => n.id).Skip(int.Parse(q["index"])).Take(int.Parse(q["count"])).Select(n => new { n.id, n.title, n.font, n.color, n.bold }).ToList() };
+                case "api_getnewinfo_20.php": // one item's body as the rich-text XAML the app shows: a Section of paragraphs
+                    {
+                        News news = s.news.FirstOrDefault(n => n.id.ToString() == q["id"]);
+                        if (news == null) return new { errcode = 1, newinfo = "" };
+                        XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+                        return new { errcode = 0, newinfo = new XElement(x + "Section", news.text.Split('\n').Select(p => new XElement(x + "Paragraph", p))).ToString(SaveOptions.DisableFormatting) };
+                    }
                 case "guesslike.php": return new { bbspath = s.bbspath };
                 case "api.php":
                     if (q["optype"] == "4")

@@ -316,7 +316,19 @@ namespace System.Windows.Controls
             return Blocks.OfType<Paragraph>().SelectMany(p => p.Inlines.OfType<InlineUIContainer>()).Select(c => c.Child).Where(c => c != null);
         }
         public BlockCollection Blocks { get; private set; }
-        public string Xaml { get; set; }
+        string m_xaml;
+        /// <summary>The content as a Section's markup: setting it replaces the blocks, and throws for markup that is not one.</summary>
+        public string Xaml
+        {
+            get { return m_xaml; }
+            set
+            {
+                var section = (Section)System.Windows.Xaml.XamlLoader.Parse(value);
+                Blocks.Clear();
+                foreach (Block b in section.Blocks.ToList()) Blocks.Add(b);
+                m_xaml = value;
+            }
+        }
         public TextWrapping TextWrapping { get; set; }
         public bool IsReadOnly { get; set; }
     }
@@ -739,6 +751,13 @@ namespace System.Windows.Documents
     {
         public InlineUIContainer() { }
         public UIElement Child { get; set; }
+    }
+
+    [ContentProperty("Blocks")]
+    public sealed class Section : Block
+    {
+        public Section() { Blocks = new BlockCollection(); }
+        public BlockCollection Blocks { get; private set; }
     }
 
     [ContentProperty("Inlines")]

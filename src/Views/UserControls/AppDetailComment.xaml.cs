@@ -101,7 +101,7 @@ namespace AppMarket.Views.UserControls
             return visualCollection;
         }
 
-        private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : UIElement
+        internal static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : UIElement
         {
             int count = VisualTreeHelper.GetChildrenCount(parent);
             for (int i = 0; i < count; i++)
