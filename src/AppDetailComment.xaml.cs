@@ -67,7 +67,7 @@ namespace AppMarket
 		public static List<T> GetVisualChildCollection<T>(object parent) where T : UIElement
 		{
 			List<T> visualCollection = new List<T>();
-			GetVisualChildCollection(parent as DependencyObject, visualCollection);
+			Views.UserControls.AppDetailComment.GetVisualChildCollection(parent as DependencyObject, visualCollection);
 			return visualCollection;
 		}
 		List<Msg> m_listMsg = new List<Msg>();

@@ -27,7 +27,7 @@ namespace AppMarket
             InitializeComponent();
             if(m_resView==null)
             {
-                m_resView = new ResourceView(page, ContentPanel, false, 11, data.m_strAppID, true, true, "rs");
+                m_resView = new ResourceView(true, null, page, ContentPanel, false, 11, data.m_strAppID, true, true, "rs");
                 m_resView.Initialize();
             }
             m_resView.Display();

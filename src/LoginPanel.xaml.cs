@@ -18,9 +18,9 @@ namespace AppMarket
             InitializeComponent();
 
             LoginController.Instance.OnRegister += new LoginController.RegisterHandler(Instance_OnRegister);
-            LoginController.Instance.OnRegisterError += new LoginController.RegisterErrorHandler(Instance_OnRegisterError);
+            LoginController.Instance.OnRegisterError += new EventHandler(Instance_OnRegisterError);
             LoginController.Instance.OnLogin += new LoginController.LoginEventHandler(Instance_OnLogin);
-            LoginController.Instance.OnLoginError += new LoginController.LoginErrorEventHandler(Instance_OnLoginError);
+            LoginController.Instance.OnLoginError += new EventHandler(Instance_OnLoginError);
         }
    
         public void SetDetailPage( ResourceDetailPage page )

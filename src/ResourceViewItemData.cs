@@ -165,6 +165,7 @@ namespace AppMarket
             public string m_applicationName;
             public string m_strIcon;
             public string m_strAppID;
+            public string m_strPackage; // the install link the old detail page opens
             public int m_nLanguage;
             public string TextLanguage
             {

@@ -29,7 +29,7 @@ namespace AppMarket.Views
         private int commentNumbers = 0;
         private string evaluateName = string.Empty;
         private int index = 0;
-        private AppDetailComment m_comment = null;
+        private UserControls.AppDetailComment m_comment = null;
 
         private bool loadCompleted = false;
 
@@ -458,7 +458,7 @@ namespace AppMarket.Views
                                 {
                                     ShowUserInfo();
 
-                                    m_comment = new AppDetailComment(EvaluateID);
+                                    m_comment = new UserControls.AppDetailComment(EvaluateID);
 
                                     m_comment.Height = 800;
                                     m_comment.user.Foreground = new SolidColorBrush(ThemeSettings.GetForegroundColor());

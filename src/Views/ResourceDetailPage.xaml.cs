@@ -46,10 +46,10 @@ namespace AppMarket.Views
         private string m_strRequestTw = "";
         private string m_strRequestHk = "";
         private string m_strRequestEn = "";
-        private AppDetailMain m_detail = null;
-        private AppDetailScreen m_screen = null;
-        private AppDetailComment m_comment = null;
-        private AppDetailRecommend m_recommend = null;
+        private UserControls.AppDetailMain m_detail = null;
+        private UserControls.AppDetailScreen m_screen = null;
+        private UserControls.AppDetailComment m_comment = null;
+        private UserControls.AppDetailRecommend m_recommend = null;
         private string m_strLocale = "";
         private int m_nLevel = 0;
         private string m_strPrice = null;
@@ -487,9 +487,9 @@ namespace AppMarket.Views
             {
                 progressBar1.IsIndeterminate = false;
                 progressBar1.Visibility = System.Windows.Visibility.Collapsed;
-                m_detail = new AppDetailMain(this, m_strVersion, m_strFree, m_strPrice, m_strGuid, detail, m_strLocale, m_nLevel, m_strlanguage, m_strSize);
+                m_detail = new UserControls.AppDetailMain(this, m_strVersion, m_strFree, m_strPrice, m_strGuid, detail, m_strLocale, m_nLevel, m_strlanguage, m_strSize);
                 m_detail.user.Foreground = new SolidColorBrush(ThemeSettings.GetForegroundColor());
-                m_screen = new AppDetailScreen(this, detail, m_strLocale);
+                m_screen = new UserControls.AppDetailScreen(this, detail, m_strLocale);
 
                 m_screen.Foreground = phone.Foreground;
                 ((PivotItem)pivot.Items[0]).Content = m_detail;
@@ -700,7 +700,7 @@ namespace AppMarket.Views
                             {
                                 if (this.m_comment == null)
                                 {
-                                    m_comment = new AppDetailComment(m_strGuid);
+                                    m_comment = new UserControls.AppDetailComment(m_strGuid);
                                     m_comment.user.Foreground = new SolidColorBrush(ThemeSettings.GetForegroundColor());
                                     ((PivotItem)pivot.Items[2]).Content = m_comment;
                                     isLoadComment = true;
@@ -720,7 +720,7 @@ namespace AppMarket.Views
                     {
                         if (this.m_recommend == null)
                         {
-                            m_recommend = new AppDetailRecommend(this, m_strGuid);
+                            m_recommend = new UserControls.AppDetailRecommend(this, m_strGuid);
                             m_recommend.Foreground = phone.Foreground;
                             ((PivotItem)pivot.Items[3]).Content = m_recommend;
                             isLoadRecomend = true;

@@ -360,7 +360,11 @@ namespace WindowsPhone.Host
             if (e is TextBox) return ((TextBox)e).Text;
             if (e is PasswordBox) return new string('*', (((PasswordBox)e).Password ?? "").Length);
             if (e is ToggleSwitch) return ((ToggleSwitch)e).Header + (((ToggleSwitch)e).IsChecked == true ? " [on]" : " [off]");
-            if (e is RichTextBox) return string.Join("\n", ((RichTextBox)e).Blocks.OfType<System.Windows.Documents.Paragraph>().Select(p => string.Concat(p.Inlines.OfType<System.Windows.Documents.Run>().Select(r => r.Text))));
+            if (e is RichTextBox) // its runs' text; the elements it shows inline are its children
+            {
+                string text = string.Join("\n", ((RichTextBox)e).Blocks.OfType<System.Windows.Documents.Paragraph>().Select(p => string.Concat(p.Inlines.OfType<System.Windows.Documents.Run>().Select(r => r.Text))));
+                return text.Trim().Length == 0 ? null : text;
+            }
             if (e is RadioButton || e is CheckBox) return ((ContentControl)e).Content + (((ToggleButton)e).IsChecked == true ? " [x]" : " [ ]");
             if (e is HubTile) return ((HubTile)e).Title;
             if (e is PanoramaItem) return ((PanoramaItem)e).Header as string;
