@@ -189,24 +189,26 @@ namespace WindowsPhone.Host
         static void Touch(UIElement element)
         {
             element.RaiseMouseDown();
-            for (UIElement e = element; e != null; e = e.m_parent as UIElement)
-            {
-                if (e is ButtonBase) { ((ButtonBase)e).OnClick(); break; }
-                if (e is ToggleSwitch) { ((ToggleSwitch)e).Toggle(); break; }
-            }
+            UIElement pressed = Upward(element).FirstOrDefault(e => e is ButtonBase || e is ToggleSwitch);
+            if (pressed is ButtonBase) ((ButtonBase)pressed).OnClick();
+            else if (pressed != null) ((ToggleSwitch)pressed).Toggle();
             element.RaiseMouseUp();
-            for (UIElement e = element; e != null; e = e.m_parent as UIElement)
-            {
-                var item = e as ListBoxItem;
-                var list = item == null ? null : item.m_parent as Selector;
-                if (list != null) { list.Select(list.m_containers.IndexOf(item)); break; }
-            }
+            UIElement item = Upward(element).FirstOrDefault(e => e is ListBoxItem && e.m_parent is Selector);
+            if (item != null) ((Selector)item.m_parent).Select(((Selector)item.m_parent).m_containers.IndexOf(item));
             element.RaiseTap();
-            for (UIElement e = element; e != null; e = e.m_parent as UIElement)
-            {
-                object listener;
-                if (e.Attached.TryGetValue("GestureService.GestureListener", out listener)) ((GestureListener)listener).RaiseTap(e);
-            }
+            foreach (UIElement e in Upward(element).Where(e => ListenerOf(e) != null)) ListenerOf(e).RaiseTap(e);
+        }
+
+        /// <summary>The element and the elements holding it, innermost first.</summary>
+        static IEnumerable<UIElement> Upward(UIElement element)
+        {
+            for (UIElement e = element; e != null; e = e.m_parent as UIElement) yield return e;
+        }
+
+        static GestureListener ListenerOf(UIElement e)
+        {
+            object listener;
+            return e.Attached.TryGetValue("GestureService.GestureListener", out listener) ? (GestureListener)listener : null;
         }
 
         void Type(string name, string text)
@@ -230,17 +232,10 @@ namespace WindowsPhone.Host
         void Flick(string arg)
         {
             string[] dx = arg.Split(new[] { ' ' }, 2);
-            UIElement e = dx.Length > 1 ? Find(dx[1]) : Visible(CurrentPage).FirstOrDefault(v => v.Attached.ContainsKey("GestureService.GestureListener"));
-            for (; e != null; e = e.m_parent as UIElement)
-            {
-                object listener;
-                if (e.Attached.TryGetValue("GestureService.GestureListener", out listener) && ((GestureListener)listener).HandlesFlick)
-                {
-                    ((GestureListener)listener).RaiseFlick(e, dx[0] == "left");
-                    return;
-                }
-            }
-            Say("nothing to flick: " + arg);
+            UIElement e = dx.Length > 1 ? Find(dx[1]) : Visible(CurrentPage).FirstOrDefault(v => ListenerOf(v) != null);
+            UIElement flicked = Upward(e).FirstOrDefault(u => ListenerOf(u) != null && ListenerOf(u).HandlesFlick);
+            if (flicked == null) Say("nothing to flick: " + arg);
+            else ListenerOf(flicked).RaiseFlick(flicked, dx[0] == "left");
         }
 
         ContextMenu m_menu;
@@ -251,9 +246,8 @@ namespace WindowsPhone.Host
             UIElement e = Find(x);
             if (e == null) { Say("nothing to hold: " + x); return; }
             e.RaiseHold();
-            object menu = null;
-            for (UIElement el = e; el != null && menu == null; el = el.m_parent as UIElement) el.Attached.TryGetValue("ContextMenuService.ContextMenu", out menu);
-            m_menu = menu as ContextMenu;
+            UIElement holder = Upward(e).FirstOrDefault(u => u.Attached.ContainsKey("ContextMenuService.ContextMenu"));
+            m_menu = holder == null ? null : holder.Attached["ContextMenuService.ContextMenu"] as ContextMenu;
             if (m_menu == null) return;
             m_menu.IsOpen = true;
             Device.Print("menu: " + string.Join(" | ", m_menu.Items.OfType<MenuItem>().Select(i => i.Header + (i.IsEnabled ? "" : " (off)"))));
@@ -271,8 +265,7 @@ namespace WindowsPhone.Host
         /// <summary>Scrolls the list or scroll viewer named X, or the one that holds the element X, to its end.</summary>
         void Scroll(string x)
         {
-            UIElement e = Find(x);
-            while (e != null && !(e is ListBox) && !(e is ScrollViewer)) e = e.m_parent as UIElement;
+            UIElement e = Upward(Find(x)).FirstOrDefault(u => u is ListBox || u is ScrollViewer);
             if (e == null) { Say("nothing to scroll: " + x); return; }
             ScrollBar bar = e is ListBox ? ((ListBox)e).m_vertical : ((ScrollViewer)e).m_vertical;
             if (e is ScrollViewer) // there is no layout here: the end lies below what was scrolled to before

@@ -54,8 +54,14 @@ namespace AppMarket.Tests
             // the closed app's process is gone, and its icon timer with it: it starts no more downloads
             var timer = typeof(IconStore).GetField("m_timer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             ((IDisposable)timer.GetValue(IconStore.GetInstance())).Dispose();
-            for (int quiet = 0, length = -1, i = 0; quiet < 4 && i < 40; i++, Thread.Sleep(250))
-                quiet = m_log.ToString().Length == length ? quiet + 1 : (length = m_log.ToString().Length) * 0; // the store has heard nothing for a second
+            int quiet = 0, length = -1;
+            for (int i = 0; quiet < 4 && i < 40; i++) // until the store has heard nothing for a second
+            {
+                Thread.Sleep(250);
+                int now = m_log.ToString().Length;
+                quiet = now == length ? quiet + 1 : 0;
+                length = now;
+            }
             Thread.Sleep(800); // and the closed app has written what they brought
         }
 
