@@ -24,15 +24,15 @@ namespace AppMarket
         public event GuessLikeHandler OnGuessLike;
         public event NewClickHandler OnNewClick;
 
-        private Dictionary<string, CategoryItem> m_dictinary = new Dictionary<string, CategoryItem>();
+        private Dictionary<int, CategoryItem> m_dictinary = new Dictionary<int, CategoryItem>();
         private TextBlock                   m_text      = new TextBlock();
         private ProgressBar                 m_progBar   = new ProgressBar();
-        private ImageListControl            m_imageListControl = new ImageListControl();        
+        private CategoryImageListControl    m_imageListControl = new CategoryImageListControl();        
         private RequestEnum                 m_enum = RequestEnum.RequestEnum_Unkown;
 
         public CategoryMain()
         {
-            m_imageListControl.OnClickEvent += new ImageListControl.ClickEventHandler(this.CategoryList_OnClickEvent);
+            m_imageListControl.OnClickEvent += new CategoryImageListControl.ClickEventHandler(this.CategoryList_OnClickEvent);
 
             IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication();
             // Icons are cached in this folder; GetImageSource reads from and downloads into the
@@ -44,27 +44,27 @@ namespace AppMarket
         {
             // These reserved ids mark the fixed entries appended after the server categories and
             // never index into the category dictionary.
-            if (e.m_strId == "99999999")    // Search Something
+            if (e.m_nid == 99999999)    // Search Something
             {
                 OnSearchEvent(this, e);
             }
-            else if (e.m_strId == "99999998")       // Guess Like Something
+            else if (e.m_nid == 99999998)       // Guess Like Something
             {
                 OnGuessLike(this, e);
             }
-            else if (e.m_strId == "99999997")
+            else if (e.m_nid == 99999997)
             {
                 // This id and the news id both raise OnNewClick.
                 OnNewClick(this, e);
             }
-            else if (e.m_strId == "99999996")       // News
+            else if (e.m_nid == 99999996)       // News
             {
                 OnNewClick(this, e);
             }            
             else
             {
                 // The dictionary indexer throws for an unknown id rather than returning null.
-                CategoryItem category = m_dictinary[e.m_strId];
+                CategoryItem category = m_dictinary[e.m_nid];
                 if (category != null)
                 {
                     OnClickEvent(this, new CategoryClickEventArgs(category.name, category.id, category.num, category.search, category.subcatnum));
@@ -196,7 +196,7 @@ namespace AppMarket
             Children.Add(m_imageListControl);
         }
 
-        void IDownloadFileCallback.OnDownloadComplete()
+        void IDownloadFileCallback.OnDownloadComplete(string strURL, string strFileName)
         {
             // Download callbacks may arrive off the UI thread, so image updates are marshalled to
             // the dispatcher.
@@ -214,7 +214,7 @@ namespace AppMarket
                             BitmapImage bitmap = GetImageSource(enumerator.Current.Value.id, enumerator.Current.Value.icon, false);
                             if (bitmap != null)
                             {
-                                m_imageListControl.SetItemData(enumerator.Current.Value.id, enumerator.Current.Value.name, bitmap);
+                                m_imageListControl.SetItemData(enumerator.Current.Value.id.ToString(), enumerator.Current.Value.name, bitmap);
                             }
                         }
                     }
@@ -222,7 +222,7 @@ namespace AppMarket
             );
         }
 
-        void IDownloadFileCallback.OnDownloadFailed()
+        void IDownloadFileCallback.OnDownloadFailed(string strURL, string strFileName)
         {
         }
 
@@ -230,7 +230,7 @@ namespace AppMarket
         /// Returns null when the cached file is missing or unreadable; with bDown set, a download
         /// is then started so a later completion callback can fill the icon in.
         /// </summary>
-        private BitmapImage GetImageSource(string strId, string strImage, bool bDown)
+        private BitmapImage GetImageSource(int strId, string strImage, bool bDown)
         {
             BitmapImage image = new BitmapImage();
             IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication();
@@ -290,7 +290,7 @@ namespace AppMarket
                         }
                     }
 
-                    m_imageListControl.AppendItem(item.id, item.name, source );
+                    m_imageListControl.AppendItem(item.id.ToString(), item.name, source );
                 }
 
                 //设置猜我喜欢，新闻咨询, 找我想要外形
@@ -323,7 +323,7 @@ namespace AppMarket
             if (m_enum == RequestEnum.RequestEnum_Unkown || m_enum == RequestEnum.RequestEnum_Error)
             {
                 SetState(RequestEnum.RequestEnum_Loading);
-                CategoryRequestManager.GetInstance().RequestCategory("2.0", "0", this);
+                CategoryRequestManager.GetInstance().RequestCategory("2.0", 0, this);
             }
         }
 
@@ -336,7 +336,7 @@ namespace AppMarket
         }
 
         #region Request Callback Function
-        public void OnRequestError( string strVersion, string strCategoryID, Exception e )
+        public void OnRequestError( string strVersion, int strCategoryID, Exception e )
         {
             Dispatcher.BeginInvoke
             (
@@ -347,7 +347,7 @@ namespace AppMarket
             );
         }
 
-        public void OnRequestCompleted(string strVersion, string strCategoryID, CategoryItem[] items)
+        public void OnRequestCompleted(string strVersion, int strCategoryID, CategoryItem[] items)
         {       
             Dispatcher.BeginInvoke
             (

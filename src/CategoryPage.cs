@@ -30,7 +30,7 @@ namespace AppMarket
             m_firstPage.OnGuessLike += new CategoryMain.GuessLikeHandler(MainPage_OnGuessLike);
             m_firstPage.OnNewClick += new CategoryMain.NewClickHandler(MainPage_OnNewClick);
             m_secondPage.OnClickEvent += new CategorySecond.ClickEventHandler(MainPage_OnClickEvent);
-            m_secondPage.OnBackEvent += new CategorySecond.ClickBackHandler(SecondPage_OnBackEvent);
+            m_secondPage.OnBackEvent += new EventHandler(SecondPage_OnBackEvent);
         
 
             m_objBack = m_mainPage.ApplicationBar.Buttons[0];
@@ -97,7 +97,7 @@ namespace AppMarket
 
 
 
-            m_secondPage.SetCategoryPageItemData(e.strID, e.strName);
+            m_secondPage.SetCategoryPageItemData(e.nid, e.strName);
 
             SwitchPage(1);
         }

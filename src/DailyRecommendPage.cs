@@ -10,9 +10,10 @@ namespace AppMarket
         public DailyRecommendPage(string strText, MainPage mainPage)
             : base(strText, mainPage)
         {
-            m_switch = new SwitchControl(mainPage, 8, "", "dr");
+            m_switch = new SwitchControl(mainPage, null, null, 8, "", "dr");
             this.SizeChanged += new SizeChangedEventHandler(DailyRecommend_SizeChanged);
             this.Children.Add(m_switch);
+            m_switch.PreDisplay();
 
         }
 

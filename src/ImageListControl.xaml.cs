@@ -23,12 +23,12 @@ namespace AppMarket
         public TextBlock textBlock;
     }
 
-    public partial class ImageListControl : UserControl
+    public partial class CategoryImageListControl : UserControl
     {
         public delegate void ClickEventHandler(object sender, ImageListClickEventArgs e);
         public event ClickEventHandler OnClickEvent;
 
-        public ImageListControl()
+        public CategoryImageListControl()
         {
             InitializeComponent();
             this.SizeChanged += new SizeChangedEventHandler(ImageListControl_SizeChanged);
@@ -93,7 +93,7 @@ namespace AppMarket
                 if (item.image.Equals(sender) || item.textBlock.Equals(sender))
                 {
                     // Throws if nothing has subscribed to OnClickEvent.
-                    this.OnClickEvent(this, new ImageListClickEventArgs(item.strId));
+                    this.OnClickEvent(this, new ImageListClickEventArgs(int.Parse(item.strId)));
                     return;
                 }
             }

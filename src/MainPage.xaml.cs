@@ -45,7 +45,7 @@ namespace AppMarket
         /// </summary>
         private void Initialize()
         {
-            m_recommandPage = new RecommendPage(null, this);
+            m_recommandPage = new RecommendPage(this, new SubjectList { app = new System.Collections.ObjectModel.ObservableCollection<Subject>(), game = new System.Collections.ObjectModel.ObservableCollection<Subject>() }, null, null);
             m_categoryPage  = new CategoryPage(null, this);
             m_newPage       = new NewResourcePage(null, this);
             m_tagPage       = new TagPage(null, this);
@@ -62,7 +62,7 @@ namespace AppMarket
 
             PivotItem pi5   = new PivotItem();
             pi5.Header      = "精品聚焦";
-            pi5.Content     = m_recommandPage;
+            pi5.Content     = new PageItem(null, this) { Children = { m_recommandPage } }; // each tab is a PageItem
             this.pivot.Items.Add(pi5);
 
             PivotItem pi4   = new PivotItem();

@@ -12,9 +12,10 @@ namespace AppMarket
         public NewResourcePage(string strText, MainPage mainPage )
             : base(strText, mainPage)
         {
-            m_switch = new SwitchControl(mainPage, 2, "", "nr");
+            m_switch = new SwitchControl(mainPage, null, null, 2, "", "nr");
             this.SizeChanged += new SizeChangedEventHandler(NewResourcePage_SizeChanged);
             this.Children.Add(m_switch);
+            m_switch.PreDisplay();
             
 
         }

@@ -14,10 +14,10 @@ namespace AppMarket
         public SwitchControl m_SwitchControl;
         public RecommendHeaderCtrl m_HeaderApp;
         public RecommendHeaderCtrl m_HeaderGame;
-        private MainPage m_mainPage;
+        private PhoneApplicationPage m_mainPage;
 
         // 构造函数
-        public RecommendPage(MainPage mainPage,SubjectList listSub,AppCollects app,AppCollects game)
+        public RecommendPage(PhoneApplicationPage mainPage,SubjectList listSub,AppCollects app,AppCollects game)
         {
             InitializeComponent();
 

@@ -20,7 +20,7 @@ namespace AppMarket
         /// Hosts two listings, apps and games, each drawn on its own child canvas; only one is
         /// visible at a time and Config.Instance().ShowApp decides which.
         /// </summary>
-        MainPage m_mainPage;
+        PhoneApplicationPage m_mainPage;
         private Canvas m_canvasAll = new Canvas();
         private Canvas m_canvasFree = new Canvas();
 
@@ -38,7 +38,7 @@ namespace AppMarket
         /// The header objects are optional and go to the app and game views respectively; both
         /// views share nType, strSearch and strStat.
         /// </summary>
-        public SwitchControl(MainPage mainPage, AppCollects resApp, AppCollects resGame, int nType, string strSearch,  string strStat, object objHeaderApp=null, object objHeaderGame=null)
+        public SwitchControl(PhoneApplicationPage mainPage, AppCollects resApp, AppCollects resGame, int nType, string strSearch,  string strStat, object objHeaderApp=null, object objHeaderGame=null)
         {
             m_nType = nType;
             m_strSearch = strSearch;

@@ -13,7 +13,7 @@ namespace AppMarket
     public class TagPage : PageItem
     {
         SwitchControl m_switch;
-        public TagPage(string strText, Views.MainPage mainPage)
+        public TagPage(string strText, MainPage mainPage)
             : base(strText, mainPage)
         {
             // PreDisplay is called after the switch control is added to Children.

@@ -120,15 +120,16 @@ namespace MarketServer
                     }
                 case "api_getcategory_20.php":
                     {
-                        // catid 20 is all apps, 1 all games; update 1 when the app's copy (its servicedate) is not the store's
+                        // catid 20 is all apps, 1 all games, 0 the two of them (the older hub's first level, each with its
+                        // categories below it); update 1 when the app's copy (its servicedate) is not the store's
                         Category[] cats = q["catid"] == "20" ? s.categories.apps : q["catid"] == "1" ? s.categories.games : null;
-                        if (cats == null) return new { errcode = 1 };
+                        if (cats == null && q["catid"] != "0") return new { errcode = 1 };
                         string date = s.apps.Max(a => a.date).Replace("-", "") + "-" + s.apps.Length; // changes when an app comes
-                        return new
-                        {
-                            errcode = 0, update = q["update"] == date ? 0 : 1, servicedate = date,
-                            items = cats.Select(c => new { c.name, c.id, num = s.apps.Count(a => a.category == c.id), search = c.id.ToString(), c.icon, subcatnum = 0 }).ToList()
-                        };
+                        var items = cats == null
+                            ? new[] { new { name = "全部应用", id = 20, num = s.apps.Count(a => !a.game), search = "", icon = "apps.png", subcatnum = s.categories.apps.Length },
+                                      new { name = "全部游戏", id = 1, num = s.apps.Count(a => a.game), search = "", icon = "games.png", subcatnum = s.categories.games.Length } }.ToList()
+                            : cats.Select(c => new { c.name, c.id, num = s.apps.Count(a => a.category == c.id), search = c.id.ToString(), c.icon, subcatnum = 0 }).ToList();
+                        return new { errcode = 0, update = q["update"] == date ? 0 : 1, servicedate = date, items };
                     }
                 case "request_subject_resource.php":
                     {

@@ -108,7 +108,7 @@ namespace WindowsPhone.Host
             switch (parts[0])
             {
                 case "screen": Screen(); break;
-                case "tap": Run(() => { UIElement e = Find(arg); if (e == null) Say("nothing to tap: " + arg); else Touch(e); }); break;
+                case "tap": Run(() => { UIElement e = Find(arg); if (e == null) Say("nothing to tap: " + arg); else Touch(Beneath(e)); }); break;
                 case "type":
                     string[] nt = arg.Split(new[] { ' ' }, 2);
                     Run(() => Type(nt[0], nt.Length > 1 ? nt[1] : ""));
@@ -197,6 +197,17 @@ namespace WindowsPhone.Host
             if (item != null) ((Selector)item.m_parent).Select(((Selector)item.m_parent).m_containers.IndexOf(item));
             element.RaiseTap();
             foreach (UIElement e in Upward(element).Where(e => ListenerOf(e) != null)) ListenerOf(e).RaiseTap(e);
+        }
+
+        /// <summary>What a touch on e reaches: e, or where e lets touches through (IsHitTestVisible false), the element
+        /// of its canvas that lies under e's top left corner.</summary>
+        static UIElement Beneath(UIElement e)
+        {
+            var canvas = e.m_parent as Canvas;
+            if (e.IsHitTestVisible || canvas == null) return e;
+            double x = Canvas.GetLeft(e), y = Canvas.GetTop(e);
+            return canvas.Children.OfType<FrameworkElement>().LastOrDefault(c => c != e && c.IsHitTestVisible && Canvas.GetLeft(c) <= x && x < Canvas.GetLeft(c) + c.Width
+                && Canvas.GetTop(c) <= y && y < Canvas.GetTop(c) + c.Height) ?? e;
         }
 
         /// <summary>The element and the elements holding it, innermost first.</summary>

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using WindowsPhone.Host;
 using Xunit;
@@ -9,6 +10,50 @@ namespace AppMarket.Tests
     public class OldVersionPagesTests : StoreSession
     {
         static string[] Names(string screen) { return Regex.Matches(screen, "#appname \"([^\"]+)\"").Select(m => m.Groups[1].Value).ToArray(); }
+
+        [Fact]
+        public void TheOldHubsCategoryTabBrowsesTheCategoriesToTheirApps()
+        {
+            using (Phone phone = StartOnHub())
+            {
+                string games = Run(phone, "go /MainPage.xaml", "wait 1", "tap 全部游戏", "wait 1", "screen");
+                foreach (JsonElement category in m_data.GetProperty("categories").GetProperty("games").EnumerateArray())
+                    Assert.Contains("TextBlock \"" + category.GetProperty("name").GetString() + "\"\n" + new string(' ', 18) + "TextBlock \"有 "
+                        + Apps(true).Count(a => a.GetProperty("category").GetInt32() == category.GetProperty("id").GetInt32()) + " 个应用\"", games);
+                Assert.Contains("application bar: 返回 | 搜索", games); // the sub page's back button
+                Assert.Contains("page /ApplicationDisplayPage.xaml?SearchKey=103&Title=休闲益智", Run(phone, "tap 休闲益智", "wait 1", "screen"));
+                string first = Run(phone, "back", "wait 0.5", "appbar 返回", "wait 0.5", "screen");
+                Assert.Contains("TextBlock \"全部应用\"", first);
+                Assert.Contains("application bar: 搜索 | 设置", first);
+            }
+        }
+
+        [Fact]
+        public void TheOldHubsTabsListTheNewestTheRecommendedAndTheRanking()
+        {
+            using (Phone phone = StartOnHub())
+            {
+                string screen = Run(phone, "go /MainPage.xaml", "wait 1", "select pivot 3", "wait 1", "screen");
+                Assert.Equal(Apps(false).OrderByDescending(a => a.GetProperty("date").GetString()).ThenByDescending(a => a.GetProperty("id").GetInt32()).Take(10).Select(Name), Names(Section(screen, "PivotItem \"最新分享\"", "PivotItem \"精品聚焦\"")));
+                Assert.Equal(Apps(false).OrderByDescending(a => a.GetProperty("downloads").GetInt32()).Take(10).Select(Name), Names(Section(screen, "PivotItem \"排行榜\"", "application bar")));
+                Assert.NotEmpty(Names(Section(screen, "PivotItem \"精品聚焦\"", "PivotItem \"排行榜\"")));
+                foreach (string type in new[] { "type=2&", "type=8&", "type=3&" }) Assert.Contains(type, m_log.ToString());
+            }
+        }
+
+        [Fact]
+        public void TheOldHubsMenusReachTheOtherPagesAndBackAsksBeforeExit()
+        {
+            using (Phone phone = StartOnHub())
+            {
+                Run(phone, "go /MainPage.xaml", "wait 1");
+                foreach (var item in new[] { new[] { "搜索", "/SearchPage.xaml" }, new[] { "设置", "/SettingPage.xaml" }, new[] { "猜你喜欢", "/GuessLike.xaml" }, new[] { "更新", "/UpdatePage.xaml" }, new[] { "关于", "/AboutPage.xaml?bbs=" } })
+                    Assert.Contains("page " + item[1] + "\n", Run(phone, "appbar " + item[0], "wait 0.5", "screen", "back", "wait 0.5"));
+                Assert.Contains("[phone] MessageBox WP7应用汇: 确定要退出吗？", Run(phone, "back"));
+                Assert.Contains("page /MainPage.xaml", Run(phone, "cancel", "screen"));
+                Assert.Contains("page /Views/MainPage.xaml", Run(phone, "back", "ok", "wait 0.5", "screen"));
+            }
+        }
 
         [Fact]
         public void TheOldSearchPageListsTheStoresMatchesAndOpensTheirDetail()
