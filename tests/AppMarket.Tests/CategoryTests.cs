@@ -1,5 +1,4 @@
 using System.Text.Json;
-using System.Text.RegularExpressions;
 using WindowsPhone.Host;
 using Xunit;
 
@@ -9,8 +8,6 @@ namespace AppMarket.Tests
     [Collection("isolated storage")]
     public class CategoryTests : StoreSession
     {
-        static string[] Names(string screen) { return Regex.Matches(screen, "#appname \"([^\"]+)\"").Select(m => m.Groups[1].Value).ToArray(); }
-
         string[] CategoryRows(string kind)
         {
             return m_data.GetProperty("categories").GetProperty(kind).EnumerateArray()

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using WindowsPhone.Host;
 using Xunit;
 
@@ -52,7 +51,7 @@ namespace AppMarket.Tests
             using (Phone phone = OpenNotePad())
             {
                 string related = Section(Run(phone, "select pivot 3", "wait 1", "screen"), "recommentItem", "application bar");
-                Assert.Equal(sameCategory.OrderBy(n => n), Regex.Matches(related, "#appname \"([^\"]+)\"").Select(m => m.Groups[1].Value).OrderBy(n => n));
+                Assert.Equal(sameCategory.OrderBy(n => n), Names(related).OrderBy(n => n));
                 Assert.Contains("#title \"单位换算\"", Run(phone, "tap 单位换算", "wait 1", "screen"));
             }
         }

@@ -8,8 +8,6 @@ namespace AppMarket.Tests
     [Collection("isolated storage")]
     public class HubListTests : StoreSession
     {
-        static string[] Names(string list) { return Regex.Matches(list, "#appname \"([^\"]+)\"").Select(m => m.Groups[1].Value).ToArray(); }
-
         string[] ByDownloads(bool game) { return Apps(game).OrderByDescending(a => a.GetProperty("downloads").GetInt32()).Select(Name).ToArray(); }
 
         [Fact]

@@ -9,8 +9,6 @@ namespace AppMarket.Tests
     [Collection("isolated storage")]
     public class OldVersionPagesTests : StoreSession
     {
-        static string[] Names(string screen) { return Regex.Matches(screen, "#appname \"([^\"]+)\"").Select(m => m.Groups[1].Value).ToArray(); }
-
         [Fact]
         public void TheOldHubsCategoryTabBrowsesTheCategoriesToTheirApps()
         {

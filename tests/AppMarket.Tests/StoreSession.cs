@@ -101,5 +101,8 @@ namespace AppMarket.Tests
         protected IEnumerable<JsonElement> Apps(bool game) { return m_data.GetProperty("apps").EnumerateArray().Where(a => a.GetProperty("game").GetBoolean() == game); }
 
         protected static string Name(JsonElement app) { return app.GetProperty("name").GetString(); }
+
+        /// <summary>The names of the apps listed on a screen, in their order.</summary>
+        protected static string[] Names(string screen) { return System.Text.RegularExpressions.Regex.Matches(screen, "#appname \"([^\"]+)\"").Select(m => m.Groups[1].Value).ToArray(); }
     }
 }

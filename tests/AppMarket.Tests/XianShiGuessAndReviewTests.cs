@@ -35,7 +35,7 @@ namespace AppMarket.Tests
             {
                 string screen = Run(phone, "tap 猜我喜欢", "wait 1", "screen");
                 Assert.Contains("page /Views/GuessLike.xaml", screen);
-                Assert.Equal(recommended, Regex.Matches(screen, "#appname \"([^\"]+)\"").Select(m => m.Groups[1].Value)); // a new user has tapped nothing yet
+                Assert.Equal(recommended, Names(screen)); // a new user has tapped nothing yet
                 Assert.Contains("[phone] tile pinned: 猜我喜欢 count= back=  -> /AppMarket;component/Views/GuessLike.xaml?id=99999998", Run(phone, "appbar 固定到开始屏幕"));
                 Assert.DoesNotContain("tile pinned", Run(phone, "appbar 固定到开始屏幕"));
             }
