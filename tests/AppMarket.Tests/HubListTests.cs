@@ -40,13 +40,18 @@ namespace AppMarket.Tests
         }
 
         [Fact]
-        public void AListShownOnceComesBackWhenTheStoreIsUnreachable()
+        public void AListShownOnceComesBackWhenTheStoreIsUnreachableWithTheNewestFirstReleaseAtTheTop()
         {
             using (Phone phone = StartOnHub()) { }
             m_server.StopAsync().Wait();
             Restart();
             using (Phone phone = StartOnHub())
-                Assert.Equal(ByDownloads(false).Take(10), Names(Section(Run(phone, "screen"), "HotItem", "NewestItem")));
+            {
+                string screen = Run(phone, "screen");
+                Assert.Equal(ByDownloads(false).Take(10), Names(Section(screen, "HotItem", "NewestItem")));
+                // from the caches the app waits for both the lists and the newest first release, which heads the recommend list
+                Assert.Matches("#appname \"菜谱大全\"\\s+TextBlock \"首发\"", Section(screen, "RecommendItem", "EvaluationItem"));
+            }
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace AppMarket.Tests
     public class MarketServerTests : StoreSession
     {
         [Fact]
-        public void TheHubShowsTheStoresListsReviewsWithCommentCountsAndTheNewestFirstRelease()
+        public void TheHubShowsTheStoresListsAndReviewsWithCommentCounts()
         {
             string mostDownloaded = Name(Apps(false).OrderByDescending(a => a.GetProperty("downloads").GetInt32()).First());
             string newest = Name(Apps(false).OrderByDescending(a => a.GetProperty("date").GetString()).First());
@@ -22,7 +22,6 @@ namespace AppMarket.Tests
             Assert.Contains("#appname \"" + mostDownloaded + "\"", screen);
             Assert.Contains("#appname \"" + newest + "\"", screen);
             Assert.Matches("TextBlock \"评测：地铁导航\"\\s+TextBlock \"2012-05-05\"\\s+TextBlock \"3\"", screen); // three comments on review 42
-            Assert.Matches("#appname \"菜谱大全\"\\s+TextBlock \"首发\"", screen); // the newest first release heads the recommend list
         }
 
         [Fact]
