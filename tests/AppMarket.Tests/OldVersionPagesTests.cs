@@ -91,7 +91,7 @@ namespace AppMarket.Tests
                 string about = Run(phone, "back", "wait 0.5", "appbar 关于", "wait 0.5", "screen");
                 Assert.Contains("#Version \"1.0.0.0\"", about);
                 Assert.Contains("[phone] WebBrowserTask http://weibo.com/example-author", Run(phone, "tap hyperlinkButton1"));
-                Assert.DoesNotContain("论坛", about); // no forum address before the config comes
+                Assert.DoesNotContain("论坛", Run(phone, "go /AboutPage.xaml?bbs=", "wait 0.5", "screen")); // no forum address before the config comes
                 Assert.Contains("#hyperlinkButtonBbs \"http://forum.example\"", Run(phone, "go /AboutPage.xaml?bbs=http://forum.example", "wait 0.5", "screen"));
             }
         }
