@@ -1,4 +1,4 @@
-﻿// MainPage.xaml.cs
+// MainPage.xaml.cs
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
