@@ -1,6 +1,8 @@
 using System.IO.IsolatedStorage;
 using System.Reflection;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace AppMarket.Tests
 {
     /// <summary>Gives a test its own isolated-storage folder (the phone keeps one store per app).</summary>

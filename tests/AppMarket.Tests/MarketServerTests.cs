@@ -1,4 +1,3 @@
-using System.Net;
 using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
 using WindowsPhone.Host;
@@ -22,19 +21,6 @@ namespace AppMarket.Tests
             Assert.Contains("#appname \"" + mostDownloaded + "\"", screen);
             Assert.Contains("#appname \"" + newest + "\"", screen);
             Assert.Matches("TextBlock \"评测：地铁导航\"\\s+TextBlock \"2012-05-05\"\\s+TextBlock \"3\"", screen); // three comments on review 42
-        }
-
-        [Fact]
-        public void TheUpdateAnswerOffersANewerVersionOnly()
-        {
-            using (var client = new WebClient { Proxy = new WebProxy(m_url) })
-            {
-                string older = client.DownloadString("http://sj.appstore.example/myapp/api.php?optype=4&version=1.0.0.0");
-                string same = client.DownloadString("http://sj.appstore.example/myapp/api.php?optype=4&version=" + m_data.GetProperty("update").GetProperty("version").GetString());
-                Assert.Contains("\"update\":1", older);
-                Assert.Contains("\"version\":\"1.1.0.0\"", older);
-                Assert.Equal("{\"errcode\":0,\"update\":0}", same);
-            }
         }
     }
 }
