@@ -45,10 +45,9 @@ namespace AppMarket.Tests
             using (Phone phone = StartOnHub())
             {
                 Run(phone, "go /MainPage.xaml", "wait 1");
-                foreach (var item in new[] { new[] { "搜索", "/SearchPage.xaml" }, new[] { "设置", "/SettingPage.xaml" }, new[] { "猜你喜欢", "/GuessLike.xaml" }, new[] { "更新", "/UpdatePage.xaml" } })
+                foreach (var item in new[] { new[] { "搜索", "/SearchPage.xaml" }, new[] { "设置", "/SettingPage.xaml" }, new[] { "猜你喜欢", "/GuessLike.xaml" }, new[] { "更新", "/UpdatePage.xaml" },
+                    new[] { "关于", "/AboutPage.xaml?bbs=" + Config.Instance().GetBbsURL() } }) // the config read at the start, which the last test's app may have saved here 7 s after its own
                     Assert.Contains("page " + item[1] + "\n", Run(phone, "appbar " + item[0], "wait 0.5", "screen", "back", "wait 0.5"));
-                // the forum link comes from a saved config: the last test's app asks for it 7 s after its start, and may save it here
-                Assert.Matches("page /AboutPage\\.xaml\\?bbs=(" + Regex.Escape(m_data.GetProperty("bbspath").GetString()) + ")?\n", Run(phone, "appbar 关于", "wait 0.5", "screen", "back", "wait 0.5"));
                 Assert.Contains("[phone] MessageBox WP7应用汇: 确定要退出吗？", Run(phone, "back"));
                 Assert.Contains("page /MainPage.xaml", Run(phone, "cancel", "screen"));
                 Assert.Contains("page /Views/MainPage.xaml", Run(phone, "back", "ok", "wait 0.5", "screen"));
