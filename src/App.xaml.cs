@@ -122,14 +122,16 @@ namespace AppMarket
 
         private void Application_Deactivated(object sender, DeactivatedEventArgs e)
         {
+            // Kept for CacluateStayTime: a tombstoned app comes back with the static start reset.
+            PhoneApplicationService.Current.State["StartTicks"] = m_lStartTicks;
         }
 
         private long CacluateStayTime()
         {
             if (m_lStartTicks == 0)
             {
-                // Falls back to the saved "StartTicks" state when the static start time was lost;
-                // a missing key makes the indexer throw.
+                // Falls back to the "StartTicks" state that Deactivated saved when the static start
+                // time was lost.
                 long.TryParse(PhoneApplicationService.Current.State["StartTicks"].ToString(), out m_lStartTicks);
             }
 
@@ -142,7 +144,7 @@ namespace AppMarket
 
         private void Application_Closing(object sender, ClosingEventArgs e)
         {
-            long timeSpan = (DateTime.Now.Ticks - m_lStartTicks);
+            long timeSpan = CacluateStayTime();
             // Ticks divide by 10,000,000 to give whole seconds, so 35,000,000 ticks report as 3.
             StatReport.Instance().Stat("time", (int)(timeSpan/10000000));   
             StatReport.Instance().Uninitialize();

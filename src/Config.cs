@@ -78,7 +78,7 @@ namespace AppMarket
             {
                 // 2.如果存在保存配置信息的文件，就读取
                 IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication();
-                IsolatedStorageFileStream m_nstream = file.OpenFile("ConfigInfo", FileMode.Open);
+                using IsolatedStorageFileStream m_nstream = file.OpenFile("ConfigInfo", FileMode.Open);
                 m_ConfigInfo = Helper.FromJsonTo<ConfigInfo>(m_nstream);
                 m_nstream.Close();
             }
@@ -382,6 +382,7 @@ namespace AppMarket
             // The stored day and the file are updated only on success, which starts a new 3-day
             // interval from today.
             ConfigInfo pInfo = (ConfigInfo)obj;
+            m_ConfigInfo = pInfo;
             try
             {
                 //将日期存入

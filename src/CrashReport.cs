@@ -17,9 +17,8 @@ namespace AppMarket
             return sm_CrashReport;
         }
         /// <summary>
-        /// Waits 3 s, then posts crash.dat as the request body. The file is deleted when the
-        /// response callback runs, before the response is read, so a failed post still loses the
-        /// log. Exceptions inside the request-stream callback are not caught.
+        /// Waits 3 s, then posts crash.dat as the request body. The file is deleted once the
+        /// response has come, so a failed post keeps the log for the next start.
         /// </summary>
         void ReportThread()
         {
@@ -40,24 +39,31 @@ namespace AppMarket
                     pRequest.ContentType = "application/x-www-form-urlencoded";
                     pRequest.BeginGetRequestStream((ar) =>
                     {
-                        Stream postData = pRequest.EndGetRequestStream(ar);
-                        file.Read(strData, 0, strData.Length);
-                        file.Close();
-                        postData.Write(strData, 0, strData.Length);
-                        postData.Flush();
-                        postData.Close();
-                        pRequest.BeginGetResponse(new AsyncCallback((arr) =>
+                        try
                         {
-                            try
+                            Stream postData = pRequest.EndGetRequestStream(ar);
+                            file.Read(strData, 0, strData.Length);
+                            file.Close();
+                            postData.Write(strData, 0, strData.Length);
+                            postData.Flush();
+                            postData.Close();
+                            pRequest.BeginGetResponse(new AsyncCallback((arr) =>
                             {
-                                userStore.DeleteFile("crash.dat");
-                                HttpWebResponse response = (HttpWebResponse)pRequest.EndGetResponse(arr);
-                            }
-                            catch (System.Exception ex)
-                            {
+                                try
+                                {
+                                    HttpWebResponse response = (HttpWebResponse)pRequest.EndGetResponse(arr);
+                                    userStore.DeleteFile("crash.dat");
+                                }
+                                catch (System.Exception ex)
+                                {
 
-                            }
-                        }), null);
+                                }
+                            }), null);
+                        }
+                        catch (System.Exception ex)
+                        {
+                            file.Close();
+                        }
                     }, null);
                 }
             }

@@ -3,6 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
+using System.Security.Cryptography;
+using System.Text;
 
 
 namespace AppMarket
@@ -48,6 +50,25 @@ namespace AppMarket
             return bLoginTemp;
         }
 
+        // A remembered password is kept sealed by the phone's data protection, never as plain text.
+        public static string ProtectPassword(string strPassword)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(strPassword ?? ""), null));
+        }
+
+        // "" when nothing was kept or the phone cannot open what was.
+        public static string UnprotectPassword(string strSaved)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(strSaved), null));
+            }
+            catch (Exception)
+            {
+                return "";
+            }
+        }
+
         public void AddComment(string strGuid, string strUName, string strMsg, string strDate)
         {
             if (OnComment != null)
@@ -68,8 +89,8 @@ namespace AppMarket
 
         public void Register(string strName, string strPassword, string strEmail)
         {
-            string url = "http://api.example/myapp/api_user_register.php?user=" + Uri.EscapeUriString(strName ?? "")
-                    + "&password=" + Uri.EscapeUriString(strPassword ?? "") + "&email=" + Uri.EscapeUriString(strEmail ?? "");
+            string url = "http://api.example/myapp/api_user_register.php?user=" + Uri.EscapeDataString(strName ?? "")
+                    + "&password=" + Uri.EscapeDataString(strPassword ?? "") + "&email=" + Uri.EscapeDataString(strEmail ?? "");
 
             lock (m_objLock)
             {
@@ -85,8 +106,8 @@ namespace AppMarket
         public void Login(string strName, string strPassword)
         {
             string url = "http://api.example/myapp/api_user_login.php?user="
-                    + Uri.EscapeUriString(strName)
-                    + "&password=" + Uri.EscapeUriString(strPassword);
+                    + Uri.EscapeDataString(strName)
+                    + "&password=" + Uri.EscapeDataString(strPassword);
 
             lock (m_objLock)
             {

@@ -192,7 +192,7 @@ namespace AppMarket
                 if (ret)
                 {
                     Setting["bbs_username"] = strUser;
-                    Setting["bbs_password"] = strPass;
+                    Setting["bbs_password"] = LoginController.ProtectPassword(strPass);
                     Setting.Save();
                 }
 
@@ -262,7 +262,7 @@ namespace AppMarket
              }
 
              name.Text = strUser;
-             password.Password = strPass;
+             password.Password = LoginController.UnprotectPassword(strPass);
          
         }
 

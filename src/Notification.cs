@@ -54,7 +54,7 @@ namespace AppMarket
         {
             string newChannelUri = e.ChannelUri.OriginalString;
             string strURL = m_URL +  Config.Instance().GetUserID(); 
-            strURL += "&uri=" + newChannelUri;
+            strURL += "&uri=" + Uri.EscapeDataString(newChannelUri);
 
             Helper.CommitRequest<NotifyResponse>(strURL, this);
         }

@@ -262,6 +262,7 @@ namespace AppMarket.Views
             // back into application state so that this page can rebuild it when it is revisited.
             if (e.NavigationMode == NavigationMode.Back)
             {
+                loginPanel1.Release();
                 this.Loaded -= EvaluateView_Loaded;
                 Unloaded -= EvaluateView_Unloaded;
 

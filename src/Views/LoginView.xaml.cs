@@ -197,13 +197,13 @@ namespace AppMarket.Views
         void SaveNameAndPassword(string strName, string strPassword)
         {
             Config.Instance().WriteString("login_name", strName);
-            Config.Instance().WriteString("login_password", strPassword);
+            Config.Instance().WriteString("login_password", LoginController.ProtectPassword(strPassword));
         }
 
         void LoadNameAndPassword(ref string strName, ref string strPassword)
         {
             strName = Config.Instance().ReadString("login_name");
-            strPassword = Config.Instance().ReadString("login_password");
+            strPassword = LoginController.UnprotectPassword(Config.Instance().ReadString("login_password"));
         }
 
         void Instance_OnRegister(object sender, LoginArgs e)
@@ -295,7 +295,8 @@ namespace AppMarket.Views
             string strPassword = registpassword.PasswordText;
             string strEmail = email.Text;
 
-            if (strName.Length == 0)
+            // "账号" and "邮箱" are the boxes' placeholders, not input.
+            if (strName.Length == 0 || strName == "账号")
             {
                 MessageBox.Show("用户名不能为空");
                 return;
@@ -305,7 +306,7 @@ namespace AppMarket.Views
                 MessageBox.Show("密码不能为空");
                 return;
             }
-            if (strEmail.Length == 0)
+            if (strEmail.Length == 0 || strEmail == "邮箱")
             {
                 MessageBox.Show("Email不能为空");
                 return;
@@ -349,7 +350,7 @@ namespace AppMarket.Views
                 if (LoginController.Instance.GetUserInfo(out strName, out strPassword))
                 {
                     settings["bbs_username"] = strName;
-                    settings["bbs_password"] = strPassword;
+                    settings["bbs_password"] = LoginController.ProtectPassword(strPassword);
 
                     settings.Save();
                 }
@@ -405,7 +406,7 @@ namespace AppMarket.Views
                 if (LoginController.Instance.GetUserInfo(out strName, out strPassword))
                 {
                     settings["bbs_username"] = strName;
-                    settings["bbs_password"] = strPassword;
+                    settings["bbs_password"] = LoginController.ProtectPassword(strPassword);
 
                     settings.Save();
                 }
@@ -425,6 +426,19 @@ namespace AppMarket.Views
                 };
                 toast.Show();
                 this.Opacity = 1;
+            }
+        }
+
+        protected override void OnNavigatedFrom(System.Windows.Navigation.NavigationEventArgs e)
+        {
+            base.OnNavigatedFrom(e);
+            // A page left by Back is done with: it stops listening to the shared login controller.
+            if (e.NavigationMode == System.Windows.Navigation.NavigationMode.Back)
+            {
+                LoginController.Instance.OnRegister -= new LoginController.RegisterHandler(Instance_OnRegister);
+                LoginController.Instance.OnRegisterError -= new EventHandler(Instance_OnRegisterError);
+                LoginController.Instance.OnLogin -= new LoginController.LoginEventHandler(Instance_OnLogin);
+                LoginController.Instance.OnLoginError -= new EventHandler(Instance_OnLoginError);
             }
         }
 

@@ -150,6 +150,7 @@ namespace AppMarket.Views
             base.OnNavigatedFrom(e);
             if (e.NavigationMode == System.Windows.Navigation.NavigationMode.Back)
             {
+                loginPanel1.Release();
                 Dispose(true);
             }
         }

@@ -1,6 +1,7 @@
 // Stand-in for the Windows Phone 7.1 SDK and the outside libraries AppMarket compiles against:
 // System.Windows.Input, System.Windows.Interactivity (Blend behaviors), BindableApplicationBar,
-// System.Device.Location, IsolatedStorageSettings and XmlXapResolver. Plain behaviour.
+// System.Device.Location, IsolatedStorageSettings, XmlXapResolver and the phone's data protection
+// (ProtectedData). Plain behaviour.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -431,6 +432,50 @@ namespace System.Xml
 }
 
 namespace System.Net.Browser { internal static class NamespacePlaceholder { } }
+namespace System.Security.Cryptography
+{
+    /// <summary>The phone's data protection: data is sealed (AES-GCM) under a key that the phone keeps for its user
+    /// outside the app's store, made on first use, so the sealed bytes say nothing without this phone.</summary>
+    public static class ProtectedData
+    {
+        static readonly object s_lock = new object();
+
+        static byte[] Key()
+        {
+            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "phone");
+            string file = Path.Combine(dir, "protect.key");
+            lock (s_lock)
+            {
+                if (!File.Exists(file))
+                {
+                    Directory.CreateDirectory(dir);
+                    File.WriteAllBytes(file, RandomNumberGenerator.GetBytes(32));
+                }
+                return File.ReadAllBytes(file);
+            }
+        }
+
+        public static byte[] Protect(byte[] userData, byte[] optionalEntropy)
+        {
+            byte[] sealedData = new byte[12 + 16 + userData.Length];
+            RandomNumberGenerator.Fill(sealedData.AsSpan(0, 12));
+            using (var aes = new AesGcm(Key(), 16))
+                aes.Encrypt(sealedData.AsSpan(0, 12), userData, sealedData.AsSpan(28), sealedData.AsSpan(12, 16), optionalEntropy);
+            return sealedData;
+        }
+
+        /// <summary>Throws a CryptographicException for data that this phone did not seal.</summary>
+        public static byte[] Unprotect(byte[] encryptedData, byte[] optionalEntropy)
+        {
+            if (encryptedData.Length < 28) throw new CryptographicException("The data is not sealed data.");
+            byte[] userData = new byte[encryptedData.Length - 28];
+            using (var aes = new AesGcm(Key(), 16))
+                aes.Decrypt(encryptedData.AsSpan(0, 12), encryptedData.AsSpan(28), encryptedData.AsSpan(12, 16), userData, optionalEntropy);
+            return userData;
+        }
+    }
+}
+
 namespace System.ServiceModel.Channels { internal static class NamespacePlaceholder { } }
 namespace System.ServiceModel.Web { internal static class NamespacePlaceholder { } }
 namespace System.Windows.Automation { internal static class NamespacePlaceholder { } }

@@ -45,15 +45,18 @@ namespace AppMarket.Tests
             using (Phone phone = OpenLogin())
             {
                 Assert.Contains("page /Views/LoginView.xaml?aid=" + NotePad, Run(phone, "screen"));
-                Register(phone, "zhang_san", "secret1", "zs@mail.example");
+                Register(phone, "zhang_san", "se+cret&1", "zs@mail.example");
                 Assert.Contains("#textBlock1 \"欢迎您：zhang_san\"", Run(phone, "screen"));
             }
+            using (var client = new System.Net.WebClient { Proxy = new System.Net.WebProxy(m_url) }) // the store has the password as typed
+                Assert.DoesNotContain("\"uid\":-", client.DownloadString("http://api.example/myapp/api_user_login.php?user=zhang_san&password=" + Uri.EscapeDataString("se+cret&1")));
             Restart();
+            Assert.DoesNotContain("se+cret&1", System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Values.OfType<string>()); // kept sealed
             using (Phone phone = OpenLogin())
             {
-                Assert.Contains("PhoneTextBox #name \"zhang_san\"", Run(phone, "screen"));
+                Assert.Matches("PhoneTextBox #name \"zhang_san\"[\\s\\S]+PasswordBox #passwordbox \"\\*{9}\"", Run(phone, "screen"));
                 Assert.Contains("[phone] toast 提示:: 密码错误", Run(phone, "type password wrong", "appbar 登陆", "wait 1", "ok"));
-                Assert.Contains("#textBlock1 \"欢迎您：zhang_san\"", Run(phone, "type password secret1", "appbar 登陆", "wait 1", "screen"));
+                Assert.Contains("#textBlock1 \"欢迎您：zhang_san\"", Run(phone, "type password se+cret&1", "appbar 登陆", "wait 1", "screen"));
             }
         }
 
@@ -89,9 +92,12 @@ namespace AppMarket.Tests
                 client.DownloadString("http://api.example/myapp/api_user_register.php?user=zhao&password=pw&email=zhao@mail.example");
             using (Phone phone = OpenLogin())
             {
+                Run(phone, "back", "wait 1", "back", "wait 1", "tap Note Pad", "wait 1", "appbar 评论", "wait 0.5"); // the pages left by Back hear no more logins
                 Func<string, string, string> register = (name, email) => Run(phone, "type registname " + name, "type registpassword pw", "type email " + email, "appbar 注册", "wait 1", "ok");
                 Func<string, string, string> login = (name, password) => Run(phone, "type name " + name, "type password " + password, "appbar 登陆", "wait 1", "ok");
-                Assert.Contains("toast 提示:: 用户不存在", login("nobody", "pw"));
+                string failed = login("nobody", "pw");
+                Assert.Single(Regex.Matches(failed, "toast 提示:: 用户不存在"));
+                Assert.Single(Regex.Matches(failed, "MessageBox 用户不存在"));
                 Assert.Contains("toast 提示:: 密码错误", login("zhao", "wrong"));
                 Run(phone, "select pivot 1");
                 Assert.Contains("toast 提示:: 用户名不合法", register("z", "z@mail.example"));

@@ -44,9 +44,9 @@ namespace AppMarket.Tests
         {
             using (Phone phone = StartOnHub())
             {
-                Run(phone, "go /MainPage.xaml", "wait 1");
+                Run(phone, "wait 8", "go /MainPage.xaml", "wait 1"); // the config the store answered 7 s after the start is in use at once
                 foreach (var item in new[] { new[] { "搜索", "/SearchPage.xaml" }, new[] { "设置", "/SettingPage.xaml" }, new[] { "猜你喜欢", "/GuessLike.xaml" }, new[] { "更新", "/UpdatePage.xaml" },
-                    new[] { "关于", "/AboutPage.xaml?bbs=" + Config.Instance().GetBbsURL() } }) // the config read at the start, which the last test's app may have saved here 7 s after its own
+                    new[] { "关于", "/AboutPage.xaml?bbs=" + m_data.GetProperty("bbspath").GetString() } })
                     Assert.Contains("page " + item[1] + "\n", Run(phone, "appbar " + item[0], "wait 0.5", "screen", "back", "wait 0.5"));
                 Assert.Contains("[phone] MessageBox WP7应用汇: 确定要退出吗？", Run(phone, "back"));
                 Assert.Contains("page /MainPage.xaml", Run(phone, "cancel", "screen"));

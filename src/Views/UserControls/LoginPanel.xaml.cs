@@ -62,6 +62,16 @@ namespace AppMarket.Views.UserControls
             LoginController.Instance.OnLoginError += new EventHandler(Instance_OnLoginError);
         }
 
+        // Its page calls this when it is left by Back: the panel stops listening to the shared
+        // login controller.
+        public void Release()
+        {
+            LoginController.Instance.OnRegister -= new LoginController.RegisterHandler(Instance_OnRegister);
+            LoginController.Instance.OnRegisterError -= new EventHandler(Instance_OnRegisterError);
+            LoginController.Instance.OnLogin -= new LoginController.LoginEventHandler(Instance_OnLogin);
+            LoginController.Instance.OnLoginError -= new EventHandler(Instance_OnLoginError);
+        }
+
         public void SetDetailPage(ResourceDetailPage page)
         {
             m_page = page;
@@ -227,7 +237,7 @@ namespace AppMarket.Views.UserControls
                 if (LoginController.Instance.GetUserInfo(out strName, out strPassword))
                 {
                     settings["bbs_username"] = strName;
-                    settings["bbs_password"] = strPassword;
+                    settings["bbs_password"] = LoginController.ProtectPassword(strPassword);
 
                     settings.Save();
                 }
@@ -307,7 +317,7 @@ namespace AppMarket.Views.UserControls
                 }
 
                 name.Text = strName;
-                password.Password = strPassword;
+                password.Password = LoginController.UnprotectPassword(strPassword);
             }
             catch (Exception)
             {
