@@ -21,7 +21,7 @@ namespace AppMarket.Tests
             using (Phone phone = StartOnHub()) Run(phone, "wait 8");
             Assert.Equal(1, Count("guesslike.php"));
             Assert.Equal(m_data.GetProperty("bbspath").GetString(), Config.Instance().GetBbsURL()); // from the config the first start saved
-            Assert.Equal(2, Count("notification.php?uid=" + uid + "&uri=http://push.phone.invalid/channel/"));
+            Assert.Equal(2, Count("notification.php?uid=" + uid + "&uri=" + Uri.EscapeDataString("http://push.phone.invalid/channel/")));
         }
 
         [Fact]

@@ -44,9 +44,9 @@ namespace AppMarket.Tests
         {
             using (Phone phone = StartOnHub())
             {
-                Run(phone, "wait 8", "go /MainPage.xaml", "wait 1"); // the config the store answered 7 s after the start is in use at once
+                Run(phone, "wait 8", "go /MainPage.xaml", "wait 1"); // the config is settled: the store's answer 7 s after the start, or the one the last test's app saved here
                 foreach (var item in new[] { new[] { "搜索", "/SearchPage.xaml" }, new[] { "设置", "/SettingPage.xaml" }, new[] { "猜你喜欢", "/GuessLike.xaml" }, new[] { "更新", "/UpdatePage.xaml" },
-                    new[] { "关于", "/AboutPage.xaml?bbs=" + m_data.GetProperty("bbspath").GetString() } })
+                    new[] { "关于", "/AboutPage.xaml?bbs=" + Uri.EscapeDataString(Config.Instance().GetBbsURL()) } })
                     Assert.Contains("page " + item[1] + "\n", Run(phone, "appbar " + item[0], "wait 0.5", "screen", "back", "wait 0.5"));
                 Assert.Contains("[phone] MessageBox WP7应用汇: 确定要退出吗？", Run(phone, "back"));
                 Assert.Contains("page /MainPage.xaml", Run(phone, "cancel", "screen"));
