@@ -154,10 +154,8 @@ namespace AppMarket
         private void CategoryList_OnClickEvent(object sender, CategoryClickEventArgs e)
         {
 
-            // The search key and name are joined into the query string as they are, so characters
-            // such as '&' in them would split the parameters.
-            string strAppPath = "/Views/ApplicationDisplayPage.xaml?SearchKey=" + e.strSearch+
-                "&Title="+e.strName;
+            string strAppPath = "/Views/ApplicationDisplayPage.xaml?SearchKey=" + Uri.EscapeDataString(e.strSearch)+
+                "&Title="+Uri.EscapeDataString(e.strName);
 
             try
             {

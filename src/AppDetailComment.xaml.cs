@@ -58,9 +58,8 @@ namespace AppMarket
 				// again.
 				if (realValue >= System.Math.Floor(realMaxValue) - 1 && m_bRequest == false && m_bFailed==false && m_listMsg.Count < m_nMaxCount)
 				{
-					// The index is m_listMsg.Count, which counts only messages already drawn;
-					// messages still waiting in m_listCache are not included.
-					Request(m_strAppID, m_listMsg.Count(), 10);
+					// The index counts the messages drawn and those still waiting in m_listCache.
+					Request(m_strAppID, m_listMsg.Count() + m_listCache.Count(), 10);
 				}
 			}
 		}

@@ -83,9 +83,10 @@ namespace AppMarket
             {
                 int nPos = strResult.IndexOf("[image]");
                 if (nPos == -1) break;
-                // The end tag is taken as the first one in the whole string; the 8 is the length
-                // of "[/image]".
-                int nPos1 = strResult.IndexOf("[/image]");
+                // The end tag is the first one after the start tag; the 8 is the length of
+                // "[/image]". A start tag without an end tag stays.
+                int nPos1 = strResult.IndexOf("[/image]", nPos);
+                if (nPos1 == -1) break;
                 string strNew = strResult.Substring(0, nPos);
                 strNew += strResult.Substring(nPos1 + 8);
                 strResult = strNew;
@@ -95,7 +96,8 @@ namespace AppMarket
                 int nPos = strResult.IndexOf("[attach]");
                 if (nPos == -1) break;
                 // The 9 is the length of "[/attach]".
-                int nPos1 = strResult.IndexOf("[/attach]");
+                int nPos1 = strResult.IndexOf("[/attach]", nPos);
+                if (nPos1 == -1) break;
                 string strNew = strResult.Substring(0, nPos);
                 strNew += strResult.Substring(nPos1 + 9);
                 strResult = strNew;
@@ -105,6 +107,7 @@ namespace AppMarket
                 int nPos = strResult.IndexOf("[color");
                 if (nPos == -1) break;
                 int nPos1 = strResult.IndexOf("]", nPos);
+                if (nPos1 == -1) break;
                 string strNew = strResult.Substring(0, nPos);
                 strNew += strResult.Substring(nPos1 + 1);
                 strResult = strNew;
@@ -114,6 +117,7 @@ namespace AppMarket
                 int nPos = strResult.IndexOf("[font");
                 if (nPos == -1) break;
                 int nPos1 = strResult.IndexOf("]", nPos);
+                if (nPos1 == -1) break;
                 string strNew = strResult.Substring(0, nPos);
                 strNew += strResult.Substring(nPos1 + 1);
                 strResult = strNew;

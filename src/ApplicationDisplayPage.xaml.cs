@@ -36,6 +36,9 @@ namespace AppMarket
 		protected override void OnNavigatedFrom(NavigationEventArgs e)
 		{
 			ContentPanel.Children.Remove(m_canvas);
+			// The cached view outlives this page, so the page lets go of its click event.
+			if (m_resView != null)
+				m_resView.OnClickApplication -= new ResourceView.ClickApplicationHandler(ResView_OnClickApplication);
 		}
 
 		protected override void OnNavigatedTo(NavigationEventArgs e)
@@ -114,7 +117,10 @@ namespace AppMarket
 				resView.Initialize();
 			}
 			else
+			{
 				ContentPanel.Children.Add(canvas);
+				s_mapCanvasToView[canvas].OnClickApplication += new ResourceView.ClickApplicationHandler(ResView_OnClickApplication);
+			}
 
 			s_mapCanvasToView[canvas].Display();
 			m_resView = s_mapCanvasToView[canvas];
@@ -154,7 +160,7 @@ namespace AppMarket
 		private void ApplicationBarMenuItem_About(object sender, EventArgs e)
 		{
 			String strURI = "/AboutPage.xaml?";
-			strURI += "bbs=" + Config.Instance().GetBbsURL();
+			strURI += "bbs=" + Uri.EscapeDataString(Config.Instance().GetBbsURL());
 			NavigationService.Navigate(new Uri(strURI, UriKind.Relative));
 		}
 

@@ -25,7 +25,7 @@ namespace AppMarket
 		private void ApplicationBarMenuItem_About(object sender, EventArgs e)
 		{
 			String strURI = "/AboutPage.xaml?";
-			strURI += "bbs=" + Config.Instance().GetBbsURL();
+			strURI += "bbs=" + Uri.EscapeDataString(Config.Instance().GetBbsURL());
 			NavigationService.Navigate(new Uri(strURI, UriKind.Relative));
 		}
 

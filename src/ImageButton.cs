@@ -11,12 +11,12 @@ namespace AppMarket
     public class ImageButton : Button
     {
         /// <summary>
-        /// Registered as an instance field, so registration runs once per button; the callback is
-        /// static and casts the sender back to ImageButton.
+        /// Registered once for the type; the callback is static and casts the sender back to
+        /// ImageButton.
         /// </summary>
-        public readonly DependencyProperty ImageSourceProperty =
+        public static readonly DependencyProperty ImageSourceProperty =
             DependencyProperty.Register("ImageSource", typeof(ImageSource), typeof(ImageButton), new PropertyMetadata(OnImageSourceChanged));
-        public DependencyProperty ButtonIdProperty =
+        public static readonly DependencyProperty ButtonIdProperty =
             DependencyProperty.Register("ButtonId", typeof(string), typeof(ImageButton), new PropertyMetadata(OnButtonIdChanged));
 
         private const string OpacityImageBrushName = "OpacityImageBrush";

@@ -189,12 +189,12 @@ namespace AppMarket
         }
 
         /// <summary>
-        /// The bbs address is added to the query string without encoding.
+        /// The bbs address is added to the query string escaped.
         /// </summary>
         private void ApplicationBarMenuItem_About(object sender, EventArgs e)
         {
             string strBaseURL = Config.Instance().GetBbsURL();
-            string strURI     = "/AboutPage.xaml?bbs=" + strBaseURL;
+            string strURI     = "/AboutPage.xaml?bbs=" + Uri.EscapeDataString(strBaseURL);
             this.NavigationService.Navigate(new Uri(strURI, UriKind.Relative));
         }
 

@@ -382,7 +382,8 @@ namespace AppMarket
                int index = listBox.Items.IndexOf(m_loading);
                if (index != -1)
                {                   
-                   listBox.Items[index] = m_loading;
+                   listBox.Items.RemoveAt(index);
+                   listBox.Items.Add(m_loading);
                }
                else
                {

@@ -24,9 +24,7 @@ namespace AppMarket
 
         private void ApplicationBarMenuItem_About(object sender, EventArgs e )
         {
-            // The forum URL is appended to the query string as it is, so characters like & or # in
-            // it would change how bbs is read.
-            string strAbout = "/AboutPage.xaml?bbs=" + Config.Instance().GetBbsURL();
+            string strAbout = "/AboutPage.xaml?bbs=" + Uri.EscapeDataString(Config.Instance().GetBbsURL());
             NavigationService.Navigate(new Uri(strAbout,UriKind.Relative)); 
         }
 

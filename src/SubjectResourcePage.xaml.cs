@@ -94,10 +94,10 @@ namespace AppMarket
                 string szNavigationURL =
                         "/Views/ResourceDetailPage.xaml?guid=" +
                         e.ItemData.m_strAppID + "&level=" + e.ItemData.m_nLevel +
-                        "&price=" + e.ItemData.m_strPrice +
+                        "&price=" + Uri.EscapeDataString(e.ItemData.m_strPrice) +
                         "&free=" + e.ItemData.m_nFree;
-                szNavigationURL += "&version=" + e.ItemData.m_strVersion;
-                szNavigationURL += "&appname=" + e.ItemData.m_strApplicationNameValue;
+                szNavigationURL += "&version=" + Uri.EscapeDataString(e.ItemData.m_strVersion);
+                szNavigationURL += "&appname=" + Uri.EscapeDataString(e.ItemData.m_strApplicationNameValue);
                 NavigationService.Navigate(new Uri(szNavigationURL, UriKind.Relative));
 
                 // The click is reported after the navigation call; if navigation throws, no click

@@ -68,6 +68,8 @@ namespace AppMarket
                 }
             }
 
+            // The page goes back itself, so the key's own back navigation is cancelled.
+            e.Cancel = true;
             NavigationService.GoBack();
         }
 

@@ -75,6 +75,12 @@ namespace AppMarket
 				m_text.Text = "未知错误";
 				m_text.Visibility = System.Windows.Visibility.Visible;
 			}
+			else if (value == RequestEnum.RequestEnum_NoResult)
+			{
+				m_resView.Visibility = System.Windows.Visibility.Collapsed;
+				m_text.Text = "没有结果";
+				m_text.Visibility = System.Windows.Visibility.Visible;
+			}
 			else
 			{
 				m_resView.Visibility = System.Windows.Visibility.Collapsed;
@@ -84,7 +90,7 @@ namespace AppMarket
 		}
 		private void ApplicationBarMenuItem_About(object sender, EventArgs e)
 		{
-			string url = "/AboutPage.xaml" + "?bbs=" + Config.Instance().GetBbsURL();
+			string url = "/AboutPage.xaml" + "?bbs=" + Uri.EscapeDataString(Config.Instance().GetBbsURL());
 			this.NavigationService.Navigate(new Uri(url, UriKind.Relative));
 		}
 		protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)

@@ -47,6 +47,7 @@ namespace AppMarket.Tests
                 Assert.Contains("page /Views/LoginView.xaml?aid=" + NotePad, Run(phone, "screen"));
                 Register(phone, "zhang_san", "se+cret&1", "zs@mail.example");
                 Assert.Contains("#textBlock1 \"欢迎您：zhang_san\"", Run(phone, "screen"));
+                Assert.Contains("page /Views/ResourceDetailPage.xaml?guid=" + NotePad, Run(phone, "back", "wait 1", "screen")); // one page back
             }
             using (var client = new System.Net.WebClient { Proxy = new System.Net.WebProxy(m_url) }) // the store has the password as typed
                 Assert.DoesNotContain("\"uid\":-", client.DownloadString("http://api.example/myapp/api_user_login.php?user=zhang_san&password=" + Uri.EscapeDataString("se+cret&1")));
