@@ -238,7 +238,7 @@ namespace AppMarket
 
             try
             {
-                 Stream stream = isf.OpenFile(fileName, System.IO.FileMode.Open);
+                 using Stream stream = isf.OpenFile(fileName, System.IO.FileMode.Open);
                  image.SetSource(stream);
 
                  // A zero-sized decode marks the cached file as corrupt; it is deleted so the next

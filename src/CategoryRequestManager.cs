@@ -94,7 +94,8 @@ namespace AppMarket
                             IsolatedStorageFile iSoFile = IsolatedStorageFile.GetUserStoreForApplication();
                             string strFile = "category_" + requestInfo.strVersion + "_" + Convert.ToString(requestInfo.nCategoryID);
                             // The cached file is replaced with the new response.
-                            iSoFile.DeleteFile(strFile);
+                            if (iSoFile.FileExists(strFile))
+                                iSoFile.DeleteFile(strFile);
                             if (!iSoFile.FileExists(strFile))
                             {
                                 IsolatedStorageFileStream writeFile = iSoFile.OpenFile(strFile, System.IO.FileMode.Create);

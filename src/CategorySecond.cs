@@ -61,6 +61,8 @@ namespace AppMarket
         private CategoryList m_curCategoryList;
         //当前的分类id
         private int m_nCategoryID;
+        // the category whose list the timer fills
+        private int m_nFillCategoryID;
         #endregion
 
         #region Public
@@ -89,9 +91,9 @@ namespace AppMarket
                 // this lookup cannot miss.
                 SubCategoryInfo info = m_mapCateToSubInfo[m_nCategoryID];
                 Children.Remove(info.m_categoryList);
-                // Saves the state so a list that was still loading comes back as Loading, not
-                // Unknown.
-                info.m_enum = m_curEnum;                
+                // A list that was still loading comes back as Unknown and is asked for again, since
+                // its reply is dropped while another category is shown.
+                info.m_enum = m_curEnum == RequestEnum.RequestEnum_Loading ? RequestEnum.RequestEnum_Unkown : m_curEnum;
             }
 
             SubCategoryInfo info2 = null;
@@ -372,11 +374,14 @@ namespace AppMarket
         private void LoadDataFromCategory(CategoryItem[] items)
         {
             // A new result replaces any running feed; the old timer is disposed before the index
-            // is reset to 0.
+            // is reset to 0, and the list it was filling is emptied and asked for again when shown.
             if (m_timer != null)
             {
                 m_timer.Dispose();
+                m_mapCateToSubInfo[m_nFillCategoryID].m_categoryList.ClearAllItem();
+                m_mapCateToSubInfo[m_nFillCategoryID].m_enum = RequestEnum.RequestEnum_Unkown;
             }
+            m_nFillCategoryID = m_nCategoryID;
             m_categoryItem = items;
             m_curAdd = 0;
             // First tick after 100 ms, then every 20 ms; e.g. 50 items take about 100 + 49 × 20 =

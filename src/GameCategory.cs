@@ -265,14 +265,17 @@ namespace AppMarket
             // Marks the list as fully loaded since the server returns all categories at once.
             m_curCategoryList.SetEnd(true);
             Random r = new Random();
-            // An empty items array gives index 0 from Next(0), and the item lookup below then has
-            // no item to use.
+            // An empty items array gives index 0 from Next(0), and no item, so slot 1 keeps its
+            // image.
             int index = r.Next(items.Length);
             CategoryPageItemData itemData = m_curCategoryList.GetItem(index) as CategoryPageItemData;
-            BitmapImage image = new BitmapImage(itemData.IconUri);
-            // Stores the chosen category icon in shared slot 1 for ImageListControl to use
-            // elsewhere.
-            ImageListControl.RandomImageDic[1] = image;
+            if (itemData != null)
+            {
+                BitmapImage image = new BitmapImage(itemData.IconUri);
+                // Stores the chosen category icon in shared slot 1 for ImageListControl to use
+                // elsewhere.
+                ImageListControl.RandomImageDic[1] = image;
+            }
         }
 
         /// <summary>

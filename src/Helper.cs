@@ -111,8 +111,8 @@ namespace AppMarket
                         {
                             try
                             {
-                                // The phone's HTTP stack hands over the whole reply at once
-                                // (AllowReadStreamBuffering), so the one read below gets all of it.
+                                // The whole reply is copied first, so the one read below gets all of it
+                                // and only the bytes read are written.
                                 Stream responseStream = new MemoryStream();
                                 response.GetResponseStream().CopyTo(responseStream);
                                 responseStream.Position = 0;
@@ -121,26 +121,49 @@ namespace AppMarket
 
                                 responseStream.BeginRead(bBuf, 0, nLen, iar =>
                                 {
-                                    int nRead = responseStream.EndRead(iar);
-                                    if (nRead > 0)
+                                    try
                                     {
-                                        //删除原有文件
-                                        IsolatedStorageExtention.Instance().DeleteFile(strFileName);
-                                        //写入文件
-                                        IsolatedStorageFileStream filestream = null;
-                                        if (IsolatedStorageExtention.Instance().CreatFile(strFileName, out filestream))
+                                        int nRead = responseStream.EndRead(iar);
+                                        if (nRead > 0)
                                         {
-                                            filestream.SetLength(0);
-                                            filestream.BeginWrite(bBuf, 0, nLen, iiar =>
+                                            //删除原有文件
+                                            IsolatedStorageExtention.Instance().DeleteFile(strFileName);
+                                            //写入文件
+                                            IsolatedStorageFileStream filestream = null;
+                                            if (IsolatedStorageExtention.Instance().CreatFile(strFileName, out filestream))
                                             {
-                                                filestream.EndWrite(iiar);
-                                                filestream.Close();
-                                                filestream.Dispose();
+                                                filestream.SetLength(0);
+                                                filestream.BeginWrite(bBuf, 0, nRead, iiar =>
+                                                {
+                                                    try
+                                                    {
+                                                        filestream.EndWrite(iiar);
+                                                        filestream.Close();
+                                                        filestream.Dispose();
+                                                    }
+                                                    catch (System.Exception)
+                                                    {
+                                                        callback.OnDownloadFailed(strURL, strFileName);
+                                                        return;
+                                                    }
 
-                                                callback.OnDownloadComplete(strURL, strFileName);
-                                            }, null);
+                                                    callback.OnDownloadComplete(strURL, strFileName);
+                                                }, null);
+                                            }
+                                            else
+                                            {
+                                                callback.OnDownloadFailed(strURL, strFileName);
+                                            }
+                                            responseStream.Close();
                                         }
-                                        responseStream.Close();
+                                        else
+                                        {
+                                            callback.OnDownloadFailed(strURL, strFileName);
+                                        }
+                                    }
+                                    catch (System.Exception)
+                                    {
+                                        callback.OnDownloadFailed(strURL, strFileName);
                                     }
                                 }, null);
                             }

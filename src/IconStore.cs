@@ -128,11 +128,15 @@ namespace AppMarket
 
                 for (int i = 0; i < listDownload.Count; i++)
                 {
-                    // If the file is already on disk, no download starts. The slot taken for it is
-                    // not given back here.
+                    // If the file is already on disk, no download starts and the slot taken for it
+                    // is given back.
                     if (!iSoFile.FileExists(listDownload[i].strFileName))
                     {
                         Helper.DownloadFile(listDownload[i].strURL, listDownload[i].strFileName, listDownload[i].objCallback);
+                    }
+                    else
+                    {
+                        Fire_OnDownloadError();
                     }
                 }
 
@@ -230,23 +234,25 @@ namespace AppMarket
                     // GetCategoryIcon.
                     m_CategoryIDToImage[uID] = image;
                 }
-                OnCategoryIconDownloadCompleted(this, new IconDownloadCategoryCompleteEventArgs(uID));
+                if (OnCategoryIconDownloadCompleted != null)
+                {
+                    OnCategoryIconDownloadCompleted(this, new IconDownloadCategoryCompleteEventArgs(uID));
+                }
             });
         }
 
         /// <summary>
         /// Serves one request about every 300 ms while work is queued, and polls every 2 seconds
-        /// when idle. The infinite loop ends only if an exception escapes, and that stops the
-        /// worker for good.
+        /// when idle. An exception drops the request it was serving, and the loop goes on.
         /// </summary>
         private void LoadImageThread()
         {
             // Lets the process exit without waiting for this loop.
             Thread.CurrentThread.IsBackground = true;
+            while (true)
             try
             {
 
-                while (true)
                 {
                     RequestInfo info = null;
                     lock (m_objRequestList)
@@ -456,7 +462,7 @@ namespace AppMarket
             {
                 try
                 {
-                    FileStream fileStream = iSoFile.OpenFile(strFilePath, FileMode.Open);
+                    using FileStream fileStream = iSoFile.OpenFile(strFilePath, FileMode.Open);
                     BitmapImage bitmapImage = new BitmapImage();
                     bitmapImage.SetSource(fileStream);
                     if (bitmapImage.PixelHeight != 0 && bitmapImage.PixelWidth != 0)
@@ -473,6 +479,14 @@ namespace AppMarket
                 }
                 catch (Exception)
                 {
+                    // A file that cannot be decoded is deleted too, so it is downloaded again.
+                    try
+                    {
+                        iSoFile.DeleteFile(strFilePath);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
 

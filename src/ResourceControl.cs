@@ -227,7 +227,7 @@ namespace AppMarket
                         Convert.ToString(nCount),
                         Convert.ToString(m_nType),
                         Convert.ToString(m_bShowAll ? 0 : 1),
-                        m_strSearch,
+                        Uri.EscapeDataString(m_strSearch ?? ""),
                         Config.Instance().GetUserID());
             }
             Helper.CommitRequest<ResourceResponse>(strRequestURL, this);
@@ -288,13 +288,9 @@ namespace AppMarket
             {
                 lock (m_objLock)
                 {
-                    if (m_bRequest)
-                    {
-                        m_bRequest = false;
-                        // m_bRequest is cleared before this call, so the nested OnRequestError
-                        // sets the error flag but does not raise the error event.
-                        OnRequestError(strURL, null);
-                    }
+                    // Handled as a failed request: the error flag is set, and a waiting caller
+                    // hears of it.
+                    OnRequestError(strURL, null);
                 }
             }
         }

@@ -91,7 +91,7 @@ namespace AppMarket
                             if (iso.FileExists(m_strCacheFile)) {
                                 iso.DeleteFile(m_strCacheFile);
                             }
-                            IsolatedStorageFileStream file = iso.CreateFile(m_strCacheFile);
+                            using IsolatedStorageFileStream file = iso.CreateFile(m_strCacheFile);
                             file.Seek(0, SeekOrigin.End);
 
                             var memoryStream = new MemoryStream();

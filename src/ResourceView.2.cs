@@ -200,18 +200,17 @@ namespace AppMarket
                     else
                     {
 
-                        // Values go into the query string unescaped, so a name holding '&' or '#'
-                        // splits into extra or wrong parameters.
+                        // The texts are escaped, so a name holding '&' or '#' stays one parameter.
                         string strUrl = "/Views/ResourceDetailPage.xaml?guid=" + e.ItemData.m_strAppID
-                        + "&level=" + e.ItemData.m_nLevel + "&price=" + e.ItemData.m_strPrice
+                        + "&level=" + e.ItemData.m_nLevel + "&price=" + Uri.EscapeDataString(e.ItemData.m_strPrice)
                         + "&free=" + e.ItemData.m_nFree;
 
 
-                        strUrl = strUrl + "&version=" + e.ItemData.m_strVersion;
-                        strUrl = strUrl + "&appname=" + e.ItemData.m_strApplicationNameValue;
-                        strUrl = strUrl + "&size=" + e.ItemData.TextFileSize;
+                        strUrl = strUrl + "&version=" + Uri.EscapeDataString(e.ItemData.m_strVersion);
+                        strUrl = strUrl + "&appname=" + Uri.EscapeDataString(e.ItemData.m_strApplicationNameValue);
+                        strUrl = strUrl + "&size=" + Uri.EscapeDataString(e.ItemData.TextFileSize);
 
-                        strUrl = strUrl + "&language=" + e.ItemData.TextLanguage;
+                        strUrl = strUrl + "&language=" + Uri.EscapeDataString(e.ItemData.TextLanguage);
 
 
                         m_PhoneAppPage.NavigationService.Navigate(new Uri(strUrl, UriKind.Relative));
@@ -514,7 +513,11 @@ namespace AppMarket
                    if (m_curRequestParam.IsEqual(uRequestID) == true)
                    {
                        // Before the first page completes, a null resourceinfo stops here; after
-                       // completion, a null page would throw inside AppendResourceItem.
+                       // completion, a null page counts as an empty one, which ends paging.
+                       if (resResponse.resourceinfo == null && m_enum == RequestEnum.RequestEnum_Complete)
+                       {
+                           resResponse.resourceinfo = new ResourceInfo[0];
+                       }
                        if (m_enum != RequestEnum.RequestEnum_Complete)
                        {
                            if (resResponse.resourceinfo == null || resResponse.resourceinfo.Length == 0)

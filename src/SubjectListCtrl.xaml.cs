@@ -76,11 +76,9 @@ namespace AppMarket
             {
                 try
                 {
-                    // Values are appended without URL encoding, so an & or # in a name or price
-                    // would corrupt the query.
-                    string sUrl = "/Views/ResourceDetailPage.xaml?guid=" + data.AppId + "&level=" + data.Level + "&price=" + data.Price + "&free=" + (data.Free).ToString();
-                    sUrl += "&version=" + data.AppVersion;
-                    sUrl += "&appname=" + data.AppName;
+                    string sUrl = "/Views/ResourceDetailPage.xaml?guid=" + data.AppId + "&level=" + data.Level + "&price=" + Uri.EscapeDataString(data.Price) + "&free=" + (data.Free).ToString();
+                    sUrl += "&version=" + Uri.EscapeDataString(data.AppVersion);
+                    sUrl += "&appname=" + Uri.EscapeDataString(data.AppName);
                     (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(sUrl, UriKind.Relative));
 
                     string strStat = string.Format("srpcl{0}",

@@ -117,12 +117,7 @@ namespace AppMarket
                     info.iRequest.OnError(info.nSubId, null);
                 }
             }
-            else
-            {
-                // info is null here, so this line throws a NullReferenceException rather than
-                // calling a caller back.
-                info.iRequest.OnError(info.nSubId, null);
-            }
+            // A URL not in the map has no caller to tell.
         }
 
         public void OnRequestCompleted(String strURL, object obj)
@@ -135,8 +130,11 @@ namespace AppMarket
             {
                 m_mapUrlToInfo.TryGetValue(strURL, out info);
                 m_mapUrlToInfo.Remove(strURL);
-                // A URL not in the map leaves info null, and this line then throws inside the
-                // lock.
+                // A URL not in the map has no caller to tell.
+                if (info == null)
+                {
+                    return;
+                }
                 m_mapIdToList[info.nSubId] = arrayInfo;
             }
 

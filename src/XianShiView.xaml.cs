@@ -244,10 +244,10 @@ namespace AppMarket
             {
                 ResourceViewItemData model = listBox.SelectedItem as ResourceViewItemData;
 
-                string strTarget = "/Views/ResourceDetailPage.xaml?guid=" + model.m_strAppID + "&level=" + model.m_nLevel + "&price=" + model.m_strPrice + "&free=" + model.m_nFree.ToString();
+                string strTarget = "/Views/ResourceDetailPage.xaml?guid=" + model.m_strAppID + "&level=" + model.m_nLevel + "&price=" + Uri.EscapeDataString(model.m_strPrice) + "&free=" + model.m_nFree.ToString();
 
-                strTarget += "&version=" + model.m_strVersion;
-                strTarget += "&appname=" + model.m_strApplicationNameValue;
+                strTarget += "&version=" + Uri.EscapeDataString(model.m_strVersion);
+                strTarget += "&appname=" + Uri.EscapeDataString(model.m_strApplicationNameValue);
 
 
                 NavigationService.Navigate(new Uri(strTarget, UriKind.Relative));

@@ -57,7 +57,9 @@ namespace AppMarket.Tests
                 Assert.Contains("page /Views/ApplicationDisplayPage.xaml?SearchKey=103&Title=休闲益智", screen);
                 Assert.Equal(category.Take(10), Names(screen));
                 Assert.Equal(category, Names(Run(phone, "scroll " + category[9], "wait 1", "screen")));
-                Assert.Contains("#title \"" + category[11] + "\"", Run(phone, "tap " + category[11], "wait 1", "screen"));
+                string detail = Run(phone, "tap " + category[11], "wait 1", "screen");
+                Assert.Contains("#title \"" + category[11] + "\"", detail);
+                Assert.Equal(category[11], string.Concat(System.Text.RegularExpressions.Regex.Matches(Section(detail, "#titletb", "Pivot #pivot"), "TextBlock \"(.)\"").Select(m => m.Groups[1].Value))); // its name whole, '&' and all
             }
         }
 

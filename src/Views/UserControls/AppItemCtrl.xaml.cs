@@ -136,10 +136,10 @@ namespace AppMarket.Views.UserControls
                 ResourceViewItemData itemData = canvas1.DataContext as ResourceViewItemData;
                 string strUrl = "/Views/ResourceDetailPage.xaml?guid=" + itemData.m_strAppID
                     + "&level=" + itemData.m_nLevel
-                    + "&price=" + itemData.m_strPrice
+                    + "&price=" + Uri.EscapeDataString(itemData.m_strPrice)
                     + "&free=" + itemData.m_nFree.ToString();
-                strUrl = strUrl + "&version=" + itemData.m_strVersion;
-                strUrl = strUrl + "&appname=" + itemData.m_strApplicationNameValue;
+                strUrl = strUrl + "&version=" + Uri.EscapeDataString(itemData.m_strVersion);
+                strUrl = strUrl + "&appname=" + Uri.EscapeDataString(itemData.m_strApplicationNameValue);
                 (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(strUrl, UriKind.Relative));
 
                 string strstat2 = string.Format("srpcl{0}", Convert.ToString(itemData.m_uResourceID));

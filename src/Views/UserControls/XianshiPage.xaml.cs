@@ -64,12 +64,10 @@ namespace AppMarket.Views.UserControls
                 StatReport.Instance().StatClick(strItemName);
                 try
                 {
-                    // Values are concatenated unencoded; an app name containing '&' or '=' would
-                    // split into extra query parameters on the detail page.
                     string strUri = "/Views/ResourceDetailPage.xaml?guid=" + e.ItemData.m_strAppID + "&level=" + e.ItemData.m_nLevel
-                        + "&price=" + e.ItemData.m_strPrice + "&free=" + e.ItemData.m_nFree.ToString();
-                    strUri = strUri + "&version=" + e.ItemData.m_strVersion;
-                    strUri = strUri + "&appname=" + e.ItemData.m_strApplicationNameValue;
+                        + "&price=" + Uri.EscapeDataString(e.ItemData.m_strPrice) + "&free=" + e.ItemData.m_nFree.ToString();
+                    strUri = strUri + "&version=" + Uri.EscapeDataString(e.ItemData.m_strVersion);
+                    strUri = strUri + "&appname=" + Uri.EscapeDataString(e.ItemData.m_strApplicationNameValue);
                     m_mainPage.NavigationService.Navigate(new Uri(strUri, UriKind.Relative));
 
                 }
