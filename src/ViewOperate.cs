@@ -43,14 +43,14 @@ namespace AppMarket
             while (enumerator.MoveNext())  
             {
                 ShellTile tile = enumerator.Current;
-                if (tile.NavigationUri.ToString().Contains(url))
+                if (tile.NavigationUri.ToString() == url)
                 {
                     pintile = tile;
                 }
             }
 
             // ShellTile.Create throws if a tile with the same address is already pinned, so the
-            // existing one goes first; with several matches only the last found is removed.
+            // existing one goes first.
             if (pintile != null)
             {
                 pintile.Delete();

@@ -23,12 +23,15 @@ namespace AppMarket.Helpers {
 		}
 
         public static IEnumerable<FrameworkElement> GetItems(this ItemsControl itemsControl) {
-            // The bound uses <= so the last pass asks for an index one past the end of Items.
-            for (var index = 0; index <= itemsControl.Items.Count; index++) {
+            for (var index = 0; index < itemsControl.Items.Count; index++) {
                 var listitem = itemsControl.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
+                // Items with no realized container are skipped.
+                if (listitem == null) {
+                    continue;
+                }
                 // Yields only elements named "name" from each container's visual tree;
                 // SingleOrDefault throws if a template holds more than one.
-                var item = itemsControl.ItemContainerGenerator.ContainerFromItem(listitem).Descendants().OfType<FrameworkElement>().SingleOrDefault( e1 => e1.Name == "name");
+                var item = listitem.Descendants().OfType<FrameworkElement>().SingleOrDefault( e1 => e1.Name == "name");
                 if (item != null) {
                     yield return item;
                 }
@@ -39,8 +42,11 @@ namespace AppMarket.Helpers {
             (this Selector itemsControl, string elementXName)
             where T : FrameworkElement {
             // Only finds a container when the selected item has been realized; virtualized items
-            // have none.
+            // have none, and give null.
             var container = itemsControl.ItemContainerGenerator.ContainerFromItem(itemsControl.SelectedItem);
+            if (container == null) {
+                return null;
+            }
             var element = container.Descendants().OfType<T>()
                 .SingleOrDefault(el => el.Name == elementXName);
             return element;
@@ -73,9 +79,13 @@ namespace AppMarket.Helpers {
             (this Selector itemsControl, string elementXName)
             where T : FrameworkElement {
             // Yields one entry per item, including null where the template has no element with
-            // that name.
+            // that name or the item has no realized container.
             for (var index = 0; index < itemsControl.Items.Count; index++) {
                 var container = itemsControl.ItemContainerGenerator.ContainerFromIndex(index);
+                if (container == null) {
+                    yield return null;
+                    continue;
+                }
                 var element = container.Descendants().OfType<T>()
                     .SingleOrDefault(el => el.Name == elementXName);
                 yield return element;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Controls.Primitives;
 using System.Device.Location;
 using System.Windows;
@@ -58,21 +59,20 @@ namespace AppMarket.Helpers
         {
             switch (e.Status)
             {
-                case GeoPositionStatus.Ready:
-                    // Only the Initializing branch raises GetStatus; the other branches just set
-                    // text.
+                case GeoPositionStatus.Disabled:
+                    // Only the Ready branch raises GetStatus; the other branches just set text.
                     if (watcher.Permission == GeoPositionPermission.Denied)
                         text = "对位置服务的访问被拒绝!";
                     else
                         text = "当前设备的位置服务不可用!";
                     break;
-                case GeoPositionStatus.NoData:
+                case GeoPositionStatus.Initializing:
                     text = "位置服务正在尝试访问数据!";  
                     break;
-                case GeoPositionStatus.Disabled:
+                case GeoPositionStatus.NoData:
                     text = "位置传感器可以访问,但服务无法解析位置数据!";  
                     break;
-                case GeoPositionStatus.Initializing:
+                case GeoPositionStatus.Ready:
                     text = "位置服务已启用并且已准备就绪!";
                     if (GetStatus != null)
                     {
@@ -119,10 +119,12 @@ namespace AppMarket.Helpers
             if (e.Error == null)
             {
                 JObject jsonMap = JObject.Parse(e.Result);
-                // City and region are read by fixed position: the first result's fourth and fifth
-                // address components.
-                string cityName = (string)jsonMap["results"][0]["address_components"][3]["short_name"];
-                string region = (string)jsonMap["results"][0]["address_components"][4]["short_name"];
+                // City and region are the first result's address components typed locality and
+                // administrative_area_level_1; with no result nothing is raised.
+                JToken address = jsonMap["results"].First;
+                if (address == null) return;
+                string cityName = (string)address["address_components"].FirstOrDefault(c => c["types"].Any(t => (string)t == "locality"))?["short_name"];
+                string region = (string)address["address_components"].FirstOrDefault(c => c["types"].Any(t => (string)t == "administrative_area_level_1"))?["short_name"];
                 LocationInfo locationInfo = new LocationInfo { City = cityName, Region = region };
                 if (GetCityName != null)
                 {

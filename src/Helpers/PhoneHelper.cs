@@ -76,14 +76,13 @@ namespace AppMarket.Helpers
         /// <returns>网络是否可用</returns>
         public static bool IsNetworkAvailable()
         {
-            // True only when a network is available and either WiFi is enabled or both cellular
-            // data and data roaming are enabled; cellular data without roaming counts as
-            // unavailable.
+            // True only when a network is available and either WiFi or cellular data is enabled;
+            // the data roaming setting matters only abroad, where no network is then available.
             if (DeviceNetworkInformation.IsNetworkAvailable)
             {
                 if (DeviceNetworkInformation.IsWiFiEnabled)
                     return true;
-                else if (DeviceNetworkInformation.IsCellularDataEnabled && DeviceNetworkInformation.IsCellularDataRoamingEnabled)
+                else if (DeviceNetworkInformation.IsCellularDataEnabled)
                     return true;
                 else
                     return false;

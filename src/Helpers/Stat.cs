@@ -202,18 +202,35 @@ namespace AppMarket.Helpers
                 HttpWebRequest clickrequest = WebRequest.CreateHttp(url);
                 clickrequest.Method = "POST";
                 clickrequest.ContentType = "application/x-www-form-urlencoded";
-                // The write happens in the callback, but the file is deleted and the next upload
-                // started without waiting for it, and the response is never requested.
+                // The write happens in the callback, and then the response is asked for, which
+                // completes the post; the file is deleted and the next upload started without
+                // waiting for it.
                 clickrequest.BeginGetRequestStream((arr) =>
                 {
-                    if (arr.IsCompleted)
+                    try
                     {
-                        HttpWebRequest request = arr.AsyncState as HttpWebRequest;
+                        if (arr.IsCompleted)
+                        {
+                            HttpWebRequest request = arr.AsyncState as HttpWebRequest;
 
-                        Stream os = request.EndGetRequestStream(arr);
-                        os.Write(byBuf, 0, byBuf.Length);
-                        os.Flush();
-                        os.Close();
+                            Stream os = request.EndGetRequestStream(arr);
+                            os.Write(byBuf, 0, byBuf.Length);
+                            os.Flush();
+                            os.Close();
+                            request.BeginGetResponse((ar) =>
+                            {
+                                try
+                                {
+                                    request.EndGetResponse(ar).Close();
+                                }
+                                catch (Exception)
+                                {
+                                }
+                            }, null);
+                        }
+                    }
+                    catch (Exception)
+                    {
                     }
                 }, clickrequest);
                 // The file is deleted whether or not the upload succeeded.
