@@ -13,6 +13,9 @@ namespace AppMarket.Views
 {
     public partial class AboutPage : PhoneApplicationPage
     {
+        // set while the slide-out of a back press plays
+        private bool m_bLeaving = false;
+
         public AboutPage()
         {
             InitializeComponent();
@@ -112,8 +115,13 @@ namespace AppMarket.Views
         {
             base.OnBackKeyPress(e);
             // Cancels the default back navigation so the slide-out can play first; GoBack runs
-            // only after it completes.
+            // only after it completes, once for presses made while it plays.
             e.Cancel = true;
+            if (m_bLeaving)
+            {
+                return;
+            }
+            m_bLeaving = true;
             TransitionElement trans = new Microsoft.Phone.Controls.SlideTransition() { Mode = Microsoft.Phone.Controls.SlideTransitionMode.SlideLeftFadeOut };
             var t = trans.GetTransition(this);
             t.Completed += (s1, e1) =>
@@ -126,7 +134,7 @@ namespace AppMarket.Views
                     t = null;
                     trans = null;
                 }
-                
+                m_bLeaving = false;
             };
             t.Begin();
         }

@@ -47,6 +47,7 @@ namespace AppMarket.Views
             
             if (App.IsNetEnable)
             {
+                ErrorBlock.Visibility = Visibility.Collapsed;
                 ShowResourceInfo();
             }
             else

@@ -41,6 +41,12 @@ namespace AppMarket.Views
             // The back press is cancelled so the exit animation can play. Navigation back happens
             // in its Completed handler.
             e.Cancel = true; //在播放动画之前，必须取消默认行为
+            // A press made while the exit animation plays adds nothing: one Completed leaves.
+            if (m_bLeaving)
+            {
+                return;
+            }
+            m_bLeaving = true;
             Storyboard sb = Resources["ImgOutAnimation"] as Storyboard;
             sb.Begin();
             sb.Completed += new EventHandler((object s1, EventArgs e1) =>
@@ -110,7 +116,9 @@ namespace AppMarket.Views
             }
             else
             {
-                if (NavigationContext.QueryString.ContainsKey("ImageURIStr"))
+                // A page that comes back with its instance (NavigationMode.Back) keeps its image and
+                // handlers.
+                if (NavigationContext.QueryString.ContainsKey("ImageURIStr") && e.NavigationMode != NavigationMode.Back)
                 {
                     ImageURIStr = NavigationContext.QueryString["ImageURIStr"];
                     Uri uri = new Uri(ImageURIStr.ToString());
@@ -197,6 +205,7 @@ namespace AppMarket.Views
         #region 垃圾资源清理
 
         private bool disposed = false;
+        private bool m_bLeaving = false;
         ~ImageView()
         {
             Dispose(false);

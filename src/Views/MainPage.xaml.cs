@@ -144,9 +144,6 @@ namespace AppMarket.Views
                 startPopup.IsOpen = true;
 
             }
-            // Initialize has already subscribed this handler, so it is attached twice and each
-            // selection runs it twice.
-            panorama.SelectionChanged += new EventHandler<SelectionChangedEventArgs>(panorama_SelectionChanged);
         }
 
         #region 加载语评信息

@@ -80,7 +80,8 @@ namespace AppMarket.Views
                 // what OnNavigatedTo reads back when the instance was not preserved.
                 if (isFromMain)
                 {
-                    State["HeaderData"] = item;
+                    // The search page's data when it gave it, else the static item.
+                    State["HeaderData"] = shoufadata ?? item;
                 }
                 else
                 {
@@ -237,9 +238,8 @@ namespace AppMarket.Views
                 }
                 else
                 {
-                    // On this path only the search-page data is used, so arriving with just the
-                    // static item shows no summary card or description.
-                    sf = shoufadata;
+                    // The search-page data when given, else the static item.
+                    sf = shoufadata ?? item;
                 }
                 #endregion
                 if (sf != null)

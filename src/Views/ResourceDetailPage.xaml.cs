@@ -138,8 +138,13 @@ namespace AppMarket.Views
         {
         }
 
+        // The back navigation this page started is done: it lets go of the frame's events.
         private void NavigationService_Navigated(object sender, NavigationEventArgs e)
         {
+            NavigationService.FragmentNavigation -= new FragmentNavigationEventHandler(NavigationService_FragmentNavigation);
+            NavigationService.JournalEntryRemoved -= new EventHandler<System.Windows.Navigation.JournalEntryRemovedEventArgs>(NavigationService_JournalEntryRemoved);
+            NavigationService.Navigating -= new NavigatingCancelEventHandler(NavigationService_Navigating);
+            NavigationService.Navigated -= new NavigatedEventHandler(NavigationService_Navigated);
         }
         /// <summary>
         /// Child controls are released only when this page is left by Back. Forward navigation
@@ -551,6 +556,8 @@ namespace AppMarket.Views
             {
                 HideLoginPanel();
                 e.Cancel = true;
+                // The panel is closed already: BackKeyPress would take the page back.
+                return;
             }
             base.OnBackKeyPress(e);
             
@@ -612,9 +619,8 @@ namespace AppMarket.Views
                 DetailInfo info = new DetailInfo();
                 info.strInfo = strData;
                 info.strLocale = m_strLocale;
-                // The raw text is cached before parsing, so a response that fails to deserialize
-                // is still stored, and a later visit with that guid reads it from the cache and
-                // skips the region fallback.
+                // The raw text is cached before parsing; a response that fails to deserialize is
+                // dropped from the cache below, so a later visit asks again.
                 sm_dictIDToInfo[m_strGuid] = info;
                 var xe = XDocument.Parse(strData);
                 XmlReader xr = xe.CreateReader();
@@ -626,6 +632,7 @@ namespace AppMarket.Views
             }
             catch (System.Exception ex)
             {
+                sm_dictIDToInfo.Remove(m_strGuid);
             }
             
             return bIsResult;

@@ -27,6 +27,11 @@ namespace AppMarket.Views
 
             Loaded += (s1, e1) =>
             {
+                // Loaded comes again when the page is shown again; the images are added once.
+                if (pivot.Items.Count != 0)
+                {
+                    return;
+                }
                 if (sm_Source1 != null)
                 {
                     PivotItem pivot1 = new PivotItem();

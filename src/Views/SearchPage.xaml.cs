@@ -130,7 +130,7 @@ namespace AppMarket.Views
                 if (apps != value)
                 {
                     apps = value;
-                    PropertyChangedNotify("AppInfos");
+                    PropertyChangedNotify("Apps");
                 }
             }
         }
@@ -272,11 +272,11 @@ namespace AppMarket.Views
             }
             string str = "/Views/ResourceDetailPage.xaml?guid=" + info.AId
                                            + "&level=" + info.AverageUserRating
-                                           + "&price=" + info.Offers.Info.DisplayPrice
+                                           + "&price=" + Uri.EscapeDataString(info.Offers.Info.DisplayPrice)
                                            + "&free=" + isfree.ToString();
             StringBuilder stb = new StringBuilder(str);
-            stb.Append("&version=" + info.Version);
-            stb.Append("&appname=" + info.Title);
+            stb.Append("&version=" + Uri.EscapeDataString(info.Version));
+            stb.Append("&appname=" + Uri.EscapeDataString(info.Title));
             NavigationService.Navigate(new Uri(stb.ToString(), UriKind.Relative));
         }
 
@@ -335,14 +335,15 @@ namespace AppMarket.Views
                 arrkey[0] = " "+arrkey[0];
                 Dispatcher.BeginInvoke(() =>
                 {
-                    Keys = new List<string>();
+                    List<string> keys = new List<string>();
                     //加上关键字
                     for (int i = 0; i < arrkey.Length; i++)
                     {
-                        // Items are added after Keys is assigned. List raises no change events, so
-                        // the binding shows what the list holds when it reads it.
-                        Keys.Add(arrkey[i]);
+                        // The list is filled before Keys is assigned, since a List raises no change
+                        // events for the binding.
+                        keys.Add(arrkey[i]);
                     }
+                    Keys = keys;
                 });
             }
             else

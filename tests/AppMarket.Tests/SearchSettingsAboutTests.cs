@@ -69,6 +69,9 @@ namespace AppMarket.Tests
                 Assert.Contains("page /Views/CheckNetwork.xaml", Run(phone, "tap 点击查看网络", "wait 0.5", "screen"));
                 Assert.Contains("[phone] ConnectionSettingsTask WiFi", Run(phone, "tap WiFi"));
                 Assert.Contains("[phone] ConnectionSettingsTask Cellular", Run(phone, "tap 手机网络"));
+                string back = Run(phone, "network on", "away", "back", "wait 1", "screen");
+                Assert.Contains("page /Views/GuessLike.xaml", back);
+                Assert.DoesNotContain("#ErrorBlock", back); // the list shows without the error
             }
         }
 

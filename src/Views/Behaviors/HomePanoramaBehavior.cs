@@ -39,6 +39,8 @@ namespace AppMarket.Views.Behaviors
 		/// </summary>
 		protected override void OnDetaching()
 		{
+			this.AssociatedObject.SelectionChanged -= AssociatedObject_SelectionChanged;
+			this.AssociatedObject.Loaded -= new RoutedEventHandler(AssociatedObject_Loaded);
 			base.OnDetaching();
 		}
 

@@ -221,7 +221,8 @@ namespace AppMarket.Views.UserControls
                 Canvas c = item as Canvas;
                 if (c != null)
                 {
-                    tmp= VisualTreeHelper.GetChild(c, 0) as Image;
+                    // The image is the canvas's last child, added once it has downloaded.
+                    tmp= c.Children.OfType<Image>().FirstOrDefault();
                     if(tmp!=null)
                     {
                         var ss= tmp.Source;
@@ -253,7 +254,7 @@ namespace AppMarket.Views.UserControls
                 Canvas c = item as Canvas;
                 if (c != null)
                 {
-                    tmp = VisualTreeHelper.GetChild(c, 0) as Image;
+                    tmp = c.Children.OfType<Image>().FirstOrDefault();
                     if (tmp != null)
                     {
                         var ss = tmp.Source;
