@@ -84,12 +84,12 @@ namespace AppMarket
             if (ThemeSettings.IsDay() == "Day")
             {
                 bindBar.ForegroundColor = ColorDef.CurBrushInDay.Color;
-                bindBar.BackgroundColor = Color.FromArgb(255, 235, 235, 235);
+                bindBar.BackgroundColor = ColorDef.AppBarBackColorInDay;
             }
             else
             {
                 bindBar.ForegroundColor = ColorDef.CurBrushInNight.Color;
-                bindBar.BackgroundColor = Color.FromArgb(255, 18, 18, 18);
+                bindBar.BackgroundColor = ColorDef.AppBarBackColorInNight;
             }
             #endregion
 
@@ -107,15 +107,15 @@ namespace AppMarket
             };
 
             // 创建一个夜间模式按钮
-            BindableApplicationBarMenuItem passwordChanMenu = new BindableApplicationBarMenuItem();
+            BindableApplicationBarMenuItem themeMenu = new BindableApplicationBarMenuItem();
             // If IsDay returns neither "Day" nor "Night", the theme item is left without text.
             if (ThemeSettings.IsDay() == "Day")
             {
-                passwordChanMenu.Text = "夜间模式";
+                themeMenu.Text = "夜间模式";
             }
             else if (ThemeSettings.IsDay() == "Night")
             {
-                passwordChanMenu.Text = "日间模式";
+                themeMenu.Text = "日间模式";
             }
 
             // 创建一个更新按钮
@@ -137,12 +137,12 @@ namespace AppMarket
             // index 2 must be the day/night item.
             bindBar.MenuItems.Add(btnSearch);
             bindBar.MenuItems.Add(setMenu);
-            bindBar.MenuItems.Add(passwordChanMenu);
+            bindBar.MenuItems.Add(themeMenu);
             bindBar.MenuItems.Add(updateMenu);
             Bindable.SetApplicationBar(page, bindBar);
 
             // 给按钮绑定命令
-            SetMenuItemCommand(action, passwordChanMenu);
+            SetMenuItemCommand(action, themeMenu);
 
             // 用以调用搜索界面
             SetMenuItemCommand(obj =>
@@ -221,16 +221,16 @@ namespace AppMarket
                 this.bar.BackgroundColor = ColorDef.AppBarBackColorInDay;
 
                 // Assumes the bar has a third menu item that is the day/night toggle.
-                ApplicationBarMenuItem passwordChanMenu = this.bar.MenuItems[2] as ApplicationBarMenuItem;
-                passwordChanMenu.Text = "夜间模式";
+                ApplicationBarMenuItem themeMenu = this.bar.MenuItems[2] as ApplicationBarMenuItem;
+                themeMenu.Text = "夜间模式";
             }
             else
             {
                 this.bar.ForegroundColor = ColorDef.AppBarForeColorInNight;
                 this.bar.BackgroundColor = ColorDef.AppBarBackColorInNight;
 
-                ApplicationBarMenuItem passwordChanMenu = this.bar.MenuItems[2] as ApplicationBarMenuItem;
-                passwordChanMenu.Text = "日间模式";
+                ApplicationBarMenuItem themeMenu = this.bar.MenuItems[2] as ApplicationBarMenuItem;
+                themeMenu.Text = "日间模式";
             }
             #endregion
         }

@@ -82,22 +82,22 @@ namespace AppMarket
         {
             get
             {
-                Color color1;
+                Color textColor;
 
                 if (color == 0)
                 {
-                    color1 = Colors.Gray;
+                    textColor = Colors.Gray;
                 }
                 else if (color == 2)
                 {
-                    color1 = Colors.Red;
+                    textColor = Colors.Red;
                 }
                 else
                 {
-                    color1 = Colors.White;
+                    textColor = Colors.White;
                 }
 
-                return color1.ToString();
+                return textColor.ToString();
             }
         }
         public string  TextTitle

@@ -123,30 +123,30 @@ namespace AppMarket
 
                 Storyboard story = new Storyboard();
 
-                DoubleAnimation ani1 = new DoubleAnimation();
-                DoubleAnimation ani2 = new DoubleAnimation();
+                DoubleAnimation xAnimation = new DoubleAnimation();
+                DoubleAnimation yAnimation = new DoubleAnimation();
 
-                ani1.From = 0;
-                ani1.To   = 1;
+                xAnimation.From = 0;
+                xAnimation.To   = 1;
 
-                ani2.From = 0;
-                ani2.To = 1;
+                yAnimation.From = 0;
+                yAnimation.To = 1;
 
-                ani1.Duration = new Duration(TimeSpan.FromMilliseconds(400));
-                ani2.Duration = new Duration(TimeSpan.FromMilliseconds(400));
+                xAnimation.Duration = new Duration(TimeSpan.FromMilliseconds(400));
+                yAnimation.Duration = new Duration(TimeSpan.FromMilliseconds(400));
 
                 // Relies on InitLayout having set a TransformGroup whose first child is a
                 // ScaleTransform; calling this earlier makes the cast fail.
                 ScaleTransform tScale = (ScaleTransform)((TransformGroup)m_text.RenderTransform).Children[0];
 
-                Storyboard.SetTarget(ani1, tScale);
-                Storyboard.SetTarget(ani2, tScale);
+                Storyboard.SetTarget(xAnimation, tScale);
+                Storyboard.SetTarget(yAnimation, tScale);
 
-                Storyboard.SetTargetProperty(ani1, new PropertyPath(ScaleTransform.ScaleXProperty));
-                Storyboard.SetTargetProperty(ani2, new PropertyPath(ScaleTransform.ScaleYProperty));
+                Storyboard.SetTargetProperty(xAnimation, new PropertyPath(ScaleTransform.ScaleXProperty));
+                Storyboard.SetTargetProperty(yAnimation, new PropertyPath(ScaleTransform.ScaleYProperty));
 
-                story.Children.Add(ani1);
-                story.Children.Add(ani2);
+                story.Children.Add(xAnimation);
+                story.Children.Add(yAnimation);
 
                 // Both scales grow from 0 to 1 over 400 ms, so the message pops in from its
                 // origin.
@@ -230,7 +230,7 @@ namespace AppMarket
         /// Returns null when the cached file is missing or unreadable; with bDown set, a download
         /// is then started so a later completion callback can fill the icon in.
         /// </summary>
-        private BitmapImage GetImageSource(int strId, string strImage, bool bDown)
+        private BitmapImage GetImageSource(int nId, string strImage, bool bDown)
         {
             BitmapImage image = new BitmapImage();
             IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication();
@@ -336,7 +336,7 @@ namespace AppMarket
         }
 
         #region Request Callback Function
-        public void OnRequestError( string strVersion, int strCategoryID, Exception e )
+        public void OnRequestError( string strVersion, int nCategoryID, Exception e )
         {
             Dispatcher.BeginInvoke
             (
@@ -347,7 +347,7 @@ namespace AppMarket
             );
         }
 
-        public void OnRequestCompleted(string strVersion, int strCategoryID, CategoryItem[] items)
+        public void OnRequestCompleted(string strVersion, int nCategoryID, CategoryItem[] items)
         {       
             Dispatcher.BeginInvoke
             (

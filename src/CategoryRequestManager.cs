@@ -10,6 +10,7 @@ using System.IO.IsolatedStorage;
 using System.IO;
 using Newtonsoft.Json;
 using AppMarket.Helpers;
+using AppMarket.Views.UserControls;
 
 
 
@@ -107,10 +108,10 @@ namespace AppMarket
                                 {
                                     items[0] = response.items[0];
                                     items[1] = response.items[1];
-                                    items[2] = new CategoryItem { name = "专题", id = 444, icon = "/Images/subjectpng.png", search = "444" };
+                                    items[2] = new CategoryItem { name = "专题", id = (int)ImageListControl.CategoryImage.subject, icon = "/Images/subjectpng.png", search = "444" };
                                     items[3] = response.items[3];
                                     items[4] = response.items[2];
-                                    items[5] = new CategoryItem { name = "首发", id = 666, icon = "/Images/newesttilepng.png", search = "666" };
+                                    items[5] = new CategoryItem { name = "首发", id = (int)ImageListControl.CategoryImage.shoufa, icon = "/Images/newesttilepng.png", search = "666" };
                                     response.items = items;
                                 }
                                 Helper.ObjectToJsonStream(response, writeFile);
@@ -139,9 +140,9 @@ namespace AppMarket
             CategoryRequestInfo requestInfo = null;
             lock (m_objLock)
             {
-                foreach (var name in m_mapRequestToInfo)
+                foreach (var pair in m_mapRequestToInfo)
                 {
-                    var req = name.Value;
+                    var req = pair.Value;
                     if (req.nState == 0)
                     {
                         req.nState = 1;

@@ -96,21 +96,21 @@ namespace AppMarket
                 info.m_enum = m_curEnum == RequestEnum.RequestEnum_Loading ? RequestEnum.RequestEnum_Unkown : m_curEnum;
             }
 
-            SubCategoryInfo info2 = null;
-            if (!m_mapCateToSubInfo.TryGetValue(nid, out info2))
+            SubCategoryInfo newInfo = null;
+            if (!m_mapCateToSubInfo.TryGetValue(nid, out newInfo))
             {
-                info2 = new SubCategoryInfo();
-                info2.m_categoryList = new CategoryList();
-                info2.m_categoryList.OnClickEvent += new CategoryList.ClickEventHandler(CategoryList_OnClickEvent);
-                info2.m_nCategoryID = nid;
-                m_mapCateToSubInfo[nid] = info2;
+                newInfo = new SubCategoryInfo();
+                newInfo.m_categoryList = new CategoryList();
+                newInfo.m_categoryList.OnClickEvent += new CategoryList.ClickEventHandler(CategoryList_OnClickEvent);
+                newInfo.m_nCategoryID = nid;
+                m_mapCateToSubInfo[nid] = newInfo;
             }
 
             m_nCategoryID = nid;
-            m_curCategoryList = info2.m_categoryList;
+            m_curCategoryList = newInfo.m_categoryList;
             // Must be taken from the cache before SetState below, which reads m_curEnum's
             // replacement and the list's visibility.
-            m_curEnum = info2.m_enum;
+            m_curEnum = newInfo.m_enum;
 
              //设置标题
              m_titleText.Text = strTitle;
@@ -190,7 +190,7 @@ namespace AppMarket
         #endregion
         #endregion
 
-        #region Pirevate Funciton
+        #region Private Function
         /// <summary>
         /// 下载之前的分类图标
         /// </summary>
@@ -199,9 +199,9 @@ namespace AppMarket
         private void CategoryPage_OnDownloadCompleted(object sender, IconDownloadCategoryCompleteEventArgs e)
         {
             //从所有数据里面查找函数   低效算法
-            foreach (var categoryList in m_mapCateToSubInfo)
+            foreach (var pair in m_mapCateToSubInfo)
             {
-                categoryList.Value.m_categoryList.ResetItemImage((int)e.uid);
+                pair.Value.m_categoryList.ResetItemImage((int)e.uid);
             }
         }
 

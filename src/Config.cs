@@ -78,9 +78,9 @@ namespace AppMarket
             {
                 // 2.如果存在保存配置信息的文件，就读取
                 IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication();
-                using IsolatedStorageFileStream m_nstream = file.OpenFile("ConfigInfo", FileMode.Open);
-                m_ConfigInfo = Helper.FromJsonTo<ConfigInfo>(m_nstream);
-                m_nstream.Close();
+                using IsolatedStorageFileStream stream = file.OpenFile("ConfigInfo", FileMode.Open);
+                m_ConfigInfo = Helper.FromJsonTo<ConfigInfo>(stream);
+                stream.Close();
             }
             catch (Exception exp)
             { }
@@ -203,10 +203,10 @@ namespace AppMarket
             if (m_strSystem == "")
             {
                 OperatingSystem os = System.Environment.OSVersion;
-                Version versoin = os.Version;
+                Version version = os.Version;
 
-                m_strSystem = FillString(Convert.ToString(versoin.Major), 4) + ".";
-                m_strSystem += FillString(Convert.ToString(versoin.Minor), 4);
+                m_strSystem = FillString(Convert.ToString(version.Major), 4) + ".";
+                m_strSystem += FillString(Convert.ToString(version.Minor), 4);
             }
 
             return m_strSystem;

@@ -32,9 +32,9 @@ namespace AppMarket
                     IsolatedStorageFileStream file = userStore.OpenFile("crash.dat", FileMode.Open);
                     // The buffer is sized now, but the bytes are read only once the request stream
                     // opens; the file stays open until then.
-                    byte[] strData = new byte[file.Length];
+                    byte[] data = new byte[file.Length];
                     string strRequest = "http://api.appstore.example/myapp/api.php?optype=5&version=" + Config.Instance().GetVersion();
-                    HttpWebRequest pRequest = (HttpWebRequest)(WebRequest.CreateHttp(new Uri(strRequest)));
+                    HttpWebRequest pRequest = WebRequest.CreateHttp(new Uri(strRequest));
                     pRequest.Method = "POST";
                     pRequest.ContentType = "application/x-www-form-urlencoded";
                     pRequest.BeginGetRequestStream((ar) =>
@@ -42,16 +42,16 @@ namespace AppMarket
                         try
                         {
                             Stream postData = pRequest.EndGetRequestStream(ar);
-                            file.Read(strData, 0, strData.Length);
+                            file.Read(data, 0, data.Length);
                             file.Close();
-                            postData.Write(strData, 0, strData.Length);
+                            postData.Write(data, 0, data.Length);
                             postData.Flush();
                             postData.Close();
                             pRequest.BeginGetResponse(new AsyncCallback((arr) =>
                             {
                                 try
                                 {
-                                    HttpWebResponse response = (HttpWebResponse)pRequest.EndGetResponse(arr);
+                                    pRequest.EndGetResponse(arr);
                                     userStore.DeleteFile("crash.dat");
                                 }
                                 catch (System.Exception ex)
@@ -94,8 +94,8 @@ namespace AppMarket
                     userStore.DeleteFile("crash.dat");
                 }
                 IsolatedStorageFileStream file = userStore.OpenFile("crash.dat", FileMode.Create);
-                byte[] strData = Encoding.UTF8.GetBytes(strCrash);
-                file.Write(strData, 0, strData.Length);
+                byte[] data = Encoding.UTF8.GetBytes(strCrash);
+                file.Write(data, 0, data.Length);
                 file.Flush();
                 file.Close();
             }

@@ -45,11 +45,11 @@ namespace AppMarket
         public void Init(PhoneApplicationPage page)
         {
             m_page = page;
-            Loaded += new RoutedEventHandler(AppCategory_Loaded);
+            Loaded += new RoutedEventHandler(GameCategory_Loaded);
             InitCategoryPage();
         }
 
-        private void AppCategory_Loaded(object sender, RoutedEventArgs e)
+        private void GameCategory_Loaded(object sender, RoutedEventArgs e)
         {
         }
 
@@ -274,7 +274,7 @@ namespace AppMarket
                 BitmapImage image = new BitmapImage(itemData.IconUri);
                 // Stores the chosen category icon in shared slot 1 for ImageListControl to use
                 // elsewhere.
-                ImageListControl.RandomImageDic[1] = image;
+                ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.game] = image;
             }
         }
 

@@ -40,7 +40,7 @@ namespace AppMarket
 
         public static T FromJsonTo<T>(Stream stream)
         {
-            T result=default(T); ;
+            T result=default(T);
             try
             {
                 DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(T));
@@ -98,7 +98,7 @@ namespace AppMarket
         {
             try
             {
-                HttpWebRequest webRequest = (HttpWebRequest)WebRequest.CreateHttp(strURL);
+                HttpWebRequest webRequest = WebRequest.CreateHttp(strURL);
                 webRequest.BeginGetResponse(ar =>
                 {
                     try
@@ -191,7 +191,7 @@ namespace AppMarket
 
         public static void CommitRequest<T>(string strURL, IRequestCallback rCallback)
         {
-            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.CreateHttp(strURL);
+            HttpWebRequest request = WebRequest.CreateHttp(strURL);
             request.Method = "GET";
 
             request.BeginGetResponse(iarr =>

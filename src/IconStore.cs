@@ -195,7 +195,7 @@ namespace AppMarket
                     try
                     {
                         BitmapImage image;
-                        if (LoadImageFormStream(stream, out image))
+                        if (LoadImageFromStream(stream, out image))
                         {
                             lock (m_objIDToImage)
                             {
@@ -228,7 +228,7 @@ namespace AppMarket
             m_Dispatcher.BeginInvoke(delegate()
             {
                 BitmapImage image;
-                if (LoadImageFormFile(strFileName, out image))
+                if (LoadImageFromFile(strFileName, out image))
                 {
                     // Not locked. This map is only touched from the UI thread, both here and in
                     // GetCategoryIcon.
@@ -269,9 +269,8 @@ namespace AppMarket
                         string strFileName = "image/" + info.m_strFileName;
                         IsolatedStorageFile iSoFile = IsolatedStorageFile.GetUserStoreForApplication();
 
-                        // Remote address for the icon. Despite the variable name, this is a URL,
-                        // not a local path.
-                        string strLocalFilePath = "http://catalog-img.example/myapp/softimg/" + info.m_strFileName;
+                        // Remote address for the icon.
+                        string strURL = "http://catalog-img.example/myapp/softimg/" + info.m_strFileName;
 
                         if (iSoFile.FileExists(strFileName))
                         {
@@ -283,7 +282,7 @@ namespace AppMarket
                                 BitmapImage image;
                                 try
                                 {
-                                    if (LoadImageFormStream(stream, out image))
+                                    if (LoadImageFromStream(stream, out image))
                                     {
                                         lock (m_objIDToImage)
                                         {
@@ -304,7 +303,7 @@ namespace AppMarket
                             {
                                 DownloadInfo downloadInfo = new DownloadInfo();
                                 downloadInfo.strFileName = strFileName;
-                                downloadInfo.strURL = strLocalFilePath;
+                                downloadInfo.strURL = strURL;
                                 downloadInfo.objCallback = new DownIconCallback(info.m_strGuid, strFileName);
 
                                 m_listDownload.Add(downloadInfo);
@@ -340,10 +339,10 @@ namespace AppMarket
                 }
             }
 
-            Boolean ab;
+            Boolean bQueued;
             // m_IDToDown is accessed without a lock, so callers are expected to be on one thread
             // (the UI thread).
-            if (!m_IDToDown.TryGetValue(strGuid, out ab))
+            if (!m_IDToDown.TryGetValue(strGuid, out bQueued))
             {
                 m_IDToDown[strGuid] = true;
 
@@ -369,13 +368,13 @@ namespace AppMarket
             {
                 return bitmapImage;
             }
-            Boolean ab;
+            Boolean bQueued;
             string strFilePath = "category_image/" + strIcon;
-            if (!m_CategoryIDToDown.TryGetValue(uID, out ab))
+            if (!m_CategoryIDToDown.TryGetValue(uID, out bQueued))
             {
-                // LoadImageFormFile deletes a file that decodes to zero size, so the download
+                // LoadImageFromFile deletes a file that decodes to zero size, so the download
                 // below writes a fresh copy.
-                if (LoadImageFormFile(strFilePath, out bitmapImage))
+                if (LoadImageFromFile(strFilePath, out bitmapImage))
                 {
                     m_CategoryIDToImage[uID] = bitmapImage;
                     return bitmapImage;
@@ -383,12 +382,12 @@ namespace AppMarket
                 m_CategoryIDToDown[uID] = true;
                 IsolatedStorageFile iSoFile = IsolatedStorageFile.GetUserStoreForApplication();
 
-                string strLocalFilePath = "http://catalog.example/myapp/cateimg/" + strIcon;
+                string strURL = "http://catalog.example/myapp/cateimg/" + strIcon;
                 lock (m_objLock)
                 {
                     DownloadInfo downloadInfo = new DownloadInfo();
                     downloadInfo.strFileName = strFilePath;
-                    downloadInfo.strURL = strLocalFilePath;
+                    downloadInfo.strURL = strURL;
                     downloadInfo.objCallback = new DownCategoryIconCallback(uID, strFilePath);
 
                     m_listDownload.Add(downloadInfo);
@@ -425,7 +424,7 @@ namespace AppMarket
             return memoryStream;
         }
 
-        private Boolean LoadImageFormStream(Stream stream, out BitmapImage image)
+        private Boolean LoadImageFromStream(Stream stream, out BitmapImage image)
         {
             Boolean bRet = false;
             image = null;
@@ -452,7 +451,7 @@ namespace AppMarket
         /// Returns true only for a decodable image with non-zero size. A zero-sized file is deleted
         /// so it can be downloaded again.
         /// </summary>
-        private Boolean LoadImageFormFile(string strFilePath, out BitmapImage image)
+        private Boolean LoadImageFromFile(string strFilePath, out BitmapImage image)
         {
             Boolean bRet = false;
             image = null;

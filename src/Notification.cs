@@ -20,7 +20,7 @@ namespace AppMarket
 
     public class Notification : IRequestCallback
     {
-        private const string uri = "{F7DA525E-6981-473C-BDF8-EA214695F096}";
+        private const string ChannelName = "{F7DA525E-6981-473C-BDF8-EA214695F096}";
         private const string m_URL = "http://notify.example/myapp/notification.php?uid=";
 
         private Notification()
@@ -31,14 +31,14 @@ namespace AppMarket
         public void NotificationThread()
         {
             System.Threading.Thread.Sleep(3000);
-            m_httpChannel = HttpNotificationChannel.Find(uri);
+            m_httpChannel = HttpNotificationChannel.Find(ChannelName);
             if (m_httpChannel != null)
             {
                 m_httpChannel.Close();
                 m_httpChannel.Dispose();
             }
 
-            m_httpChannel = new HttpNotificationChannel(uri, "NotificationService");
+            m_httpChannel = new HttpNotificationChannel(ChannelName, "NotificationService");
             m_httpChannel.ChannelUriUpdated += new EventHandler<NotificationChannelUriEventArgs>(HttpChannel_ChannelUriUpdated);
             m_httpChannel.ErrorOccurred += new EventHandler<NotificationChannelErrorEventArgs>(HttpChannel_ErrorOccurred);
             m_httpChannel.Open();

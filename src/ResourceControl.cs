@@ -216,7 +216,6 @@ namespace AppMarket
                 m_bRequestError = false;
             }
 
-            ResourceRequest req = new ResourceRequest();
             lock (m_objLock)
             {
                 // free is 0 when all items are shown and 1 otherwise; the index advances by the

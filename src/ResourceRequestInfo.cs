@@ -33,7 +33,7 @@ namespace AppMarket
         public bool bCache;
 
         private bool bFired = false;
-        private string m_strRequestURL;
+        private string m_strQuery;
         private string m_strCacheFile;
 
         public Dictionary<ulong, bool> setExistsID;
@@ -74,7 +74,7 @@ namespace AppMarket
                     if (list.Count == 0 && response.resourceinfo.GetLength(0) != 0) {
                         list.Add(response.resourceinfo[0]);
                     }
-                    response.resourceinfo = list.ToArray() as ResourceInfo[];
+                    response.resourceinfo = list.ToArray();
                 }
                 Callback.OnRequestCompleted( uRequestID,response );
             }
@@ -174,21 +174,21 @@ namespace AppMarket
         private void RequestResource(ResourceResponse response)
         {
             // search and system values are appended without URL encoding.
-            m_strRequestURL =  "?version=" + strVersion;
-            m_strRequestURL += "&optype=" + Convert.ToString(nOptType);
-            m_strRequestURL += "&type=" + Convert.ToString(nType);
-            m_strRequestURL += "&free=" + Convert.ToString(nFree);
-            m_strRequestURL += "&index=" + Convert.ToString(nIndex);
-            m_strRequestURL += "&count=" + Convert.ToString(nCount);
-            m_strRequestURL += "&search=" + strSearch;
-            m_strRequestURL += "&system=" + strSystem;
-            m_strRequestURL += "&chinese=" + Convert.ToString(nChinese);
-            m_strRequestURL += "&original=" + Convert.ToString(nOriginal);
-            m_strRequestURL += "&app=" + Convert.ToString(nApp);
-            m_strRequestURL += "&game=" + Convert.ToString(nGame);
+            m_strQuery =  "?version=" + strVersion;
+            m_strQuery += "&optype=" + Convert.ToString(nOptType);
+            m_strQuery += "&type=" + Convert.ToString(nType);
+            m_strQuery += "&free=" + Convert.ToString(nFree);
+            m_strQuery += "&index=" + Convert.ToString(nIndex);
+            m_strQuery += "&count=" + Convert.ToString(nCount);
+            m_strQuery += "&search=" + strSearch;
+            m_strQuery += "&system=" + strSystem;
+            m_strQuery += "&chinese=" + Convert.ToString(nChinese);
+            m_strQuery += "&original=" + Convert.ToString(nOriginal);
+            m_strQuery += "&app=" + Convert.ToString(nApp);
+            m_strQuery += "&game=" + Convert.ToString(nGame);
 
             string strRequestUrl 
-                = "http://market.example/myapp/api_getresource_30.php" + m_strRequestURL + "&update=";
+                = "http://market.example/myapp/api_getresource_30.php" + m_strQuery + "&update=";
             // The cached reply's update value goes to the server, so it can tell how fresh the
             // client copy is. It is empty when there is no cache.
             if (response != null) {

@@ -153,7 +153,7 @@ namespace AppMarket
                 marketplaceDetailTask.Show();
                 {
 
-                    string strID = m_StatHeader + "cladd" + System.Convert.ToString(e.AppID);
+                    string strID = m_StatHeader + "cladd" + e.AppID;
                     StatReport.Instance().StatClick(strID);
                 }
             }
@@ -188,8 +188,7 @@ namespace AppMarket
                        
 
 
-                       string  strappid = e.ItemData.m_strAppID;
-                       string url = "/Views/NewestAppPageView.xaml?biaoshi=true&id=" + strappid;
+                       string url = "/Views/NewestAppPageView.xaml?biaoshi=true&id=" + e.ItemData.m_strAppID;
 
                        m_PhoneAppPage.NavigationService.Navigate(new Uri(url, UriKind.Relative));
 
@@ -397,8 +396,7 @@ namespace AppMarket
         void AppList_OnUpdateResource(object sender, EventArgs e)
         {
             m_appList.SetMoreState(true);
-            int offset = 0;
-            offset = m_curResResponse.index + m_curResResponse.resourceinfo.Length;
+            int offset = m_curResResponse.index + m_curResResponse.resourceinfo.Length;
             m_curRequestParam.uRequestID = ResourceRequestManager.GetInstance().RequestResource(m_bCache,
                 "2.0", 1, offset, 10, m_curRequestParam, m_setExistsID, this);
 
@@ -600,7 +598,7 @@ namespace AppMarket
                 ResourceInfo info = resourceInfo[i];
                 ResourceViewItemData data = new ResourceViewItemData(m_bOffset);
                 data.m_applicationName = info.name;
-                data.m_uResourceID = (ulong)info.id;
+                data.m_uResourceID = info.id;
                 data.m_strPublisher = info.publisher;
                 data.m_strVersion = info.version;
                 data.m_strFileSize = info.size;
@@ -672,7 +670,7 @@ namespace AppMarket
                 ResourceInfo info = resourceInfo[i];
                 ResourceViewItemData data = new ResourceViewItemData(m_bOffset);
                 data.m_applicationName = info.name;
-                data.m_uResourceID = (ulong)info.id;
+                data.m_uResourceID = info.id;
                 data.m_strPublisher = info.publisher;
                 data.m_strVersion = info.version;
                 data.m_strFileSize = info.size;
@@ -733,10 +731,10 @@ namespace AppMarket
                 return;
             }
             Random rd = new Random();
-            int i2 = rd.Next(resourceInfo.Length);
+            int index = rd.Next(resourceInfo.Length);
             if (m_strSearch == "60" || m_strSearch == "61")
             {
-                BitmapImage img = new BitmapImage(new Uri("http://img.appstore.example/myapp/softimg/" + resourceInfo[i2].picurl, UriKind.Absolute));
+                BitmapImage img = new BitmapImage(new Uri("http://img.appstore.example/myapp/softimg/" + resourceInfo[index].picurl, UriKind.Absolute));
 
                 // int.Parse is safe here only because m_strSearch was just checked to be "60" or
                 // "61".
@@ -744,9 +742,9 @@ namespace AppMarket
             }
             else if (m_StatHeader == "gl")
             {
-                BitmapImage img = new BitmapImage(new Uri("http://img.appstore.example/myapp/softimg/" + resourceInfo[i2].picurl, UriKind.Absolute));
+                BitmapImage img = new BitmapImage(new Uri("http://img.appstore.example/myapp/softimg/" + resourceInfo[index].picurl, UriKind.Absolute));
 
-                ImageListControl.RandomImageDic[99999998] = img;
+                ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.faves] = img;
             }
 
         }
@@ -873,9 +871,9 @@ namespace AppMarket
                 heightChange.To = 1;
                 widthChange.Duration = TimeSpan.FromMilliseconds(400);
                 heightChange.Duration = TimeSpan.FromMilliseconds(400);
-                ScaleTransform michaelScale = (ScaleTransform)((TransformGroup)m_text.RenderTransform).Children[0];
-                Storyboard.SetTarget(widthChange, michaelScale);
-                Storyboard.SetTarget(heightChange, michaelScale);
+                ScaleTransform scale = (ScaleTransform)((TransformGroup)m_text.RenderTransform).Children[0];
+                Storyboard.SetTarget(widthChange, scale);
+                Storyboard.SetTarget(heightChange, scale);
 
                 Storyboard.SetTargetProperty(widthChange, new PropertyPath(ScaleTransform.ScaleXProperty));
                 Storyboard.SetTargetProperty(heightChange, new PropertyPath(ScaleTransform.ScaleYProperty));

@@ -238,8 +238,7 @@ namespace AppMarket
                     // m_nFree 0 uses the price colour; any other value uses the free colour.
                     if (m_nFree == 0)
                     {
-                        Color color = ColorDef.AppPriceColorBrush.Color;
-                        return color.ToString();
+                        return ColorDef.AppPriceColorBrush.Color.ToString();
                     }
                     else
                     {

@@ -78,11 +78,11 @@ namespace AppMarket
                 
 
 
-                Dictionary<String, int>.Enumerator del = statInfo.m_dictinary.GetEnumerator();
+                Dictionary<String, int>.Enumerator enumerator = statInfo.m_dictinary.GetEnumerator();
 
                 bool bFirst = true;
 
-                while (del.MoveNext())
+                while (enumerator.MoveNext())
                 {
                     if (!bFirst)
                     {
@@ -93,8 +93,8 @@ namespace AppMarket
                         bFirst = false;
                     }
 
-                    String strKey = del.Current.Key;
-                    int value = del.Current.Value;
+                    String strKey = enumerator.Current.Key;
+                    int value = enumerator.Current.Value;
                     // Each count becomes key=value with the key sent unencoded, e.g. {"a":2,"b":5}
                     // gives "a=2&b=5" before ver and uid are appended.
                     string strSubURL = string.Format("{0}={1}", strKey, Convert.ToString(value));

@@ -71,8 +71,7 @@ namespace AppMarket
         {
             get
             {
-                BitmapImage bi = new BitmapImage(new Uri(@"http://images.example/myapp/shoufasubjectimg/" + m_subData.ImageAddress));
-                return bi;
+                return new BitmapImage(new Uri(@"http://images.example/myapp/shoufasubjectimg/" + m_subData.ImageAddress));
             }
         }
         public string Name

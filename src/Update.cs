@@ -26,7 +26,7 @@ namespace AppMarket
     public class Update:IRequestCallback
     {
         private static Update sm_update = new Update();
-        private UpdateInfo m_reqonse;
+        private UpdateInfo m_response;
         private bool m_bHasUpdate;
 
         public static Update Instance()
@@ -67,15 +67,15 @@ namespace AppMarket
         {
             // obj must be the UpdateInfo requested in UpdateThread; any other type throws
             // InvalidCastException.
-            UpdateInfo sonRelation = (UpdateInfo)obj;
+            UpdateInfo updateInfo = (UpdateInfo)obj;
             // Only a successful reply reporting an update is stored; the flag is never reset, so a
             // later reply without update keeps the earlier one.
-            if (sonRelation.errcode == 0 && sonRelation.update != 0)
+            if (updateInfo.errcode == 0 && updateInfo.update != 0)
             {
                 lock (m_obj)
                 {
                     m_bHasUpdate = true;
-                    m_reqonse = sonRelation;
+                    m_response = updateInfo;
                 }
             }
         }
@@ -102,7 +102,7 @@ namespace AppMarket
 
         public UpdateInfo GetUpdateInfo()
         {
-            return this.m_reqonse;
+            return this.m_response;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using AppMarket.Views.UserControls;
 
 namespace AppMarket
 {
@@ -14,26 +15,24 @@ namespace AppMarket
         /// </summary>
         public static Uri GetTileUri(int pivotSelect)
         {
-            Uri uri = new Uri("/AppMarket;component/SecondPage.xaml?id=" + pivotSelect.ToString(), UriKind.RelativeOrAbsolute);
-            return uri;
+            return new Uri("/AppMarket;component/SecondPage.xaml?id=" + pivotSelect.ToString(), UriKind.RelativeOrAbsolute);
         }
         /// <summary>
         /// 444 selects pivot item 1; 666 and any other id select pivot item 0.
         /// </summary>
-        public static Uri GetSubjectPageUri(int id_)
+        public static Uri GetSubjectPageUri(int id)
         {
             int pivotItemSelectIndex = 0;
-            if (id_ == 444)
+            if (id == (int)ImageListControl.CategoryImage.subject)
             {
                 pivotItemSelectIndex = 1;
             }
-            if (id_ == 666)
+            if (id == (int)ImageListControl.CategoryImage.shoufa)
             {
                 pivotItemSelectIndex = 0;
             }
 
-            Uri uri = new Uri("/AppMarket;component/SubjectPage.xaml?pivotItemSelectIndex=" + pivotItemSelectIndex.ToString(), UriKind.RelativeOrAbsolute);
-            return uri;
+            return new Uri("/AppMarket;component/SubjectPage.xaml?pivotItemSelectIndex=" + pivotItemSelectIndex.ToString(), UriKind.RelativeOrAbsolute);
         }
         public static Uri GetGuessPageUri(int ctrlId)
         {

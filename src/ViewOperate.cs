@@ -36,7 +36,7 @@ namespace AppMarket
 
         }
 
-        public static void PinToStart(string title,string image,string backTitle,string backContent,string TitlePanel,string url)
+        public static void PinToStart(string title,string image,string backTitle,string backContent,string backImage,string url)
         {
             IEnumerator<ShellTile> enumerator = ShellTile.ActiveTiles.GetEnumerator();
             ShellTile pintile = null;
@@ -64,7 +64,7 @@ namespace AppMarket
             tiledata.Count = 0;
             tiledata.BackTitle = backTitle;
             tiledata.BackContent = backContent;
-            tiledata.BackBackgroundImage = new Uri(TitlePanel, UriKind.Relative);
+            tiledata.BackBackgroundImage = new Uri(backImage, UriKind.Relative);
 
             ShellTile.Create(new Uri(url, UriKind.Relative), tiledata);
         }
