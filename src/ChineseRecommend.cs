@@ -16,29 +16,6 @@ using Microsoft.Phone.Interop;
 namespace AppMarket
 {
     /// <summary>
-    /// Base for pages hosted by MainPage. The text argument is never stored; only the page
-    /// reference is kept for subclasses.
-    /// </summary>
-    public class PageItem : Canvas
-    {
-        protected MainPage m_mainPage;
-
-        public PageItem(string strText, MainPage mainPage)
-        {
-            m_mainPage = mainPage;
-        }
-
-        public virtual void ShowPage()
-        {
-           
-        }
-
-        public virtual void HidePage()
-        {
-        }
-    }
-
-    /// <summary>
     /// Recommended-apps grid. Init must run before the control is loaded, or the Loaded and
     /// SizeChanged handlers are never attached.
     /// </summary>
