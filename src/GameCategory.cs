@@ -312,7 +312,7 @@ namespace AppMarket
         {
             isNavTo = true;
             // The page always shows category 1.
-            SetCategoryPageItemData(1);
+            SetCategoryPageItemData((int)ImageListControl.CategoryImage.game);
         }
 
         public void HidePage()
