@@ -122,11 +122,11 @@ namespace AppMarket
 
         private void Application_Deactivated(object sender, DeactivatedEventArgs e)
         {
-            // Kept for CacluateStayTime: a tombstoned app comes back with the static start reset.
+            // Kept for CalculateStayTime: a tombstoned app comes back with the static start reset.
             PhoneApplicationService.Current.State["StartTicks"] = m_lStartTicks;
         }
 
-        private long CacluateStayTime()
+        private long CalculateStayTime()
         {
             if (m_lStartTicks == 0)
             {
@@ -137,14 +137,12 @@ namespace AppMarket
 
             // Stay time is now minus tombstoneTicks minus the start, in 100-nanosecond ticks;
             // tombstoneTicks stays 0 in this class.
-            long timeSpan = (DateTime.Now.Ticks - tombstoneTicks) - m_lStartTicks;
-
-            return timeSpan;
+            return (DateTime.Now.Ticks - tombstoneTicks) - m_lStartTicks;
         }
 
         private void Application_Closing(object sender, ClosingEventArgs e)
         {
-            long timeSpan = CacluateStayTime();
+            long timeSpan = CalculateStayTime();
             // Ticks divide by 10,000,000 to give whole seconds, so 35,000,000 ticks report as 3.
             StatReport.Instance().Stat("time", (int)(timeSpan/10000000));   
             StatReport.Instance().Uninitialize();
@@ -158,40 +156,40 @@ namespace AppMarket
             // ignored.
             if (ImageListControl.RandomImageDic.Count > 0)
             {
-                if (ImageListControl.RandomImageDic.ContainsKey(20))
+                if (ImageListControl.RandomImageDic.ContainsKey((int)ImageListControl.CategoryImage.app))
                 {
-                    var source = ImageListControl.RandomImageDic[20];
-                    IsolatedStorageExtention.Instance().SaveImage(source, 20);
+                    var source = ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.app];
+                    IsolatedStorageExtention.Instance().SaveImage(source, (int)ImageListControl.CategoryImage.app);
                 }
-                if (ImageListControl.RandomImageDic.ContainsKey(1))
+                if (ImageListControl.RandomImageDic.ContainsKey((int)ImageListControl.CategoryImage.game))
                 {
-                    var source = ImageListControl.RandomImageDic[1];
-                    IsolatedStorageExtention.Instance().SaveImage(source, 1);
+                    var source = ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.game];
+                    IsolatedStorageExtention.Instance().SaveImage(source, (int)ImageListControl.CategoryImage.game);
                 }
-                if (ImageListControl.RandomImageDic.ContainsKey(60))
+                if (ImageListControl.RandomImageDic.ContainsKey((int)ImageListControl.CategoryImage.bibei))
                 {
-                    var source = ImageListControl.RandomImageDic[60];
-                    IsolatedStorageExtention.Instance().SaveImage(source, 60);
+                    var source = ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.bibei];
+                    IsolatedStorageExtention.Instance().SaveImage(source, (int)ImageListControl.CategoryImage.bibei);
                 }
-                if (ImageListControl.RandomImageDic.ContainsKey(61))
+                if (ImageListControl.RandomImageDic.ContainsKey((int)ImageListControl.CategoryImage.chinese))
                 {
-                    var source = ImageListControl.RandomImageDic[61];
-                    IsolatedStorageExtention.Instance().SaveImage(source, 61);
+                    var source = ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.chinese];
+                    IsolatedStorageExtention.Instance().SaveImage(source, (int)ImageListControl.CategoryImage.chinese);
                 }
-                if (ImageListControl.RandomImageDic.ContainsKey(99999998))
+                if (ImageListControl.RandomImageDic.ContainsKey((int)ImageListControl.CategoryImage.faves))
                 {
-                    var source = ImageListControl.RandomImageDic[99999998];
-                    IsolatedStorageExtention.Instance().SaveImage(source, 99999998);
+                    var source = ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.faves];
+                    IsolatedStorageExtention.Instance().SaveImage(source, (int)ImageListControl.CategoryImage.faves);
                 }
-                if (ImageListControl.RandomImageDic.ContainsKey(444))
+                if (ImageListControl.RandomImageDic.ContainsKey((int)ImageListControl.CategoryImage.subject))
                 {
-                    var source = ImageListControl.RandomImageDic[444];
-                    IsolatedStorageExtention.Instance().SaveImage(source, 444);
+                    var source = ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.subject];
+                    IsolatedStorageExtention.Instance().SaveImage(source, (int)ImageListControl.CategoryImage.subject);
                 }
-                if (ImageListControl.RandomImageDic.ContainsKey(666))
+                if (ImageListControl.RandomImageDic.ContainsKey((int)ImageListControl.CategoryImage.shoufa))
                 {
-                    var source = ImageListControl.RandomImageDic[666];
-                    IsolatedStorageExtention.Instance().SaveImage(source, 666);
+                    var source = ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.shoufa];
+                    IsolatedStorageExtention.Instance().SaveImage(source, (int)ImageListControl.CategoryImage.shoufa);
                 }
             }
         }
@@ -352,7 +350,7 @@ namespace AppMarket
             }
             else if (hyperlink.Content.ToString().Contains("点击查看网络"))
             {
-                ((Application.Current.RootVisual as PhoneApplicationFrame) as Frame).Navigate(new Uri("/Views/CheckNetwork.xaml", UriKind.Relative));
+                (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Views/CheckNetwork.xaml", UriKind.Relative));
             }
         }
     }

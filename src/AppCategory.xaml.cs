@@ -330,8 +330,8 @@ namespace AppMarket
                 // Next(n) returns 0 to n-1, so with 5 items the index is one of 0 through 4.
                 int nImageIndex = ran.Next(items.Length);
                 BitmapImage image = new BitmapImage((m_curCategoryList.GetItem(nImageIndex) as CategoryPageItemData).IconUri);
-                // The chosen icon is stored under key 20, the same ID that ShowPage loads.
-                ImageListControl.RandomImageDic[20] = image;
+                // The chosen icon is stored under the apps key, the same ID that ShowPage loads.
+                ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.app] = image;
             }
         }
 
@@ -373,13 +373,13 @@ namespace AppMarket
         #region IItemsVisible 成员
 
         /// <summary>
-        /// ShowPage always shows category 20, so calling it again only re-requests that category
+        /// ShowPage always shows the apps category, so calling it again only re-requests that category
         /// after a failure.
         /// </summary>
         public void ShowPage()
         {
             isNavTo = true;
-            SetCategoryPageItemData(20);
+            SetCategoryPageItemData((int)ImageListControl.CategoryImage.app);
         }
 
         public void HidePage()

@@ -89,7 +89,7 @@ namespace AppMarket
 			url += "&count=" + nCount.ToString();
 			// The running counter makes each URL unique so a repeated index/count query is not
 			// served from a cache.
-			url += "&r=" + sm_nCount.ToString(); ;
+			url += "&r=" + sm_nCount.ToString();
 			sm_nCount++;
 
 

@@ -27,8 +27,7 @@ namespace AppMarket
             price.Text = "免费";
 
             System.Windows.Media.Imaging.BitmapImage bi = new System.Windows.Media.Imaging.BitmapImage();
-            string uriString = data.m_strIcon;
-            bi.UriSource = new Uri(uriString);
+            bi.UriSource = new Uri(data.m_strIcon);
             image.Source = bi;
 
             // The level is clamped to 0..9 to index the ten rating images; for example 12 shows

@@ -87,16 +87,16 @@ namespace AppMarket
             if (!bSuccess)
             {
                 WebClient web = new WebClient();
-                web.DownloadStringCompleted += new DownloadStringCompletedEventHandler(Web_DownloadStringCompleted);
+                web.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompletedTw);
                 web.DownloadStringAsync(new Uri(m_strRequestTw));
             }
         }
         /// <summary>
         /// Last link of the chain, for the Hong Kong listing; failing here shows the error text.
         /// </summary>
-        void Web_DownloadStringCompleted2(object sender, DownloadStringCompletedEventArgs e)
+        void webClient_DownloadStringCompletedHk(object sender, DownloadStringCompletedEventArgs e)
         {
-            ((WebClient)sender).DownloadStringCompleted -= Web_DownloadStringCompleted2;
+            ((WebClient)sender).DownloadStringCompleted -= webClient_DownloadStringCompletedHk;
             bool bSuccess = false;
             try
             {
@@ -116,9 +116,9 @@ namespace AppMarket
         /// <summary>
         /// Second link of the chain, for the Taiwan listing; failing here moves on to Hong Kong.
         /// </summary>
-        void Web_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
+        void webClient_DownloadStringCompletedTw(object sender, DownloadStringCompletedEventArgs e)
         {
-            ((WebClient)sender).DownloadStringCompleted -= Web_DownloadStringCompleted;
+            ((WebClient)sender).DownloadStringCompleted -= webClient_DownloadStringCompletedTw;
             bool bSuccess = false;
             try
             {
@@ -133,7 +133,7 @@ namespace AppMarket
             if (!bSuccess)
             {
                 WebClient web = new WebClient();
-                web.DownloadStringCompleted += new DownloadStringCompletedEventHandler(Web_DownloadStringCompleted2);
+                web.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompletedHk);
                 web.DownloadStringAsync(new Uri(m_strRequestHk));
             }
         }

@@ -16,7 +16,7 @@ namespace AppMarket
 		/// These static caches outlive page instances and are never cleared. A SearchKey seen
 		/// before reuses its Canvas and loaded ResourceView instead of building new ones.
 		/// </summary>
-		static private Dictionary<string, Canvas> s_mapKeyToResView = new Dictionary<string, Canvas>();
+		static private Dictionary<string, Canvas> s_mapKeyToCanvas = new Dictionary<string, Canvas>();
 		static private Dictionary<Canvas, ResourceView> s_mapCanvasToView = new Dictionary<Canvas, ResourceView>();
 		private Canvas m_canvas;
 		private string m_strSearchKey;
@@ -97,7 +97,7 @@ namespace AppMarket
 			}
 
 			Canvas canvas;
-			if (!s_mapKeyToResView.TryGetValue(m_strSearchKey, out canvas))
+			if (!s_mapKeyToCanvas.TryGetValue(m_strSearchKey, out canvas))
 			{
 				canvas = new Canvas();
 				Canvas.SetTop(canvas, 0);
@@ -112,7 +112,7 @@ namespace AppMarket
 				resView.OnClickApplication += new ResourceView.ClickApplicationHandler(ResView_OnClickApplication);
 				// Both maps are filled before Initialize, so the lookups below find the new view.
 				s_mapCanvasToView[canvas] = resView;
-				s_mapKeyToResView[m_strSearchKey] = canvas;
+				s_mapKeyToCanvas[m_strSearchKey] = canvas;
 				
 				resView.Initialize();
 			}

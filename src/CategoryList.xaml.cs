@@ -80,19 +80,19 @@ namespace AppMarket
         /// </summary>
         public void ResetItemImage(int nID)
         {
-            var v = listBox.Items.GetEnumerator();
-            v.Reset();
+            var enumerator = listBox.Items.GetEnumerator();
+            enumerator.Reset();
 
             int i = 0;
-            while (v.MoveNext())
+            while (enumerator.MoveNext())
             {
-                string a = v.Current.GetType().ToString();
-                if (a == "AppMarket.CategoryPageItemData")
+                string strType = enumerator.Current.GetType().ToString();
+                if (strType == "AppMarket.CategoryPageItemData")
                 {
-                    CategoryPageItemData test = (CategoryPageItemData)v.Current;
-                    if (test.m_nResourceID == nID)
+                    CategoryPageItemData data = (CategoryPageItemData)enumerator.Current;
+                    if (data.m_nResourceID == nID)
                     {
-                        listBox.Items[i] = test;
+                        listBox.Items[i] = data;
                         return;
                     }   
                 }
@@ -166,7 +166,7 @@ namespace AppMarket
         {
             get
             {
-                return new Uri("http://img.market.example/myapp/softimg/" + m_strIcon, UriKind.Absolute);
+                return new Uri(UrlDefine.Download_SMall_Icon + m_strIcon, UriKind.Absolute);
             }
         }
 

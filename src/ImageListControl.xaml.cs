@@ -121,28 +121,28 @@ namespace AppMarket
         private void Reposition()
         {
             int nCount = m_items.Count();
-            int nRow = 0, nColume = 0;
+            int nHeight = 0, nTop = 0;
             for (int i = 0; i < nCount; i++)
             {
                 var item   = m_items[i];
                 int nLeft = 30 + (i % 2) * 148 + ((i % 2) * 25);
 
                 Canvas.SetLeft(item.image, nLeft);
-                Canvas.SetTop (item.image, nColume);
+                Canvas.SetTop (item.image, nTop);
                 item.image.Width  = 160;
                 item.image.Height = 160;
 
                 Canvas.SetLeft(item.textBlock, nLeft);
-                Canvas.SetTop (item.textBlock, nColume + 160 - 45);
+                Canvas.SetTop (item.textBlock, nTop + 160 - 45);
                 item.textBlock.Width  = 160;
                 item.textBlock.Height = 22;
                 // An even index adds to the canvas height and an odd one moves to the next row, so
                 // three items give a height of 340.
-                if (i % 2 == 0) nRow += 170;
-                else nColume += 170;
+                if (i % 2 == 0) nHeight += 170;
+                else nTop += 170;
             }
 
-            this.canvas.Height = nRow;
+            this.canvas.Height = nHeight;
         }
     }
 }

@@ -50,25 +50,25 @@ namespace AppMarket
             m_newPage       = new NewResourcePage(null, this);
             m_tagPage       = new TagPage(null, this);
 
-            PivotItem pi0   = new PivotItem();
-            pi0.Header      = "专题分类";
-            pi0.Content     = m_categoryPage;
-            this.pivot.Items.Add(pi0);
+            PivotItem categoryItem   = new PivotItem();
+            categoryItem.Header      = "专题分类";
+            categoryItem.Content     = m_categoryPage;
+            this.pivot.Items.Add(categoryItem);
 
-            PivotItem pi1   = new PivotItem();
-            pi1.Header      = "最新分享";
-            pi1.Content     = m_newPage;
-            this.pivot.Items.Add(pi1);
+            PivotItem newItem   = new PivotItem();
+            newItem.Header      = "最新分享";
+            newItem.Content     = m_newPage;
+            this.pivot.Items.Add(newItem);
 
-            PivotItem pi5   = new PivotItem();
-            pi5.Header      = "精品聚焦";
-            pi5.Content     = new PageItem(null, this) { Children = { m_recommandPage } }; // each tab is a PageItem
-            this.pivot.Items.Add(pi5);
+            PivotItem recommendItem   = new PivotItem();
+            recommendItem.Header      = "精品聚焦";
+            recommendItem.Content     = new PageItem(null, this) { Children = { m_recommandPage } }; // each tab is a PageItem
+            this.pivot.Items.Add(recommendItem);
 
-            PivotItem pi4   = new PivotItem();
-            pi4.Header      = "排行榜";
-            pi4.Content     = m_tagPage;
-            this.pivot.Items.Add(pi4);
+            PivotItem rankingItem   = new PivotItem();
+            rankingItem.Header      = "排行榜";
+            rankingItem.Content     = m_tagPage;
+            this.pivot.Items.Add(rankingItem);
         }
 
         /// <summary>

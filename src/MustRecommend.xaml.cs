@@ -28,11 +28,11 @@ namespace AppMarket
         public void Init(PhoneApplicationPage page)
         {
             m_page = page;
-            Loaded += new RoutedEventHandler(ChineseRecommend_Loaded);
-            SizeChanged += new SizeChangedEventHandler(ChineseRecommend_SizeChanged);
+            Loaded += new RoutedEventHandler(MustRecommend_Loaded);
+            SizeChanged += new SizeChangedEventHandler(MustRecommend_SizeChanged);
         }
 
-        void ChineseRecommend_SizeChanged(object sender, SizeChangedEventArgs e)
+        void MustRecommend_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             if (m_resView != null)
             {
@@ -42,7 +42,7 @@ namespace AppMarket
             }
         }
 
-        void ChineseRecommend_Loaded(object sender, RoutedEventArgs e)
+        void MustRecommend_Loaded(object sender, RoutedEventArgs e)
         {
             ShowResourceInfo();
         }

@@ -54,10 +54,9 @@ namespace AppMarket
 						SetState(RequestEnum.RequestEnum_Complete);
 						try
 						{
-							string strHtml = NData.newinfo;
 							// The Xaml setter throws on markup it cannot parse; that case is shown
 							// as NoResult ("参数错误") rather than a connection error.
-							richTextBox1.Xaml = strHtml;
+							richTextBox1.Xaml = NData.newinfo;
 						}
 						catch (Exception)
 						{

@@ -49,12 +49,12 @@ namespace AppMarket
                     var maximum     = ((ScrollBar)sender).GetValue(RangeBase.MaximumProperty);
                     if (value != null && maximum != null)
                     {
-                        double val1 = (double)value;
-                        double val2 = (double)maximum;
+                        double dbValue = (double)value;
+                        double dbMaximum = (double)maximum;
 
                         // Treats anything within one unit of the floored maximum as the bottom,
                         // e.g. a maximum of 812.6 triggers at a value of 811 or more.
-                        if (val1 >= Math.Floor(val2) - 1)
+                        if (dbValue >= Math.Floor(dbMaximum) - 1)
                         {
                             m_bShowLoading = false;
 

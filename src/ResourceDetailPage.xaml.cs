@@ -59,8 +59,8 @@ namespace AppMarket
 
 		private void ShowUserInfo()
 		{
-			string strName, strMD5;
-			if (LoginController.Instance.GetUserInfo(out strName, out strMD5))
+			string strName, strPassword;
+			if (LoginController.Instance.GetUserInfo(out strName, out strPassword))
 				textBlock1.Text = "欢迎您：" + strName;
 			else
 				textBlock1.Text = "";

@@ -30,8 +30,8 @@ namespace AppMarket
             // A null mode is ignored, so the icons keep the last mode's images.
             if (args.Property == ModeNameProperty && args.NewValue != null)
             {
-                ResourceList m_list = obj as ResourceList;
-                m_list.OnModeChanged(args.NewValue.ToString());
+                ResourceList list = obj as ResourceList;
+                list.OnModeChanged(args.NewValue.ToString());
             }
         }
 
@@ -58,15 +58,15 @@ namespace AppMarket
             // copies the brush to Foreground so the text inherits it.
             if (args.Property == TextForeColorProperty && args.NewValue != null && args.NewValue != args.OldValue)
             {
-                ResourceList m_list = obj as ResourceList;
-                m_list.onTextForeColorChanged(args.NewValue as SolidColorBrush);
+                ResourceList list = obj as ResourceList;
+                list.onTextForeColorChanged(args.NewValue as SolidColorBrush);
             }
         }
 
-        private void onTextForeColorChanged(SolidColorBrush p)
+        private void onTextForeColorChanged(SolidColorBrush brush)
         {
-            TextForeColor = p;
-            this.Foreground = p;
+            TextForeColor = brush;
+            this.Foreground = brush;
         }
 
         public delegate void UpdateResourceHandler(object sender,EventArgs e);
@@ -235,12 +235,12 @@ namespace AppMarket
                if (value != null && maximumValue != null)
                {
                    double current = (double)value;
-                   double maximun = (double)maximumValue;
+                   double maximum = (double)maximumValue;
 
                    // Asks for the next page once the thumb is within two units of the floored
                    // maximum. Clearing m_bShowLoading first means one request per ShowMore(true),
                    // even though ValueChanged keeps firing while scrolling.
-                   if (current >= Math.Floor(maximun) - 2)
+                   if (current >= Math.Floor(maximum) - 2)
                    {
                        m_bShowLoading = false;
                        OnUpdateResource(this, null);

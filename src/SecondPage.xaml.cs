@@ -77,9 +77,9 @@ namespace AppMarket
             m_mustRecommend.Init(this);
             Helpers.ThemeSettings.GetTheme(LayoutRoot, phone);
             if (App.Mode == Mode.DAY)
-                this.textBlock1.Foreground = this.textBlock1.Foreground = new SolidColorBrush(Color.FromArgb(255, 51, 51, 51));
+                this.textBlock1.Foreground = new SolidColorBrush(Color.FromArgb(255, 51, 51, 51));
             else
-                this.textBlock1.Foreground = this.textBlock1.Foreground = new SolidColorBrush(Color.FromArgb(255, 102, 102, 102));
+                this.textBlock1.Foreground = new SolidColorBrush(Color.FromArgb(255, 102, 102, 102));
             this.pivot.UpdateLayout();
         }
         
@@ -201,25 +201,25 @@ namespace AppMarket
         {
             if (e.RemovedItems.Count == 1)
             {
-                PivotItem p = (PivotItem)e.RemovedItems[0];
-                if (p != null)
+                PivotItem pivotItem = (PivotItem)e.RemovedItems[0];
+                if (pivotItem != null)
                 {
-                    IItemsVisible c = (IItemsVisible)p.Content;
-                    if (c != null)
+                    IItemsVisible page = (IItemsVisible)pivotItem.Content;
+                    if (page != null)
                     {
-                        c.HidePage();
+                        page.HidePage();
                     }
                 }
             }
             if (e.AddedItems.Count == 1)
             {
-                PivotItem p = (PivotItem)e.AddedItems[0];
-                if (p != null)
+                PivotItem pivotItem = (PivotItem)e.AddedItems[0];
+                if (pivotItem != null)
                 {
-                    IItemsVisible c = (IItemsVisible)p.Content;
-                    if (c != null)
+                    IItemsVisible page = (IItemsVisible)pivotItem.Content;
+                    if (page != null)
                     {
-                        c.ShowPage();
+                        page.ShowPage();
                     }
                 }
             }

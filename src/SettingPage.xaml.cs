@@ -71,12 +71,12 @@ namespace AppMarket
 		{
 			if (bEnable)
 			{
-				btn.Foreground = new SolidColorBrush(Color.FromArgb(((byte)(255)), ((byte)(147)), ((byte)(222)), ((byte)(34))));
+				btn.Foreground = new SolidColorBrush(Color.FromArgb(255, 147, 222, 34));
 				btn.Content = "启用";
 			}
 			else
 			{
-				btn.Foreground = new SolidColorBrush(Color.FromArgb(((byte)(255)), ((byte)(255)), ((byte)(34)), ((byte)(34))));
+				btn.Foreground = new SolidColorBrush(Color.FromArgb(255, 255, 34, 34));
 				btn.Content = "关闭";
 			}
 		}

@@ -200,25 +200,25 @@ namespace AppMarket
                     pivot.IsEnabled = true;
 
 
-                    PivotItem item1 = pivot.Items[0] as PivotItem;
-                    SubjectListCtrl subject1 = new SubjectListCtrl(this);
+                    PivotItem shoufaPivot = pivot.Items[0] as PivotItem;
+                    SubjectListCtrl shoufaCtrl = new SubjectListCtrl(this);
 
                     if (ThemeSettings.GetForegroundColor() == Colors.Black)
                     {
-                        subject1.user.Tag = "/Images/Day/Read.png";
+                        shoufaCtrl.user.Tag = "/Images/Day/Read.png";
                     }
                     else if (ThemeSettings.GetForegroundColor() == Colors.White)
                     {
-                        subject1.user.Tag = "/Images/Night/Read.png";
+                        shoufaCtrl.user.Tag = "/Images/Night/Read.png";
                     }
-                    subject1.IsShouFa = true;
-                    item1.Content = subject1;
+                    shoufaCtrl.IsShouFa = true;
+                    shoufaPivot.Content = shoufaCtrl;
 
-                    AppendItems(subject1, lists);
+                    AppendItems(shoufaCtrl, lists);
 
 
                     // The random banner is only picked for the tab chosen by the query string (0,
-                    // or 1/2), under its own key in RandomImageDic (666 here, 444 below).
+                    // or 1/2), under its own key in RandomImageDic (shoufa here, subject below).
                     // rd.Next(Count) returns 0..Count-1, so the index is always in range.
                     if (pivotItemSelectIndex == 0)
                     {
@@ -227,7 +227,7 @@ namespace AppMarket
                             Random rd = new Random();
                             int imgIndex = rd.Next(lists.Count);
                             string url = lists[imgIndex].ImageAddress;
-                            ImageListControl.RandomImageDic[666] = new BitmapImage(new Uri("http://content.example/myapp/shoufasubjectimg/" + url));
+                            ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.shoufa] = new BitmapImage(new Uri("http://content.example/myapp/shoufasubjectimg/" + url));
                         }
                     }
 
@@ -263,35 +263,35 @@ namespace AppMarket
                 pivot.IsEnabled = true;
 
 
-                PivotItem item2 = pivot.Items[1] as PivotItem;
-                SubjectListCtrl subject2 = new SubjectListCtrl(this);
+                PivotItem appPivot = pivot.Items[1] as PivotItem;
+                SubjectListCtrl appCtrl = new SubjectListCtrl(this);
                 if (ThemeSettings.GetForegroundColor() == Colors.Black)
                 {
-                    subject2.user.Tag = "/Images/Day/Read.png";
+                    appCtrl.user.Tag = "/Images/Day/Read.png";
                 }
                 else if (ThemeSettings.GetForegroundColor() == Colors.White)
                 {
-                    subject2.user.Tag = "/Images/Night/Read.png";
+                    appCtrl.user.Tag = "/Images/Night/Read.png";
                 }
-                subject2.IsShouFa = false;
-                item2.Content = subject2;
+                appCtrl.IsShouFa = false;
+                appPivot.Content = appCtrl;
 
 
-                PivotItem item3 = pivot.Items[2] as PivotItem;
-                SubjectListCtrl subject3 = new SubjectListCtrl(this);
+                PivotItem gamePivot = pivot.Items[2] as PivotItem;
+                SubjectListCtrl gameCtrl = new SubjectListCtrl(this);
                 if (ThemeSettings.GetForegroundColor() == Colors.Black)
                 {
-                    subject3.user.Tag = "/Images/Day/Read.png";
+                    gameCtrl.user.Tag = "/Images/Day/Read.png";
                 }
                 else if (ThemeSettings.GetForegroundColor() == Colors.White)
                 {
-                    subject3.user.Tag = "/Images/Night/Read.png";
+                    gameCtrl.user.Tag = "/Images/Night/Read.png";
                 }
-                subject3.IsShouFa = false;
-                item3.Content = subject3;
+                gameCtrl.IsShouFa = false;
+                gamePivot.Content = gameCtrl;
 
-                AppendItems(subject2, subList.app);
-                AppendItems(subject3, subList.game);
+                AppendItems(appCtrl, subList.app);
+                AppendItems(gameCtrl, subList.game);
 
                 if (pivotItemSelectIndex == 1 || pivotItemSelectIndex == 2)
                 {
@@ -304,18 +304,18 @@ namespace AppMarket
                         Random rd = new Random();
                         // rd.Next(10) returns 0..9. Values 0–4 pick the app list and 5–9 pick the
                         // game list, an even 50/50 split.
-                        int imgForm = rd.Next(10);
-                        if (imgForm >= 0 && imgForm <= 4)
+                        int imgFrom = rd.Next(10);
+                        if (imgFrom >= 0 && imgFrom <= 4)
                         {
                             int imgIndex = rd.Next(apps.Count);
                             string url = apps[imgIndex].imgUrl;
-                            ImageListControl.RandomImageDic[444] = new BitmapImage(new Uri("http://content.example/myapp/subjectimg/" + url));
+                            ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.subject] = new BitmapImage(new Uri("http://content.example/myapp/subjectimg/" + url));
                         }
-                        else if (imgForm >= 5 && imgForm < 10)
+                        else if (imgFrom >= 5 && imgFrom < 10)
                         {
                             int imgIndex = rd.Next(games.Count);
                             string url = games[imgIndex].imgUrl;
-                            ImageListControl.RandomImageDic[444] = new BitmapImage(new Uri("http://content.example/myapp/subjectimg/" + url));
+                            ImageListControl.RandomImageDic[(int)ImageListControl.CategoryImage.subject] = new BitmapImage(new Uri("http://content.example/myapp/subjectimg/" + url));
                         }
                     }
                 }

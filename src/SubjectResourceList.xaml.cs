@@ -68,8 +68,7 @@ namespace AppMarket
                 marketplaceDetailTask.ContentIdentifier = e.AppID;
                 marketplaceDetailTask.Show();
 
-                string strStat = string.Format("srlcladd{0}",
-                    Convert.ToString(e.AppID));
+                string strStat = string.Format("srlcladd{0}", e.AppID);
                 StatReport.Instance().StatClick(strStat);
             }
             catch (Exception ex)

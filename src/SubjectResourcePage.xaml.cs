@@ -78,7 +78,7 @@ namespace AppMarket
             if (e.NavigationMode == System.Windows.Navigation.NavigationMode.Back)
             {
                 SubjectPage subjectPage = e.Content as SubjectPage;
-                if (null != subjectPage && null != subjectPage)
+                if (null != subjectPage)
                 {
                     subjectPage.ChangeThemeAction();
                 }
@@ -120,7 +120,7 @@ namespace AppMarket
                 marketPlace.ContentType = MarketplaceContentType.Applications;
                 marketPlace.Show();
 
-                string szFrom = "srpcladd" + Convert.ToString(e.AppID);
+                string szFrom = "srpcladd" + e.AppID;
                 StatReport.Instance().StatClick(szFrom);
             }
             catch (Exception)

@@ -51,9 +51,9 @@ namespace AppMarket
         /// Passing false hides the description and the lower separator, and the width is always
         /// forced to 100 either way.
         /// </summary>
-        public SubjectResourcePageHeaderCtrl(string strName, string strDate, string strViewNum, string strDesc, bool b) : this(strName,strDate,strViewNum,strDesc)
+        public SubjectResourcePageHeaderCtrl(string strName, string strDate, string strViewNum, string strDesc, bool bShowDesc) : this(strName,strDate,strViewNum,strDesc)
         {
-            if (b == false)
+            if (bShowDesc == false)
             {
                 this.image.Visibility = Visibility.Collapsed;
                 this.textDesc.Visibility = Visibility.Collapsed;

@@ -146,7 +146,7 @@ namespace AppMarket
             string strUName, strPassword;
             if (LoginController.Instance.GetUserInfo(out strUName, out strPassword))
             {
-                textBlock1.Text = "欢迎您：" + strUName; ;
+                textBlock1.Text = "欢迎您：" + strUName;
             }
 
             m_strUName = strUName;

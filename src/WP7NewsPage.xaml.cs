@@ -16,7 +16,7 @@ namespace AppMarket
 		/// List view that holds every news item fetched so far; batches are appended, never
 		/// replaced.
 		/// </summary>
-		NewsList m_resView;
+		NewsList m_newsList;
 		/// <summary>
 		/// Offset of the next batch, advanced by the number of items each successful reply actually
 		/// returned.
@@ -32,10 +32,10 @@ namespace AppMarket
 		public WP7NewsPage()
 		{
 			InitializeComponent();
-			m_resView = new NewsList();
-			ContentPanel.Children.Add(m_resView);
-			m_resView.OnUpdate += ResView_OnUpdate;
-			m_resView.OnClickEvent += ResView_OnClickApplication;
+			m_newsList = new NewsList();
+			ContentPanel.Children.Add(m_newsList);
+			m_newsList.OnUpdate += ResView_OnUpdate;
+			m_newsList.OnClickEvent += ResView_OnClickApplication;
 			m_text.FontSize = 30;
 			m_text.Foreground = new SolidColorBrush(Colors.Gray);
 			SetState(RequestEnum.RequestEnum_Unkown);
@@ -61,29 +61,29 @@ namespace AppMarket
 			m_text.Visibility = System.Windows.Visibility.Collapsed;
 			if (value == RequestEnum.RequestEnum_Loading)
 			{
-				m_resView.Visibility = System.Windows.Visibility.Collapsed;
+				m_newsList.Visibility = System.Windows.Visibility.Collapsed;
 				m_text.Visibility = System.Windows.Visibility.Collapsed;
 			}
 			else if (value == RequestEnum.RequestEnum_Complete)
 			{
 				m_text.Visibility = System.Windows.Visibility.Collapsed;
-				m_resView.Visibility = System.Windows.Visibility.Visible;
+				m_newsList.Visibility = System.Windows.Visibility.Visible;
 			}
 			else if (value == RequestEnum.RequestEnum_Unkown)
 			{
-				m_resView.Visibility = System.Windows.Visibility.Collapsed;
+				m_newsList.Visibility = System.Windows.Visibility.Collapsed;
 				m_text.Text = "未知错误";
 				m_text.Visibility = System.Windows.Visibility.Visible;
 			}
 			else if (value == RequestEnum.RequestEnum_NoResult)
 			{
-				m_resView.Visibility = System.Windows.Visibility.Collapsed;
+				m_newsList.Visibility = System.Windows.Visibility.Collapsed;
 				m_text.Text = "没有结果";
 				m_text.Visibility = System.Windows.Visibility.Visible;
 			}
 			else
 			{
-				m_resView.Visibility = System.Windows.Visibility.Collapsed;
+				m_newsList.Visibility = System.Windows.Visibility.Collapsed;
 				m_text.Text = "连接服务器错误";
 				m_text.Visibility = System.Windows.Visibility.Visible;
 			}
@@ -211,14 +211,14 @@ namespace AppMarket
 				}
 				else
 				{
-					m_resView.ShowMore(false);
-					m_resView.SetMoreState(false);
+					m_newsList.ShowMore(false);
+					m_newsList.SetMoreState(false);
 				}
 			});
 		}
 		void ResView_OnUpdate(object sender, EventArgs e)
 		{
-			m_resView.SetMoreState(true);
+			m_newsList.SetMoreState(true);
 			RequestData();
 		}
 		public void OnRequestCompleted(string strURL, object obj)
@@ -238,23 +238,23 @@ namespace AppMarket
 
 						SetState(RequestEnum.RequestEnum_Complete);
 						m_nCurIndex += newsRes.news.Count();
-						m_resView.ShowMore(false);
+						m_newsList.ShowMore(false);
 						for (int i = 0; i < newsRes.news.Count(); i++)
 						{
 							News data = newsRes.news[i];
-							m_resView.AppendItem(data);
+							m_newsList.AppendItem(data);
 						}
 						// More is offered only while fewer items than the server's total have been
 						// loaded; for example, 40 of 55 keeps it, 60 of 55 does not.
 						if (m_nCurIndex < m_nMaxCount)
 						{
-							m_resView.ShowMore(true);
-							m_resView.SetMoreState(false);
+							m_newsList.ShowMore(true);
+							m_newsList.SetMoreState(false);
 						}
 						else
 						{
-							m_resView.ShowMore(false);
-							m_resView.SetMoreState(false);
+							m_newsList.ShowMore(false);
+							m_newsList.SetMoreState(false);
 						}
 					}
 					else
@@ -307,11 +307,11 @@ namespace AppMarket
 		{
 			try
 			{
-				Canvas.SetLeft(m_resView, 0);
-				Canvas.SetTop(m_resView, 0);
-				m_resView.Width = ContentPanel.Width;
+				Canvas.SetLeft(m_newsList, 0);
+				Canvas.SetTop(m_newsList, 0);
+				m_newsList.Width = ContentPanel.Width;
 				// 20 pixels are kept free below the list.
-				m_resView.Height = e.NewSize.Height - 20;
+				m_newsList.Height = e.NewSize.Height - 20;
 			}
 			catch (Exception)
 			{

@@ -59,12 +59,12 @@ namespace AppMarket
         public XianShiView()
         {
             InitializeComponent();
-            setNet.Foreground = new SolidColorBrush(Color.FromArgb(0xFF, 0x00, 0x65, 0xb5));
+            setNet.Foreground = ColorDef.OpenFontColor;
             // The three checks run in order so the last matching one wins: when both Wi-Fi and
             // cellular roaming are off, the combined message replaces the single-network ones.
             if (App.IsCellularDataRoamingEnabled == false)
             {
-                errorImg.Source = new BitmapImage(new Uri("/Images/noMobile.png", UriKind.Relative) as Uri);
+                errorImg.Source = new BitmapImage(new Uri("/Images/noMobile.png", UriKind.Relative));
                 // HyperlinkButton_Tap picks the settings page by matching this exact text, so the
                 // strings here and there must stay identical.
                 setNet.Content = "点击查看手机网络";
@@ -72,12 +72,12 @@ namespace AppMarket
 
             if (App.IsWiFi == false)
             {
-                errorImg.Source = new BitmapImage(new Uri("/Images/noWifi.png", UriKind.Relative) as Uri);
+                errorImg.Source = new BitmapImage(new Uri("/Images/noWifi.png", UriKind.Relative));
                 setNet.Content = "点击查看WiFi网络";
             }
             if (App.IsCellularDataRoamingEnabled == false && App.IsWiFi == false)
             {
-                errorImg.Source = new BitmapImage(new Uri("/Images/noWeb.png", UriKind.Relative) as Uri);
+                errorImg.Source = new BitmapImage(new Uri("/Images/noWeb.png", UriKind.Relative));
                 setNet.Content = "点击查看网络";
             }
             App.AppBarManager.ChangeThemeAction = ChangeThemeAction;
@@ -226,7 +226,7 @@ namespace AppMarket
                 task.ContentType = MarketplaceContentType.Applications;
                 task.Show();
                 {
-                    string name = string.Format("xscladd{0}", Convert.ToString(param));
+                    string name = string.Format("xscladd{0}", param);
                     StatReport.Instance().StatClick(name);
                 }
             }
@@ -307,12 +307,12 @@ namespace AppMarket
         /// </summary>
         private List<ResourceInfo> GetXianShiInfos(IsolatedStorageFile storage, string strFileName)
         {
-            List<ResourceInfo> type = null;
+            List<ResourceInfo> infos = null;
             try
             {
                 using (var reader = storage.OpenFile(strFileName, FileMode.Open))
                 {
-                    type = Helper.FromJsonTo<List<ResourceInfo>>(reader);
+                    infos = Helper.FromJsonTo<List<ResourceInfo>>(reader);
                     reader.Close();
                 }
             }
@@ -320,7 +320,7 @@ namespace AppMarket
             {
             }
 
-            return type;
+            return infos;
         }
         public void OnDownloadFailed(string strURL, string strFileName)
         {
@@ -363,7 +363,7 @@ namespace AppMarket
                 {
                     if (btn.Content.ToString().Contains("点击查看网络"))
                     {
-                        ((Application.Current.RootVisual as PhoneApplicationFrame) as Frame).Navigate(new Uri("/Views/CheckNetwork.xaml", UriKind.Relative));
+                        (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/Views/CheckNetwork.xaml", UriKind.Relative));
                     }
                 }
             }
