@@ -22,7 +22,7 @@ namespace AppMarket.Views
 
             // Plays the slide-in transition once the page is in the visual tree; GetTransition
             // needs the page loaded to animate it.
-            this.Loaded += (ss, ee) =>
+            this.Loaded += (sender, args) =>
             {
                 TransitionElement trans = new Microsoft.Phone.Controls.SlideTransition() { Mode = Microsoft.Phone.Controls.SlideTransitionMode.SlideRightFadeIn };
                 var t = trans.GetTransition(this);
@@ -89,9 +89,7 @@ namespace AppMarket.Views
             // chosen.
             ThemeSettings.GetTheme(LayoutRoot, phone);
 
-            var bar = this.ApplicationBar;
-            
-            hyperlinkButton1.Foreground = new SolidColorBrush(Color.FromArgb(255, 0x00, 0x65, 0xB5));
+            hyperlinkButton1.Foreground = ColorDef.OpenFontColor;
 
             // Title grey is picked by theme: lighter grey when the foreground is white (dark
             // theme), darker otherwise.

@@ -41,7 +41,7 @@ namespace AppMarket.Views
         /// Static caches keyed by search key keep each key's canvas and view across page instances,
         /// so returning to a key reuses the loaded list instead of building it again.
         /// </summary>
-        static Dictionary<string, Canvas> s_mapKeyToResView = new Dictionary<string, Canvas>();
+        static Dictionary<string, Canvas> s_mapKeyToCanvas = new Dictionary<string, Canvas>();
         static Dictionary<Canvas, AppMarket.ResourceView> s_mapCanvasToView = new Dictionary<Canvas, AppMarket.ResourceView>();
         ResourceView m_resView;
         NavigatingCancelEventArgs m_eArgs;
@@ -81,7 +81,7 @@ namespace AppMarket.Views
 
             //页面恢复,重新加载资源
             Canvas canvasView;
-            if (!s_mapKeyToResView.TryGetValue(m_strSearchKey, out canvasView))
+            if (!s_mapKeyToCanvas.TryGetValue(m_strSearchKey, out canvasView))
             {
                 canvasView = new Canvas();
                 Canvas.SetTop(canvasView, 0);
@@ -98,7 +98,7 @@ namespace AppMarket.Views
                 // Both maps are filled before Initialize, so the lookups below always find this
                 // view.
                 s_mapCanvasToView[canvasView] = resView;
-                s_mapKeyToResView[m_strSearchKey] = canvasView;
+                s_mapKeyToCanvas[m_strSearchKey] = canvasView;
                 resView.Initialize();
 
             }

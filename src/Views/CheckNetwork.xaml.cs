@@ -17,7 +17,7 @@ namespace AppMarket.Views
             // The back press is cancelled so the slide-down transition can run first; navigation
             // back happens only when it completes and CanGoBack is true.
             BackKeyPress += new EventHandler<System.ComponentModel.CancelEventArgs>(
-                delegate(object sss, System.ComponentModel.CancelEventArgs e)
+                delegate(object sender, System.ComponentModel.CancelEventArgs e)
                 {
                     base.OnBackKeyPress(e);
                     e.Cancel = true;
@@ -33,7 +33,7 @@ namespace AppMarket.Views
             );
 
             Loaded += new RoutedEventHandler(
-                delegate(object ssss, RoutedEventArgs eeee)
+                delegate(object sender, RoutedEventArgs args)
                 {
                     TransitionElement trans = new Microsoft.Phone.Controls.SlideTransition
                     {
@@ -44,7 +44,7 @@ namespace AppMarket.Views
                     t.Begin();
                 }
             );
-            WiFiSet.Foreground = new SolidColorBrush(Color.FromArgb(0xff, 0x00, 0x65, 0xb5));
+            WiFiSet.Foreground = ColorDef.OpenFontColor;
             if (App.Mode == Mode.DAY)
             {
                 appname.Foreground = ColorDef.CurBrushInDay;
@@ -64,9 +64,9 @@ namespace AppMarket.Views
                 if (child is HyperlinkButton)
                 {
                     (child as HyperlinkButton).Tap += new EventHandler<System.Windows.Input.GestureEventArgs>(
-                     (ss, ee) =>
+                     (sender, args) =>
                      {
-                         HyperlinkButton btn = ss as HyperlinkButton;
+                         HyperlinkButton btn = sender as HyperlinkButton;
                          if (btn.Name == "WiFiSet")
                          {
                              PhoneHelper.GoToConnectionSetting(Microsoft.Phone.Tasks.ConnectionSettingsType.WiFi);

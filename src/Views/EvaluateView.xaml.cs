@@ -305,9 +305,9 @@ namespace AppMarket.Views
 
             if (targetPage != null)
             {
-                MainPage x = targetPage as MainPage;
-                ListBox item = x.EvaluationItem.Content as ListBox;
-                ObservableCollection<EvaluationModel> comments = item.ItemsSource as ObservableCollection<EvaluationModel>;
+                MainPage mainPage = targetPage as MainPage;
+                ListBox listBox = mainPage.EvaluationItem.Content as ListBox;
+                ObservableCollection<EvaluationModel> comments = listBox.ItemsSource as ObservableCollection<EvaluationModel>;
                 if (comments != null && !string.IsNullOrEmpty(evaluateName))
                 {
                     // First throws if no list entry has this review's name. The name comes from
@@ -349,7 +349,7 @@ namespace AppMarket.Views
                 errorImg.Source = new BitmapImage(new Uri("/Images/noWeb.png", UriKind.Relative));
                 setNet.Content = "点击查看网络";
             }
-            setNet.Foreground = new SolidColorBrush(Color.FromArgb(255, 0, 101, 181));
+            setNet.Foreground = ColorDef.OpenFontColor;
             errorGrid.Visibility = Visibility.Visible;
 
             RootCanvas.Visibility = Visibility.Collapsed;
@@ -365,8 +365,8 @@ namespace AppMarket.Views
 
         private void ShowUserInfo()
         {
-            string name, photoUrl;
-            if (LoginController.Instance.GetUserInfo(out name, out photoUrl))
+            string name, password;
+            if (LoginController.Instance.GetUserInfo(out name, out password))
             {
                 username.Text = "欢迎您：" + name;
                 username.Visibility = Visibility.Visible;
@@ -511,19 +511,19 @@ namespace AppMarket.Views
 
         private void HyperlinkButton_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            HyperlinkButton setNet = sender as HyperlinkButton;
+            HyperlinkButton link = sender as HyperlinkButton;
             // The action is chosen by the link text set in NoNetUIDisplay, so these strings must
             // stay identical to those. The generic text is tested last because both specific texts
             // contain it.
-            if (setNet.Content.ToString().Contains("点击查看WiFi网络"))
+            if (link.Content.ToString().Contains("点击查看WiFi网络"))
             {
                 PhoneHelper.GoToConnectionSetting(ConnectionSettingsType.WiFi);
             }
-            else if (setNet.Content.ToString().Contains("点击查看手机网络"))
+            else if (link.Content.ToString().Contains("点击查看手机网络"))
             {
                 PhoneHelper.GoToConnectionSetting(ConnectionSettingsType.Cellular);
             }
-            else if (setNet.Content.ToString().Contains("点击查看网络"))
+            else if (link.Content.ToString().Contains("点击查看网络"))
             {
                 NavigationService.Navigate(new Uri("/Views/CheckNetwork.xaml", UriKind.Relative));
             }

@@ -52,7 +52,7 @@ namespace AppMarket.Views
             }
             else
             {
-                setNet.Foreground = new SolidColorBrush(Color.FromArgb(255, 0, 101, 181));
+                setNet.Foreground = ColorDef.OpenFontColor;
                 // Later checks override earlier ones, so with both off the "noWeb" image and text
                 // win. These Content strings are matched in HyperlinkButton_Tap and must stay
                 // identical.
@@ -103,7 +103,7 @@ namespace AppMarket.Views
         private void ApplicationBarMenuItem_ToStart(object sender, EventArgs e)
         {
             // 与首页“猜我喜欢”磁贴相同的图片和链接；已固定时 PinToStart 不再固定
-            SecondTileHelper.PinToStart("猜我喜欢", new Uri("/Images/faves.png", UriKind.Relative), UriUtility.GetGuessPageUri(99999998));
+            SecondTileHelper.PinToStart("猜我喜欢", new Uri("/Images/faves.png", UriKind.Relative), UriUtility.GetGuessPageUri((int)UserControls.ImageListControl.CategoryImage.faves));
         }
 
         private void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)

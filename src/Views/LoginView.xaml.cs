@@ -94,7 +94,7 @@ namespace AppMarket.Views
         void PhoneTextBox_LostFocus(object sender, RoutedEventArgs e)
         {
             PhoneTextBox tb = sender as PhoneTextBox;
-            string strTempName = (sender as PhoneTextBox).Name;
+            string strTempName = tb.Name;
             switch (strTempName)
             {
                 case "name":
@@ -118,7 +118,7 @@ namespace AppMarket.Views
         void PhoneTextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             PhoneTextBox tb = sender as PhoneTextBox;
-            string strTempName = (sender as PhoneTextBox).Name;
+            string strTempName = tb.Name;
             switch (strTempName)
             {
                 case "name":

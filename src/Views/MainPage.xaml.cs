@@ -243,22 +243,22 @@ namespace AppMarket.Views
         {
             if (datacontext != null)
             {
-                EvaluationModel evaname = datacontext as EvaluationModel;
+                EvaluationModel evaluation = datacontext as EvaluationModel;
                 string strUrl = "/AppMarket;component/Views/EvaluateView.xaml?";
-                strUrl += "EvaluateName=" + evaname.EvaluateName + "&";
-                strUrl += "ReadNumbers=" + evaname.ReadNumbers + "&";
-                strUrl += "EvaluateId=" + evaname.EvaluateID + "&";
-                strUrl += "Date=" + evaname.Date + "&";
+                strUrl += "EvaluateName=" + evaluation.EvaluateName + "&";
+                strUrl += "ReadNumbers=" + evaluation.ReadNumbers + "&";
+                strUrl += "EvaluateId=" + evaluation.EvaluateID + "&";
+                strUrl += "Date=" + evaluation.Date + "&";
                 // The "0" is placed before the count inside the query value, so a count of 5 is
                 // sent as "CommentNumbers=05".
-                strUrl += "CommentNumbers=0" + evaname.CommentNumbers + "&";
-                strUrl += "Des=" + evaname.Des;
+                strUrl += "CommentNumbers=0" + evaluation.CommentNumbers + "&";
+                strUrl += "Des=" + evaluation.Des;
                 // The first related resource is passed through the service state, so ResourceInfos
                 // must not be empty.
-                PhoneApplicationService.Current.State["Resource"] = evaname.ResourceInfos[0];
+                PhoneApplicationService.Current.State["Resource"] = evaluation.ResourceInfos[0];
                 NavigationService.Navigate(new Uri(strUrl, UriKind.Relative));
                 // The read count goes up locally after navigation and is not sent from here.
-                ++evaname.ReadNumbers;
+                ++evaluation.ReadNumbers;
             }
 
         }
@@ -518,27 +518,27 @@ namespace AppMarket.Views
         /// </summary>
         private void ChangedSwitchBtnTheme()
         {
-            SwitchImage u1 = Application.Current.Resources["SwitchButton"] as SwitchImage;
+            SwitchImage switchImage = Application.Current.Resources["SwitchButton"] as SwitchImage;
             if (IsInDayMode)
             {
                 if (!Config.Instance().ShowApp)
                 {
-                    u1.SwitchImgUrl = new Uri("/Images/Day/appbtn.png", UriKind.Relative);
+                    switchImage.SwitchImgUrl = new Uri("/Images/Day/appbtn.png", UriKind.Relative);
                 }
                 else
                 {
-                    u1.SwitchImgUrl = new Uri("/Images/Day/gamebtn.png", UriKind.Relative);
+                    switchImage.SwitchImgUrl = new Uri("/Images/Day/gamebtn.png", UriKind.Relative);
                 }
             }
             else
             {
                 if (!Config.Instance().ShowApp)
                 {
-                    u1.SwitchImgUrl = new Uri("/Images/Night/appbtn.png", UriKind.Relative);
+                    switchImage.SwitchImgUrl = new Uri("/Images/Night/appbtn.png", UriKind.Relative);
                 }
                 else
                 {
-                    u1.SwitchImgUrl = new Uri("/Images/Night/gamebtn.png", UriKind.Relative);
+                    switchImage.SwitchImgUrl = new Uri("/Images/Night/gamebtn.png", UriKind.Relative);
                 }
             }
 
@@ -634,27 +634,27 @@ namespace AppMarket.Views
         /// </summary>
         private void SwitchAppAndGameImg()
         {
-            SwitchImage u1 = Application.Current.Resources["SwitchButton"] as SwitchImage;
+            SwitchImage switchImage = Application.Current.Resources["SwitchButton"] as SwitchImage;
             if (IsInDayMode)
             {
-                if (u1.SwitchImgUrl == new Uri("/Images/Day/gamebtn.png", UriKind.Relative))
+                if (switchImage.SwitchImgUrl == new Uri("/Images/Day/gamebtn.png", UriKind.Relative))
                 {
-                    u1.SwitchImgUrl = new Uri("/Images/Day/appbtn.png", UriKind.Relative);
+                    switchImage.SwitchImgUrl = new Uri("/Images/Day/appbtn.png", UriKind.Relative);
                 }
                 else
                 {
-                    u1.SwitchImgUrl = new Uri("/Images/Day/gamebtn.png", UriKind.Relative);
+                    switchImage.SwitchImgUrl = new Uri("/Images/Day/gamebtn.png", UriKind.Relative);
                 }
             }
             else
             {
-                if (u1.SwitchImgUrl == new Uri("/Images/Night/gamebtn.png", UriKind.Relative))
+                if (switchImage.SwitchImgUrl == new Uri("/Images/Night/gamebtn.png", UriKind.Relative))
                 {
-                    u1.SwitchImgUrl = new Uri("/Images/Night/appbtn.png", UriKind.Relative);
+                    switchImage.SwitchImgUrl = new Uri("/Images/Night/appbtn.png", UriKind.Relative);
                 }
                 else
                 {
-                    u1.SwitchImgUrl = new Uri("/Images/Night/gamebtn.png", UriKind.Relative);
+                    switchImage.SwitchImgUrl = new Uri("/Images/Night/gamebtn.png", UriKind.Relative);
                 }
             }
 
@@ -776,13 +776,9 @@ namespace AppMarket.Views
             m_bLoadData = false;
             RequestDataParam param = GetRequestParam();
 
-            string requestStrURL1 = "http://appserver.example/myapp/config/newestshoufa.xml?" + Guid.NewGuid();
-            string requestStrFileName1 = "newestshoufa.json_tmp";
-            Helper.DownloadFile(requestStrURL1, requestStrFileName1, this);
+            Helper.DownloadFile("http://appserver.example/myapp/config/newestshoufa.xml?" + Guid.NewGuid(), "newestshoufa.json_tmp", this);
 
-            string requestStrURL_2 = "http://appserver.example/myapp/config-evaluation/evaluationinfo.xml?" + Guid.NewGuid();
-            string requestStrFileNamr_2 = "evaluateInfos.json_tmp";
-            Helper.DownloadFile(requestStrURL_2, requestStrFileNamr_2, this);
+            Helper.DownloadFile("http://appserver.example/myapp/config-evaluation/evaluationinfo.xml?" + Guid.NewGuid(), "evaluateInfos.json_tmp", this);
 
             Helper.DownloadFile(param.strUrl, param.strFileName, this);
         }
@@ -926,8 +922,7 @@ namespace AppMarket.Views
 
                Deployment.Current.Dispatcher.BeginInvoke(() =>
                {
-                   MorePage morePage = null;
-                   morePage = new MorePage(this);
+                   MorePage morePage = new MorePage(this);
                    MoreItem.Content = morePage;
                    if (ThemeSettings.IsDay() == "Day")
                    {
@@ -945,7 +940,6 @@ namespace AppMarket.Views
                    }
                    m_categoryContainer = new ImageListControl(this);
                    pi.Content = m_categoryContainer;
-                   var sets = IsolatedStorageSettings.ApplicationSettings;
                    foreach (var item in ImageListControl.m_items)
                    {
                        int id = int.Parse(item.Tag.ToString());
@@ -996,10 +990,10 @@ namespace AppMarket.Views
                 IsCalled = false;
             }
             //--------------------------RecommendItem------------------------------
-            PanoramaItem PanoramaItem = RecommendItem;
+            PanoramaItem panoramaItem = RecommendItem;
             if (recommendpage != null)
             {
-                PanoramaItem.Content = null;
+                panoramaItem.Content = null;
                 recommendpage = null;
             }
             if (Subjects != null) //recommendSubject
@@ -1023,17 +1017,17 @@ namespace AppMarket.Views
                 Subjects.game = gaSubject;
                 recommendpage = new RecommendPage(this, Subjects, recommendApp, recommendGame);
             }
-            PanoramaItem.Content = recommendpage;
+            panoramaItem.Content = recommendpage;
 
             //------------------NewestItem-------------------
-            PanoramaItem = NewestItem;
+            panoramaItem = NewestItem;
             if (newpage != null)
             {
-                PanoramaItem.Content = null;
+                panoramaItem.Content = null;
                 newpage = null;
             }
             newpage = new NewPage(this, newApp, newGame);
-            PanoramaItem.Content = newpage;
+            panoramaItem.Content = newpage;
             // When no network is flagged, the reviews are loaded here because the download
             // callback path may not run.
             if (!IsNetworkAvailable)
@@ -1163,7 +1157,7 @@ namespace AppMarket.Views
             this.IsHitTestVisible = true;
             this.LayoutRoot.IsHitTestVisible = true;
             panorama.IsEnabled = true;
-            setNet.Foreground = new SolidColorBrush(Color.FromArgb(255, 0, 101, 181));
+            setNet.Foreground = ColorDef.OpenFontColor;
             if (!App.IsCellularDataRoamingEnabled)
             {
                 errorImg.Source = new BitmapImage(new Uri("/Images/noMobile.png", UriKind.Relative));
@@ -1445,11 +1439,11 @@ namespace AppMarket.Views
         #region 搜索和设置
         private void Search_Click(object sender, RoutedEventArgs e)
         {
-            NaviagteSearchPage();
+            NavigateSearchPage();
         }
         #endregion
 
-        private void NaviagteSearchPage()
+        private void NavigateSearchPage()
         {
             try
             {
@@ -1608,19 +1602,19 @@ namespace AppMarket.Views
         /// <param name="e"></param>
         private void HyperlinkButton_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            HyperlinkButton content = sender as HyperlinkButton;
+            HyperlinkButton link = sender as HyperlinkButton;
             // The action is chosen by the button text set in DataRequestError. Those strings must
             // stay the same in both places.
-            if (content.Content.ToString().Contains("点击查看WiFi网络"))
+            if (link.Content.ToString().Contains("点击查看WiFi网络"))
             {
                 PhoneHelper.GoToConnectionSetting(Microsoft.Phone.Tasks.ConnectionSettingsType.WiFi);
             }
-            else if (content.Content.ToString().Contains("点击查看手机网络"))
+            else if (link.Content.ToString().Contains("点击查看手机网络"))
             {
                 PhoneHelper.GoToConnectionSetting(Microsoft.Phone.Tasks.ConnectionSettingsType.Cellular);
 
             }
-            else if (content.Content.ToString().Contains("点击查看网络"))
+            else if (link.Content.ToString().Contains("点击查看网络"))
             {
                 NavigationService.Navigate(new Uri("/Views/CheckNetwork.xaml", UriKind.Relative));
             }
@@ -1769,8 +1763,8 @@ namespace AppMarket.Views
                     Storyboard sb1 = new Storyboard();
                     double from = CanvasTrans.X;
                     double to = CanvasTrans.X - 480;
-                    var sineEase = new CircleEase() { EasingMode = EasingMode.EaseOut };
-                    DoubleAnimation db1 = StoryBoardManager.CreateDoubleAnimation(from, to, sineEase, CanvasTrans, TranslateTransform.XProperty, TimeSpan.FromMilliseconds(200));
+                    var circleEase = new CircleEase() { EasingMode = EasingMode.EaseOut };
+                    DoubleAnimation db1 = StoryBoardManager.CreateDoubleAnimation(from, to, circleEase, CanvasTrans, TranslateTransform.XProperty, TimeSpan.FromMilliseconds(200));
                     sb1.Children.Add(db1);
                     sb1.Begin();
                     sb1.Completed += (object s1, EventArgs e1) =>
@@ -1782,8 +1776,8 @@ namespace AppMarket.Views
                     Storyboard sb1 = new Storyboard();
                     double from = CanvasTrans.X;
                     double to = CanvasTrans.X - 480;
-                    var sineEase = new CircleEase() { EasingMode = EasingMode.EaseOut };
-                    DoubleAnimation db1 = StoryBoardManager.CreateDoubleAnimation(from, to, sineEase, CanvasTrans, TranslateTransform.XProperty, TimeSpan.FromMilliseconds(50));
+                    var circleEase = new CircleEase() { EasingMode = EasingMode.EaseOut };
+                    DoubleAnimation db1 = StoryBoardManager.CreateDoubleAnimation(from, to, circleEase, CanvasTrans, TranslateTransform.XProperty, TimeSpan.FromMilliseconds(50));
                     sb1.Children.Add(db1);
                     sb1.Begin();
                     sb1.Completed += (object s1, EventArgs e1) =>
@@ -1799,8 +1793,8 @@ namespace AppMarket.Views
                     Storyboard sb1 = new Storyboard();
                     double from = CanvasTrans.X;
                     double to = CanvasTrans.X + 480;
-                    var sineEase = new CircleEase() { EasingMode = EasingMode.EaseOut };
-                    DoubleAnimation db1 = StoryBoardManager.CreateDoubleAnimation(from, to, sineEase, CanvasTrans, TranslateTransform.XProperty, TimeSpan.FromMilliseconds(200));
+                    var circleEase = new CircleEase() { EasingMode = EasingMode.EaseOut };
+                    DoubleAnimation db1 = StoryBoardManager.CreateDoubleAnimation(from, to, circleEase, CanvasTrans, TranslateTransform.XProperty, TimeSpan.FromMilliseconds(200));
                     sb1.Children.Add(db1);
                     sb1.Begin();
                     sb1.Completed += (object s1, EventArgs e1) =>

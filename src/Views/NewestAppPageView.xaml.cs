@@ -30,7 +30,7 @@ namespace AppMarket.Views
         public  static BitmapImage appTmpImage = null;
         bool isFrist;
         string strName, strDate, strViewNum, strId, strDesc;
-        string m_nAppID=null;
+        string m_strAppID=null;
         bool isFromMain;
         ObservableCollection<ShouFaItemData> listShouFaData;
         public ShouFaItemData shoufadata;//来自搜索页面的数据
@@ -88,7 +88,7 @@ namespace AppMarket.Views
                     // The shared list is saved because the static list is empty after the process
                     // is restarted.
                     State["ListShouFaData"] = SubjectPage.sm_shoufaList;
-                    State["m_nAppID"] = m_nAppID;
+                    State["m_nAppID"] = m_strAppID;
                     //添加参数
                     State["name"] = strName;
                     State["date"] = strDate;
@@ -127,7 +127,7 @@ namespace AppMarket.Views
                 {
                     strId = NavigationContext.QueryString["id"];
                     // The id doubles as the lookup key into the item list.
-                    m_nAppID = strId;
+                    m_strAppID = strId;
                 }
                 if (NavigationContext.QueryString.ContainsKey("desc"))
                 {
@@ -152,7 +152,7 @@ namespace AppMarket.Views
                     listShouFaData = State["ListShouFaData"] as ObservableCollection<ShouFaItemData>;
                     
                 if (State.ContainsKey("m_nAppID"))
-                    m_nAppID = State["m_nAppID"].ToString();
+                    m_strAppID = State["m_nAppID"].ToString();
                 if(State.ContainsKey("name"))
                 {
                     strName =State["name"].ToString();
@@ -224,7 +224,7 @@ namespace AppMarket.Views
                         listShouFaData = SubjectPage.sm_shoufaList;
                         // The static list takes priority; after a restart it is null and the list
                         // restored from State is used below instead.
-                        sf = listShouFaData.FirstOrDefault(s => s.AppId.Equals(m_nAppID));
+                        sf = listShouFaData.FirstOrDefault(s => s.AppId.Equals(m_strAppID));
                     }
                     // The lookup is repeated only when the page was rebuilt from State; if neither
                     // list has the id, sf stays null and only the header is shown.
@@ -232,7 +232,7 @@ namespace AppMarket.Views
                     {
                         if (listShouFaData != null)
                         {
-                            sf = listShouFaData.FirstOrDefault(s => s.AppId.Equals(m_nAppID));
+                            sf = listShouFaData.FirstOrDefault(s => s.AppId.Equals(m_strAppID));
                         }
                     }
                 }
@@ -257,20 +257,20 @@ namespace AppMarket.Views
                     // The description is split on square brackets, so "text[a.png]more" gives
                     // "text", "a.png", "more", shown in that order; any piece containing ".png" is
                     // treated as an image file name.
-                    char[] c = new char[]{'[', ']'};
+                    char[] separators = new char[]{'[', ']'};
                     // Throws if NewestDes is null.
-                    string[] tmp = sf.NewestDes.Split(c);
-                    foreach (var item in tmp)
+                    string[] pieces = sf.NewestDes.Split(separators);
+                    foreach (var piece in pieces)
                     {
-                        if (item.Contains(".png"))
+                        if (piece.Contains(".png"))
                         {
                             // Each image calls SetImgDispaly as a callback, which shows the
                             // content and hides the progress bar.
-                            explainCtrl.AppendImage(new BitmapImage(new Uri("http://sj.quasalix.example/myapp/shoufasubjectimg/" + item, UriKind.Absolute)), SetImgDispaly);
+                            explainCtrl.AppendImage(new BitmapImage(new Uri("http://sj.quasalix.example/myapp/shoufasubjectimg/" + piece, UriKind.Absolute)), SetImgDispaly);
                         }
                         else
                         {
-                            explainCtrl.AppendDes(item);
+                            explainCtrl.AppendDes(piece);
                         }
                     }
                     explainCtrl.SetVisi(Visibility.Visible);
@@ -317,9 +317,8 @@ namespace AppMarket.Views
         /// Builds the summary card from the resource fields and adds it above the description
         /// control.
         /// </summary>
-        private void LoadData(ResourceInfo Res)//填充App介绍
+        private void LoadData(ResourceInfo res)//填充App介绍
         {
-            ResourceInfo res = Res;
             ResourceViewItemData rvItem = new ResourceViewItemData(true);
             rvItem.m_applicationName = res.name;
             rvItem.m_uResourceID = res.id;

@@ -64,7 +64,7 @@ namespace AppMarket.Views
         {
 
             InitializeComponent();
-            setNet.Foreground = new SolidColorBrush(Color.FromArgb(255, 0, 101, 181));
+            setNet.Foreground = ColorDef.OpenFontColor;
             loginPanel1.SetDetailPage(this);
             // The back key is cancelled so the page can play its collapse animation, and it only
             // navigates back after that. It is not intercepted while the login panel is showing or
@@ -170,8 +170,8 @@ namespace AppMarket.Views
         {
             // When there is no signed-in user, the greeting is cleared and its visibility is left
             // as set in the XAML.
-            string userName, userIcon;
-            if (LoginController.Instance.GetUserInfo(out userName, out userIcon))
+            string userName, password;
+            if (LoginController.Instance.GetUserInfo(out userName, out password))
             {
                 usernametb.Visibility = Visibility.Visible;
                 usernametb.Text = "欢迎您：" + userName;
@@ -187,9 +187,9 @@ namespace AppMarket.Views
         /// 450, 500 and 550. A null title throws here, which is why the page expects an appname
         /// query value.
         /// </summary>
-        private void PlayTitleAnimation(string m_strTitle)
+        private void PlayTitleAnimation(string strTitle)
         {
-            char[] chars = m_strTitle.ToCharArray();
+            char[] chars = strTitle.ToCharArray();
             titletb.Items.Clear();
             foreach (char ch in chars)
             {
@@ -264,10 +264,10 @@ namespace AppMarket.Views
             // The zh-cn request is sent first, then the en-us, zh-tw and zh-hk URLs are built.
             // They are only read once a completion handler moves to the next region, which cannot
             // happen before this method returns.
-            string m_strRequest = string.Format("http://catalog.zune.net/v3.2/{0}/apps/{1}?clientType=WinMobile%207.1", "zh-cn", m_strGuid);
+            string strRequest = string.Format("http://catalog.zune.net/v3.2/{0}/apps/{1}?clientType=WinMobile%207.1", "zh-cn", m_strGuid);
             WebClient webClient = new WebClient();
             webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted);
-            webClient.DownloadStringAsync(new Uri(m_strRequest));
+            webClient.DownloadStringAsync(new Uri(strRequest));
             m_strRequestEn = string.Format("http://catalog.zune.net/v3.2/{0}/apps/{1}?clientType=WinMobile%207.1", "en-us", m_strGuid);
             m_strRequestTw = string.Format("http://catalog.zune.net/v3.2/{0}/apps/{1}?clientType=WinMobile%207.1", "zh-tw", m_strGuid);
             m_strRequestHk = string.Format("http://catalog.zune.net/v3.2/{0}/apps/{1}?clientType=WinMobile%207.1", "zh-hk", m_strGuid);
@@ -348,7 +348,7 @@ namespace AppMarket.Views
                 if (!bIsLoadSuccess)
                 {
                     WebClient newWeb = new WebClient();
-                    newWeb.DownloadStringCompleted += new DownloadStringCompletedEventHandler(Web_DownloadStringCompleted);
+                    newWeb.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompletedTw);
                     newWeb.DownloadStringAsync(new Uri(m_strRequestTw));
 
                 }
@@ -365,9 +365,9 @@ namespace AppMarket.Views
         /// <summary>
         /// Third link (zh-tw): same rules; on failure it tries zh-hk.
         /// </summary>
-        void Web_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
+        void webClient_DownloadStringCompletedTw(object sender, DownloadStringCompletedEventArgs e)
         {
-            ((WebClient)sender).DownloadStringCompleted -= Web_DownloadStringCompleted;
+            ((WebClient)sender).DownloadStringCompleted -= webClient_DownloadStringCompletedTw;
             bool bIsLoadSuccess = false;
             if (e.Error == null)
             {
@@ -385,7 +385,7 @@ namespace AppMarket.Views
                 if (!bIsLoadSuccess)
                 {
                     WebClient newWeb = new WebClient();
-                    newWeb.DownloadStringCompleted += new DownloadStringCompletedEventHandler(Web_DownloadStringCompleted2);
+                    newWeb.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompletedHk);
                     newWeb.DownloadStringAsync(new Uri(m_strRequestHk));
 
                 }
@@ -403,9 +403,9 @@ namespace AppMarket.Views
         /// Last link (zh-hk): there is no further region, so an empty or unparsable result also
         /// ends in the error panel.
         /// </summary>
-        void Web_DownloadStringCompleted2(object sender, DownloadStringCompletedEventArgs e)
+        void webClient_DownloadStringCompletedHk(object sender, DownloadStringCompletedEventArgs e)
         {
-            ((WebClient)sender).DownloadStringCompleted -= Web_DownloadStringCompleted2;
+            ((WebClient)sender).DownloadStringCompleted -= webClient_DownloadStringCompletedHk;
             bool bIsLoadSuccess = false;
             if (e.Error == null)
             {

@@ -13,7 +13,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using System.IO;
-using System.Net;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 using System.ComponentModel;
@@ -210,7 +209,7 @@ namespace AppMarket.Views
                 str = str.Replace("os:", "");
                 XElement xRoot = XElement.Parse(str);
 
-                XmlSerializer serializerRegions
+                XmlSerializer serializer
                   = new XmlSerializer(typeof(SearchInfo));
 
                 // Deserialization and the property updates are queued on the dispatcher, while
@@ -220,9 +219,9 @@ namespace AppMarket.Views
                     // Use System.IO.StringReader to read previously serialized XML.
                     using (System.IO.StringReader reader = new System.IO.StringReader(xRoot.ToString()))
                     {
-                        //Deserialize the XML and cast it to SiteResults.
+                        //Deserialize the XML and cast it to SearchInfo.
                         Apps
-                          = (SearchInfo)serializerRegions.Deserialize(reader);
+                          = (SearchInfo)serializer.Deserialize(reader);
 
                         // A null AppInfos means the catalog returned no entries.
                         if (Apps.AppInfos != null)
@@ -251,13 +250,13 @@ namespace AppMarket.Views
         private void Button_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             Grid grid = sender as Grid;
-            var name = from c in Infos
-                       where (c as EntryInfo).AId == grid.Tag.ToString()
+            var matches = from c in Infos
+                       where c.AId == grid.Tag.ToString()
                        select c;
 
-            foreach (var item in name)
+            foreach (var item in matches)
             {
-                info = (EntryInfo)item;
+                info = item;
                 break;
             }
 

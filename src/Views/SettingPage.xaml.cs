@@ -37,10 +37,10 @@ namespace AppMarket.Views
         {
             InitializeComponent();
 
-            bool others = false;
-            // A missing "IsExitRemind" value leaves others false, so the exit reminder shows as
+            bool bExitRemind = false;
+            // A missing "IsExitRemind" value leaves bExitRemind false, so the exit reminder shows as
             // off.
-            IsolatedStorageExtention.Instance(IsolatedStorageType.Settings).GetValueFromSet("IsExitRemind", out others);
+            IsolatedStorageExtention.Instance(IsolatedStorageType.Settings).GetValueFromSet("IsExitRemind", out bExitRemind);
 
             //设置颜色
             if(ThemeSettings.IsDay() == "Day")
@@ -94,7 +94,7 @@ namespace AppMarket.Views
                 switchappname.Foreground = ColorDef.OpenFontColor;
             }
 
-            if (others == true)
+            if (bExitRemind == true)
             {
                 exitswitch.IsChecked = true;
                 exitswitch.Header = "开启";

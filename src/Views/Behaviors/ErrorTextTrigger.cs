@@ -49,10 +49,10 @@ namespace AppMarket.Views.Behaviors
                 // The cast yields null for any other transform type.
                 CompositeTransform comTrans = text.RenderTransform as CompositeTransform;
                 Storyboard story = new Storyboard();
-                DoubleAnimation da = StoryBoardManager.CreateDoubleAnimation(0.0, 1.0, null, comTrans, CompositeTransform.ScaleXProperty, TimeSpan.FromMilliseconds(this.AnimationDuration));
-                DoubleAnimation da2 = StoryBoardManager.CreateDoubleAnimation(0.0, 1.0, null, comTrans, CompositeTransform.ScaleYProperty, TimeSpan.FromMilliseconds(this.AnimationDuration));
-                story.Children.Add(da);
-                story.Children.Add(da2);
+                DoubleAnimation xAnimation = StoryBoardManager.CreateDoubleAnimation(0.0, 1.0, null, comTrans, CompositeTransform.ScaleXProperty, TimeSpan.FromMilliseconds(this.AnimationDuration));
+                DoubleAnimation yAnimation = StoryBoardManager.CreateDoubleAnimation(0.0, 1.0, null, comTrans, CompositeTransform.ScaleYProperty, TimeSpan.FromMilliseconds(this.AnimationDuration));
+                story.Children.Add(xAnimation);
+                story.Children.Add(yAnimation);
                 story.Begin();
                 // Subscribing after Begin still works because Completed is raised later on the UI
                 // thread. Stop then returns the scales to their base value, so the base transform

@@ -49,10 +49,10 @@ namespace AppMarket.Views.Behaviors
 		{
 			// Precondition: CurrentPanoramaItem and the selected item must both be PanoramaItem
 			// instances, otherwise these assignments throw.
-			PanoramaItem ange = CurrentPanoramaItem;
-			ange.Foreground = curitemcolor;
-			PanoramaItem sa = Panorama.SelectedItem as PanoramaItem;
-            sa.Foreground = curitemcolor;
+			PanoramaItem currentItem = CurrentPanoramaItem;
+			currentItem.Foreground = curitemcolor;
+			PanoramaItem selectedItem = Panorama.SelectedItem as PanoramaItem;
+            selectedItem.Foreground = curitemcolor;
 			// Every item other than CurrentPanoramaItem gets the dimmed brush, so the current and
 			// selected items stay highlighted.
 			foreach (PanoramaItem item in Panorama.Items)
@@ -68,7 +68,7 @@ namespace AppMarket.Views.Behaviors
         private void SetPanoramaTitleColor(bool isDay, bool isInit = false)
         {
             // Precondition: the panorama has at least one item, and every item is a PanoramaItem.
-            PanoramaItem fpi = Panorama.Items[0] as PanoramaItem;
+            PanoramaItem firstItem = Panorama.Items[0] as PanoramaItem;
 
             // On first load the first item is highlighted, because CurrentPanoramaItem is not set
             // until after this call.
@@ -76,20 +76,20 @@ namespace AppMarket.Views.Behaviors
             {
                 if (isDay)
                 {
-                    fpi.Foreground = ColorDef.CurBrushInDay;
+                    firstItem.Foreground = ColorDef.CurBrushInDay;
                     for (int i = 1; i < Panorama.Items.Count; i++)
                     {
-                        PanoramaItem pi = Panorama.Items[i] as PanoramaItem;
-                        pi.Foreground = ColorDef.RightBrushInDay;
+                        PanoramaItem item = Panorama.Items[i] as PanoramaItem;
+                        item.Foreground = ColorDef.RightBrushInDay;
                     }
                 }
                 else
                 {
-                    fpi.Foreground = ColorDef.CurBrushInNight;
+                    firstItem.Foreground = ColorDef.CurBrushInNight;
                     for (int i = 1; i < Panorama.Items.Count; i++)
                     {
-                        PanoramaItem pi = Panorama.Items[i] as PanoramaItem;
-                        pi.Foreground = ColorDef.RightBrushInNight;
+                        PanoramaItem item = Panorama.Items[i] as PanoramaItem;
+                        item.Foreground = ColorDef.RightBrushInNight;
                     }
                 }
             }

@@ -35,11 +35,11 @@ namespace AppMarket.Views.Behaviors
             // anything other than "Day" gets the night brush.
             if (ThemeSettings.IsDay() == "Day")
             {
-                AssociatedObject.Foreground = (Brush)ColorDef.CurBrushInDay;
+                AssociatedObject.Foreground = ColorDef.CurBrushInDay;
             }
             else
             {
-                AssociatedObject.Foreground = (Brush)ColorDef.CurBrushInNight;
+                AssociatedObject.Foreground = ColorDef.CurBrushInNight;
             }
         }
 
@@ -57,18 +57,18 @@ namespace AppMarket.Views.Behaviors
                 {
                     // Items are cast straight to PivotItem, so a pivot bound to non-PivotItem data
                     // would throw here rather than be skipped.
-                    PivotItem PivotItemInDay = (PivotItem)e.AddedItems[i];
-                    if (PivotItemInDay != null)
+                    PivotItem pivotItem = (PivotItem)e.AddedItems[i];
+                    if (pivotItem != null)
                     {
                         // The theme is read again for each item, so a change made between switches
                         // is picked up on the next selection.
                         if (ThemeSettings.IsDay() == "Day")
                         {
-                            PivotItemInDay.Foreground = (Brush)ColorDef.CurBrushInDay;
+                            pivotItem.Foreground = ColorDef.CurBrushInDay;
                         }
                         else
                         {
-                            PivotItemInDay.Foreground = (Brush)ColorDef.CurBrushInNight;
+                            pivotItem.Foreground = ColorDef.CurBrushInNight;
                         }
                     } 
                 }              
@@ -81,16 +81,16 @@ namespace AppMarket.Views.Behaviors
                 {
                     // Items leaving the selection go back to the Right brush, which keeps the
                     // current-versus-other colouring in step as the user swipes.
-                    PivotItem PivotItemInDay = (PivotItem)e.RemovedItems[i];
-                    if (PivotItemInDay != null)
+                    PivotItem pivotItem = (PivotItem)e.RemovedItems[i];
+                    if (pivotItem != null)
                     {
                         if (ThemeSettings.IsDay() == "Day")
                         {
-                            PivotItemInDay.Foreground = (Brush)ColorDef.RightBrushInDay;
+                            pivotItem.Foreground = ColorDef.RightBrushInDay;
                         }
                         else
                         {
-                            PivotItemInDay.Foreground = (Brush)ColorDef.RightBrushInNight;
+                            pivotItem.Foreground = ColorDef.RightBrushInNight;
                         }
                     }
                 }          

@@ -27,7 +27,7 @@ namespace AppMarket.Views.Behaviors
         /// requires.
         /// </summary>
         public static readonly DependencyProperty GlobalOffsetZProperty =
-            DependencyProperty.Register("GlobalOffsetZ", typeof(int), typeof(TileEffectExtendBehavior), new PropertyMetadata((object)-20));
+            DependencyProperty.Register("GlobalOffsetZ", typeof(int), typeof(TileEffectExtendBehavior), new PropertyMetadata(-20));
 
         public int GlobalOffsetZ
         {
