@@ -84,11 +84,11 @@ namespace AppMarket.Views.UserControls
             var maximum = scrollbar.GetValue(System.Windows.Controls.Primitives.RangeBase.MaximumProperty);
             if (value != null && maximum != null)
             {
-                double di_value = (double)value;
-                double di_maximum = ((double)maximum);
+                double dbValue = (double)value;
+                double dbMaximum = (double)maximum;
                 // Blocked while a request is in flight, after any failure until the next load, and
                 // once the server total is reached.
-                if (di_value >= Math.Floor(di_maximum) - 1 && !m_bRequest && !m_bFailed && m_listMsg.Count < m_nMaxCount)
+                if (dbValue >= Math.Floor(dbMaximum) - 1 && !m_bRequest && !m_bFailed && m_listMsg.Count < m_nMaxCount)
                 {
                     Request(m_strAppID, m_listMsg.Count(), 10);
                 }

@@ -62,7 +62,7 @@ namespace AppMarket.Views.UserControls
         /// 动作为超清图片下载完毕的回调
         /// </summary>
         /// <param name="action"></param>
-        public void SetData(ResourceViewItemData data, Action action,Action action1)
+        public void SetData(ResourceViewItemData data, Action action,Action failAction)
         {
             //Data里面存储的图标地址为旧版本，需要重新赋值          
             if (App.Mode == Mode.DAY)
@@ -93,22 +93,21 @@ namespace AppMarket.Views.UserControls
             {
                 // Source is set before the handlers are attached; the handlers below still fire
                 // because the download completes asynchronously.
-                BitmapImage tmpShouFaiamge = new BitmapImage(new Uri("http://images.example/myapp/softimg/" + data.m_strIcon, UriKind.Absolute));          
-                shoufaimage.Source = tmpShouFaiamge;
-                tmpShouFaiamge.DownloadProgress += new EventHandler<DownloadProgressEventArgs>((s1, e1) =>
+                BitmapImage shoufaImage = new BitmapImage(new Uri("http://images.example/myapp/softimg/" + data.m_strIcon, UriKind.Absolute));          
+                shoufaimage.Source = shoufaImage;
+                shoufaImage.DownloadProgress += new EventHandler<DownloadProgressEventArgs>((s1, e1) =>
                 {
-                    double per = e1.Progress;
                 });
-                tmpShouFaiamge.ImageFailed += new EventHandler<ExceptionRoutedEventArgs>((s11, e11) =>
+                shoufaImage.ImageFailed += new EventHandler<ExceptionRoutedEventArgs>((s11, e11) =>
                 {
-                    if (action1 != null)
-                        action1();
+                    if (failAction != null)
+                        failAction();
                 });
-                tmpShouFaiamge.ImageOpened += new EventHandler<RoutedEventArgs>((s111, e111) =>
+                shoufaImage.ImageOpened += new EventHandler<RoutedEventArgs>((s111, e111) =>
                 {
                     //图表下载结束 且成功
                     //存储图像
-                    IconStore.m_shoufaTmpImage[data.m_strIcon] = tmpShouFaiamge;
+                    IconStore.m_shoufaTmpImage[data.m_strIcon] = shoufaImage;
                     if (action != null)
                         action();
                 });
@@ -142,10 +141,10 @@ namespace AppMarket.Views.UserControls
                 strUrl = strUrl + "&appname=" + Uri.EscapeDataString(itemData.m_strApplicationNameValue);
                 (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri(strUrl, UriKind.Relative));
 
-                string strstat2 = string.Format("srpcl{0}", Convert.ToString(itemData.m_uResourceID));
+                string strStat = string.Format("srpcl{0}", Convert.ToString(itemData.m_uResourceID));
                 // Click statistics are reported only after navigation succeeds, since a thrown
                 // exception skips this line.
-                StatReport.Instance().StatClick(strstat2);
+                StatReport.Instance().StatClick(strStat);
             }
             catch (Exception)
             {
@@ -164,8 +163,8 @@ namespace AppMarket.Views.UserControls
                     ContentType = MarketplaceContentType.Applications
                 }.Show();
 
-                string strstat2 = string.Format("srlcladd{0}", Convert.ToString((canvas1.DataContext as ResourceViewItemData).BtnId));
-                StatReport.Instance().StatClick(strstat2);
+                string strStat = string.Format("srlcladd{0}", (canvas1.DataContext as ResourceViewItemData).BtnId);
+                StatReport.Instance().StatClick(strStat);
             }
             catch (Exception)
             {

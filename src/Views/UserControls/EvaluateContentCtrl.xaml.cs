@@ -22,7 +22,7 @@ namespace AppMarket.Views.UserControls
         /// Maps each screenshot Image to the URL it was downloaded from, so a tap can open that
         /// same URL full size.
         /// </summary>
-        Dictionary<Image, string> bits = new Dictionary<Image, string>();
+        Dictionary<Image, string> imageUrls = new Dictionary<Image, string>();
         public EvaluateContentCtrl()
         {
             InitializeComponent();
@@ -83,24 +83,24 @@ namespace AppMarket.Views.UserControls
         /// <summary>
         /// Builds a white 354x27 bar whose inner fill is as wide as the value passed in.
         /// </summary>
-        private Border CreateLoading(ref double widht)
+        private Border CreateLoading(ref double width)
         {
            
-            Border borde = new Border()
+            Border border = new Border()
             {
                 BorderBrush = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255)),
                 Background = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255)),
                 Width = 354,
                 Height = 27,
             };
-            Canvas p1 = new Canvas()
+            Canvas fill = new Canvas()
             {
                 Height = 27,
                 Background = new SolidColorBrush(Colors.Blue),  
-                Width = widht
+                Width = width
             };
-            borde.Child = p1;
-            return borde;
+            border.Child = fill;
+            return border;
         }
         /// <summary>
         /// Adds a grey 385x292 placeholder with a progress bar and a percent label, then downloads
@@ -118,7 +118,7 @@ namespace AppMarket.Views.UserControls
 
             // The placeholder canvas has the same size as the image, so the finished screenshot
             // takes the placeholder's place without changing the layout.
-            Canvas p1 = new Canvas()
+            Canvas placeholder = new Canvas()
             {
                 
                 Background = new SolidColorBrush(Color.FromArgb(255, 211, 211, 211)),
@@ -130,7 +130,7 @@ namespace AppMarket.Views.UserControls
             };
             Canvas.SetLeft(imgTmp, 0);
             Canvas.SetTop(imgTmp, 0);
-            Border borde = new Border()
+            Border progressBar = new Border()
             {
                 BorderBrush = new SolidColorBrush(Colors.Blue),
                 Background = new SolidColorBrush(Color.FromArgb(255, 255, 255, 255)),
@@ -138,21 +138,21 @@ namespace AppMarket.Views.UserControls
                 Height = 27,
             };
             // The fill starts at zero width and grows as the download reports progress.
-            Canvas p2 = new Canvas()
+            Canvas progressFill = new Canvas()
             {
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Left, 
                 Height = 27,
                 Background = new SolidColorBrush(Color.FromArgb(255, 211, 211, 211)),
                 Width = 0
             };
-            borde.Child = p2;
+            progressBar.Child = progressFill;
             // Puts the 354-wide bar roughly in the middle of the 385x292 canvas.
-            Canvas.SetLeft(borde, 15.5);
-            Canvas.SetTop(borde, 132.5 );
+            Canvas.SetLeft(progressBar, 15.5);
+            Canvas.SetTop(progressBar, 132.5 );
 
             // Order of children: the bar is added first, the label second, and the image is added
             // last, only when the download finishes.
-            p1.Children.Add(borde);
+            placeholder.Children.Add(progressBar);
             TextBlock progressText = new TextBlock
             { 
                 Text = "0%",
@@ -165,27 +165,27 @@ namespace AppMarket.Views.UserControls
             Canvas.SetLeft(progressText, 160);  
             Canvas.SetTop(progressText, 160);
 
-            p1.Children.Add(progressText);  
+            placeholder.Children.Add(progressText);  
 
-            this.stackpanel.Children.Add(p1);
+            this.stackpanel.Children.Add(placeholder);
             // Each Image instance is a new key, so the same URL can be added more than once
             // without a duplicate-key clash.
-            bits.Add(imgTmp, imageString);
+            imageUrls.Add(imgTmp, imageString);
             imgTmp.Tap += new EventHandler<System.Windows.Input.GestureEventArgs>(imgTmp_Tap);
             var client = new WebClient();
             client.OpenReadAsync(new Uri(imageString, UriKind.RelativeOrAbsolute));
-            client.DownloadProgressChanged += delegate(object ss, DownloadProgressChangedEventArgs ee)
+            client.DownloadProgressChanged += delegate(object sender, DownloadProgressChangedEventArgs e)
             { 
-               int ss1= ee.ProgressPercentage;
-               progressText.Text =ss1.ToString()+"%";
+               int percent= e.ProgressPercentage;
+               progressText.Text =percent.ToString()+"%";
                // Three pixels per percent, so 100% gives a fill 300 px wide inside the 354 px bar.
-               p2.Width = 3*ss1;
+               progressFill.Width = 3*percent;
             };
-            client.OpenReadCompleted += delegate(object ss1, OpenReadCompletedEventArgs ee1)
+            client.OpenReadCompleted += delegate(object sender, OpenReadCompletedEventArgs e)
             {
                 // On cancel or error the placeholder and progress bar stay as they are and the
                 // action is not called.
-                if (!ee1.Cancelled && ee1.Error == null)
+                if (!e.Cancelled && e.Error == null)
                 {
                     if (action != null)
                     {
@@ -194,16 +194,16 @@ namespace AppMarket.Views.UserControls
                     }
 
                     BitmapImage bit=new BitmapImage();
-                    // ee1.Result is only read after the error check, because reading it on a
+                    // e.Result is only read after the error check, because reading it on a
                     // failed download throws.
-                    bit.SetSource(ee1.Result);
+                    bit.SetSource(e.Result);
                     imgTmp.Source = bit;
-                    p2.Background=null;
+                    progressFill.Background=null;
                     // Hides the bar; the percent label is not touched and stays on the canvas.
-                    borde.Visibility = Visibility.Collapsed;
-                    p1.Children.Add(imgTmp); 
+                    progressBar.Visibility = Visibility.Collapsed;
+                    placeholder.Children.Add(imgTmp); 
  
-                    p1.Background = null;
+                    placeholder.Background = null;
                 }
             };
         }
@@ -225,10 +225,9 @@ namespace AppMarket.Views.UserControls
                     tmp= c.Children.OfType<Image>().FirstOrDefault();
                     if(tmp!=null)
                     {
-                        var ss= tmp.Source;
                         string s=string.Empty;
                         //判断image是否是要的
-                        bits.TryGetValue(tmp, out s);
+                        imageUrls.TryGetValue(tmp, out s);
                         if(s==imagestr)
                         {
                             break;
@@ -257,9 +256,8 @@ namespace AppMarket.Views.UserControls
                     tmp = c.Children.OfType<Image>().FirstOrDefault();
                     if (tmp != null)
                     {
-                        var ss = tmp.Source;
                         string s = string.Empty;
-                        bits.TryGetValue(tmp, out s);
+                        imageUrls.TryGetValue(tmp, out s);
                         if (s == imagestr)
                         {
                             cs = c;
@@ -277,13 +275,13 @@ namespace AppMarket.Views.UserControls
         /// </summary>
         void imgTmp_ImageOpened(object sender, RoutedEventArgs e)
         {
-            Image img1 = sender as Image;
-            img1.Visibility = Visibility.Visible;
-            img1.RenderTransform = new ScaleTransform();
+            Image image = sender as Image;
+            image.Visibility = Visibility.Visible;
+            image.RenderTransform = new ScaleTransform();
  
             Storyboard sb = new Storyboard();
-            var da1= StoryBoardManager .CreateDoubleAnimation(0, 100, new SineEase(), img1, Image.OpacityProperty, TimeSpan .FromMilliseconds(1000));
-            sb.Children.Add(da1); 
+            var animation= StoryBoardManager .CreateDoubleAnimation(0, 100, new SineEase(), image, Image.OpacityProperty, TimeSpan .FromMilliseconds(1000));
+            sb.Children.Add(animation); 
             sb.Begin();
         }
 
@@ -292,12 +290,12 @@ namespace AppMarket.Views.UserControls
         /// </summary>
         void imgTmp_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            Image tmpimage = sender as Image;
-            string imgtmp = string.Empty;
-            bits.TryGetValue(tmpimage, out imgtmp);
+            Image image = sender as Image;
+            string url = string.Empty;
+            imageUrls.TryGetValue(image, out url);
 
 
-            (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/AppMarket;component/Views/ImageView.xaml?ImageURIStr=" + imgtmp, UriKind.Relative));
+            (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/AppMarket;component/Views/ImageView.xaml?ImageURIStr=" + url, UriKind.Relative));
         }
 
         /// <summary>
@@ -315,12 +313,12 @@ namespace AppMarket.Views.UserControls
         /// </summary>
         private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            Size si = e.NewSize;
-            Size si1 = e.PreviousSize;
-            if (si1 != si)
+            Size size = e.NewSize;
+            Size previousSize = e.PreviousSize;
+            if (previousSize != size)
             {
-                this.Height = si.Height;
-                this.Width = si.Width;
+                this.Height = size.Height;
+                this.Width = size.Width;
             }
         }
     }

@@ -83,10 +83,10 @@ namespace AppMarket.Views.UserControls
                 int nNum;
                 switch (e.nid)
                 {
-                    case 20: nNum = (int)0; break;
-                    case 1: nNum = (int)1; break;
-                    case 61: nNum = (int)2; break;
-                    case 60: nNum = (int)3; break;
+                    case (int)CategoryImage.app: nNum = 0; break;
+                    case (int)CategoryImage.game: nNum = 1; break;
+                    case (int)CategoryImage.chinese: nNum = 2; break;
+                    case (int)CategoryImage.bibei: nNum = 3; break;
                     // An id outside the mapping is passed on as id=-1.
                     default: nNum = -1; break;
                 }
@@ -102,20 +102,20 @@ namespace AppMarket.Views.UserControls
             }
             else
             {
-                if (e.nid == 444)//专题
+                if (e.nid == (int)CategoryImage.subject)//专题
                 {
                     (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/SubjectPage.xaml?pivotItemSelectIndex=1", UriKind.Relative));
                     return;
 
                 }
-                if (e.nid == 666)
+                if (e.nid == (int)CategoryImage.shoufa)
                 {
                     (Application.Current.RootVisual as PhoneApplicationFrame).Navigate(new Uri("/SubjectPage.xaml", UriKind.Relative));
                     return;
                 }
                 // Both 99999996 and 99999997 open the external news forum in the browser instead
                 // of an app page.
-                if (e.nid == 99999996 || e.nid == 99999997)//新闻
+                if (e.nid == (int)CategoryImage.news || e.nid == 99999997)//新闻
                 {
                     try
                     {
@@ -133,7 +133,7 @@ namespace AppMarket.Views.UserControls
                 }
                 // Unlike the other branches, this one has no return of its own. It reaches the end
                 // of the method because the SecondPage branch sits in its else.
-                if (e.nid == 99999998)
+                if (e.nid == (int)CategoryImage.faves)
                 {
                     try
                     {
@@ -151,8 +151,8 @@ namespace AppMarket.Views.UserControls
                     switch (e.nid)
                     {
 
-                        case 61: nNum = (int)2; break;
-                        case 60: nNum = (int)3; break;
+                        case (int)CategoryImage.chinese: nNum = 2; break;
+                        case (int)CategoryImage.bibei: nNum = 3; break;
                         default: nNum = -1; break;
                     }
                     string strUri = "/SecondPage.xaml?id=" + nNum;
@@ -190,10 +190,10 @@ namespace AppMarket.Views.UserControls
         /// This constructor keeps the page reference for the tiles and builds every tile right away
         /// from the fixed category list.
         /// </summary>
-        public ImageListControl(MainPage tmp)
+        public ImageListControl(MainPage page)
             : this()
         {
-            mainPage = tmp;
+            mainPage = page;
 
             LoadDataFromCategory(GetCateItemsData());
         }
@@ -227,7 +227,7 @@ namespace AppMarket.Views.UserControls
         /// </summary>
         private BitmapImage GetImageSource(int nid, string strImage, bool bDown)
         {
-            if (nid == 60)
+            if (nid == (int)CategoryImage.bibei)
             {
                 return new BitmapImage(new Uri("/Images/bibei.png", UriKind.Relative));
             }
@@ -236,31 +236,31 @@ namespace AppMarket.Views.UserControls
 
                 return new BitmapImage(new Uri("/Images/XianShi.jpg", UriKind.Relative));
             }
-            if (nid == 61)
+            if (nid == (int)CategoryImage.chinese)
             {
                 return new BitmapImage(new Uri("/Images/chinese.png", UriKind.Relative));
             }
-            if (nid == 1)
+            if (nid == (int)CategoryImage.game)
             {
                 return new BitmapImage(new Uri("/Images/game.png", UriKind.Relative));
             }
-            if (nid == 20)
+            if (nid == (int)CategoryImage.app)
             {
                 return new BitmapImage(new Uri("/Images/app.png", UriKind.Relative));
             }
-            if (nid == 444)
+            if (nid == (int)CategoryImage.subject)
             {
                 return new BitmapImage(new Uri("/Images/subjectpng.png", UriKind.Relative));
             }
-            if (nid == 666)
+            if (nid == (int)CategoryImage.shoufa)
             {
                 return new BitmapImage(new Uri("/Images/newesttilepng.png", UriKind.Relative));
             }
-            if (nid == 99999998)
+            if (nid == (int)CategoryImage.faves)
             {
                 return new BitmapImage(new Uri("/Images/faves.png", UriKind.Relative));
             }
-            if (nid == 99999996)
+            if (nid == (int)CategoryImage.news)
             {
                 return new BitmapImage(new Uri("/Images/news.png", UriKind.Relative));
             }
@@ -282,10 +282,10 @@ namespace AppMarket.Views.UserControls
                 int nCount = items.GetLength(0);
                 for (int i = 0; i < nCount; i++)
                 {
-                    CategoryItem tmp = items[i];
-                    m_dictinary[tmp.id] = tmp;
+                    CategoryItem item = items[i];
+                    m_dictinary[item.id] = item;
 
-                    BitmapImage bitmap = GetImageSource(tmp.id, tmp.icon, true);
+                    BitmapImage bitmap = GetImageSource(item.id, item.icon, true);
                     if (bitmap == null)
                     {
                         try
@@ -298,7 +298,7 @@ namespace AppMarket.Views.UserControls
                         }
                     }
 
-                    AppendItem(tmp.id, tmp.name, bitmap);
+                    AppendItem(item.id, item.name, bitmap);
                 }
             }
             catch (Exception e) { }
@@ -311,23 +311,22 @@ namespace AppMarket.Views.UserControls
         /// </summary>
         public void SetItemData(int nid, string strName, BitmapImage image)
         {
-            int nCount = (int)m_items.Count();
+            int nCount = m_items.Count();
             for (int i = 0; i < nCount; i++)
             {
-                HubTile tmp = m_items[i];
+                HubTile tile = m_items[i];
                 // Tag always holds the int id set in AppendItem, so parsing its text gives that id
                 // back.
-                if (int.Parse(tmp.Tag.ToString()) == nid)
+                if (int.Parse(tile.Tag.ToString()) == nid)
                 {
-                    tmp.Title = strName;
-                    tmp.Source = image;
+                    tile.Title = strName;
+                    tile.Source = image;
                     return;
                 }
             }
         }
-        private void PlayTileEffect(HubTile tile,double x,double y , CategoryClickEventHandler hander ,bool isHold=false)
+        private void PlayTileEffect(HubTile tile,double x,double y , CategoryClickEventHandler handler ,bool isHold=false)
         {
-            string NID = tile.Name;
             CategoryItem item = m_dictinary[int.Parse(tile.Tag.ToString())];
             Projection projection = tile.Projection;
 
@@ -344,19 +343,19 @@ namespace AppMarket.Views.UserControls
                     animations.Add(StoryBoardManager.CreateDoubleAnimation(0, -10, null, projection, PlaneProjection.RotationXProperty, TimeSpan.FromMilliseconds(200)));
                     animations.Add(StoryBoardManager.CreateDoubleAnimation(0, -10, null, projection, PlaneProjection.RotationYProperty, TimeSpan.FromMilliseconds(200)));
                     animations.Add(StoryBoardManager.CreateDoubleAnimation(0, -10, null, projection, PlaneProjection.GlobalOffsetZProperty, TimeSpan.FromMilliseconds(200)));
-                    var storybord= StoryBoardManager.CreateStoryBoard(animations);
+                    var storyboard= StoryBoardManager.CreateStoryBoard(animations);
                     // The handler runs only after the 200 ms tilt ends, so navigation follows the
                     // visible press. Stop returns the projection to its start values unless isHold
                     // asks to keep the tilt.
-                    storybord.Completed += (s1, e1)=> {
+                    storyboard.Completed += (s1, e1)=> {
                         if (!isHold) (s1 as Storyboard).Stop();
                        
-                        if (hander!=null)
+                        if (handler!=null)
                         {
-                            hander(tile, new CategoryClickEventArgs(item.name, item.id, item.num, item.search, item.subcatnum));
+                            handler(tile, new CategoryClickEventArgs(item.name, item.id, item.num, item.search, item.subcatnum));
                         }
                     }
-                    ;storybord.Begin();});
+                    ;storyboard.Begin();});
             }
             // This test starts a new chain of its own. The zones do not overlap, so a tap still
             // matches at most one branch.
@@ -368,17 +367,17 @@ namespace AppMarket.Views.UserControls
                         animations.Add(StoryBoardManager.CreateDoubleAnimation(0, 10, null, projection, PlaneProjection.RotationXProperty, TimeSpan.FromMilliseconds(200)));
                         animations.Add(StoryBoardManager.CreateDoubleAnimation(0, -10, null, projection, PlaneProjection.RotationYProperty, TimeSpan.FromMilliseconds(200)));
                         animations.Add(StoryBoardManager.CreateDoubleAnimation(0, -10, null, projection, PlaneProjection.GlobalOffsetZProperty, TimeSpan.FromMilliseconds(200)));
-                        var storybord = StoryBoardManager.CreateStoryBoard(animations);
-                        storybord.Completed += (s1, e1) =>
+                        var storyboard = StoryBoardManager.CreateStoryBoard(animations);
+                        storyboard.Completed += (s1, e1) =>
                         {
                             if (!isHold)(s1 as Storyboard).Stop();
-                            if (hander != null)
+                            if (handler != null)
                             {
-                                hander(tile, new CategoryClickEventArgs(item.name, item.id, item.num, item.search, item.subcatnum));
+                                handler(tile, new CategoryClickEventArgs(item.name, item.id, item.num, item.search, item.subcatnum));
                             }
                            
                         };
-                    storybord.Begin(); 
+                    storyboard.Begin(); 
 
                 });
             }
@@ -391,17 +390,17 @@ namespace AppMarket.Views.UserControls
                     animations.Add(StoryBoardManager.CreateDoubleAnimation(0, 10, null, projection, PlaneProjection.RotationXProperty, TimeSpan.FromMilliseconds(200)));
                     animations.Add(StoryBoardManager.CreateDoubleAnimation(0, 10, null, projection, PlaneProjection.RotationYProperty, TimeSpan.FromMilliseconds(200)));
                     animations.Add(StoryBoardManager.CreateDoubleAnimation(0, -10, null, projection, PlaneProjection.GlobalOffsetZProperty, TimeSpan.FromMilliseconds(200)));
-                    var storybord = StoryBoardManager.CreateStoryBoard(animations);
-                    storybord.Completed += (s1, e1) =>
+                    var storyboard = StoryBoardManager.CreateStoryBoard(animations);
+                    storyboard.Completed += (s1, e1) =>
                     {
                         if (!isHold) (s1 as Storyboard).Stop();
-                        if (hander != null)
+                        if (handler != null)
                         {
-                            hander(tile, new CategoryClickEventArgs(item.name, item.id, item.num, item.search, item.subcatnum));
+                            handler(tile, new CategoryClickEventArgs(item.name, item.id, item.num, item.search, item.subcatnum));
                         }
 
                     };
-                    storybord.Begin();
+                    storyboard.Begin();
                 });
             }
 
@@ -413,16 +412,16 @@ namespace AppMarket.Views.UserControls
                         animations.Add(StoryBoardManager.CreateDoubleAnimation(0, -10, null, projection, PlaneProjection.RotationXProperty, TimeSpan.FromMilliseconds(200)));
                         animations.Add(StoryBoardManager.CreateDoubleAnimation(0, 10, null, projection, PlaneProjection.RotationYProperty, TimeSpan.FromMilliseconds(200)));
                         animations.Add(StoryBoardManager.CreateDoubleAnimation(0, -10, null, projection, PlaneProjection.GlobalOffsetZProperty, TimeSpan.FromMilliseconds(200)));
-                        var storybord = StoryBoardManager.CreateStoryBoard(animations);
-                        storybord.Completed += (s1, e1) =>
+                        var storyboard = StoryBoardManager.CreateStoryBoard(animations);
+                        storyboard.Completed += (s1, e1) =>
                         {
                             if (!isHold)(s1 as Storyboard).Stop();
-                            if (hander != null)
+                            if (handler != null)
                             {
-                                hander(tile, new CategoryClickEventArgs(item.name, item.id, item.num, item.search, item.subcatnum));
+                                handler(tile, new CategoryClickEventArgs(item.name, item.id, item.num, item.search, item.subcatnum));
                             }
                         };
-                        storybord.Begin();
+                        storyboard.Begin();
                     });
             }
 
@@ -436,16 +435,16 @@ namespace AppMarket.Views.UserControls
                           animations.Add(StoryBoardManager.CreateDoubleAnimation(0, -40, null, projection, PlaneProjection.GlobalOffsetZProperty, TimeSpan.FromMilliseconds(200)));
                           animations.Add(StoryBoardManager.CreateDoubleAnimation(0, 1, null, projection, PlaneProjection.GlobalOffsetYProperty, TimeSpan.FromMilliseconds(200)));
                           animations.Add(StoryBoardManager.CreateDoubleAnimation(0, 1, null, projection, PlaneProjection.GlobalOffsetXProperty, TimeSpan.FromMilliseconds(200)));
-                          var storybord = StoryBoardManager.CreateStoryBoard(animations);
-                          storybord.Completed += (s1, e1) =>
+                          var storyboard = StoryBoardManager.CreateStoryBoard(animations);
+                          storyboard.Completed += (s1, e1) =>
                           {
                               if (!isHold)(s1 as Storyboard).Stop();
-                              if (hander != null)
+                              if (handler != null)
                               {
-                                  hander(tile, new CategoryClickEventArgs(item.name, item.id, item.num, item.search, item.subcatnum));
+                                  handler(tile, new CategoryClickEventArgs(item.name, item.id, item.num, item.search, item.subcatnum));
                               }
                           };
-                          storybord.Begin();
+                          storyboard.Begin();
                       });
             }
         }
@@ -471,9 +470,9 @@ namespace AppMarket.Views.UserControls
             // has opened.
             ctrl.IsFrozen = true;
             VisualStateManager.GoToState(ctrl, "Collapsed", true);
-            ctrl.Tap += (s111, e111) =>
+            ctrl.Tap += (sender, args) =>
             {
-                Point position = e111.GetPosition(ctrl);
+                Point position = args.GetPosition(ctrl);
                 double x = position.X;
                 double y = position.Y;
 
@@ -501,7 +500,6 @@ namespace AppMarket.Views.UserControls
 
                             VisualStateManager.GoToState(ctrl, "Collapsed", true);
 
-                            BitmapImage tmpbmi=new BitmapImage();
                             BitmapImage backblockimage = RandomImageDic[nID];
 
                             if (ctrl.Source != backblockimage)
@@ -534,7 +532,6 @@ namespace AppMarket.Views.UserControls
                     }
                     else
                     {
-                        BitmapImage tmpbmi = new BitmapImage();
                         BitmapImage backblockimage = RandomImageDic[nID];
 
                         if (ctrl.Source != backblockimage)
@@ -569,13 +566,13 @@ namespace AppMarket.Views.UserControls
             ctrl.item.Click += (s1, e1) =>
             {
                 int nTileID=-1;
-                if(nid==20)
+                if(nid==(int)CategoryImage.app)
                     nTileID=0;
-                   if(nid==1)
+                   if(nid==(int)CategoryImage.game)
                     nTileID=1;
-                   if(nid==61)
+                   if(nid==(int)CategoryImage.chinese)
                     nTileID=2;
-                   if(nid==60)
+                   if(nid==(int)CategoryImage.bibei)
                     nTileID=3;
 
 
@@ -594,9 +591,9 @@ namespace AppMarket.Views.UserControls
                 if (ctrl.Title == "首发" || ctrl.Title == "专题")
                 {
                     if (ctrl.Title == "首发")
-                        uri = UriUtility.GetSubjectPageUri(666);
+                        uri = UriUtility.GetSubjectPageUri((int)CategoryImage.shoufa);
                     if (ctrl.Title == "专题")
-                        uri = UriUtility.GetSubjectPageUri(444);
+                        uri = UriUtility.GetSubjectPageUri((int)CategoryImage.subject);
                 }
                 if (ctrl.Title == "限时免费")
                 {
@@ -632,17 +629,17 @@ namespace AppMarket.Views.UserControls
             };
             // Pinned state is checked when a touch starts, so the pin menu entry is turned off
             // before the menu can open for a tile already on the start screen.
-            ctrl.ManipulationStarted += (ss, ee) => {
-                if (nid == 20 || nid == 1 || nid == 61 || nid == 60)
+            ctrl.ManipulationStarted += (sender, args) => {
+                if (nid == (int)CategoryImage.app || nid == (int)CategoryImage.game || nid == (int)CategoryImage.chinese || nid == (int)CategoryImage.bibei)
                 {
                     int nTileID = -1;
-                    if (nid == 20)
+                    if (nid == (int)CategoryImage.app)
                         nTileID = 0;
-                    if (nid == 1)
+                    if (nid == (int)CategoryImage.game)
                         nTileID = 1;
-                    if (nid == 61)
+                    if (nid == (int)CategoryImage.chinese)
                         nTileID = 2;
-                    if (nid == 60)
+                    if (nid == (int)CategoryImage.bibei)
                         nTileID = 3;
 
                     if (SecondTileHelper.IsTileExist(nTileID))
@@ -656,14 +653,14 @@ namespace AppMarket.Views.UserControls
                     return;
                 }
 
-                if (nid == 444 || nid == 666)
+                if (nid == (int)CategoryImage.subject || nid == (int)CategoryImage.shoufa)
                 {
                     int nTileID=-1;
-                    // These two use their own numbering, 444 as 1 and 666 as 0, which is separate
-                    // from the 0 to 3 used for category tiles.
-                    if(nid==444)
+                    // These two use their own numbering, subject as 1 and shoufa as 0, which is
+                    // separate from the 0 to 3 used for category tiles.
+                    if(nid==(int)CategoryImage.subject)
                         nTileID=1;
-                    if(nid==666)
+                    if(nid==(int)CategoryImage.shoufa)
                         nTileID=0;
 
                             if (SecondTileHelper.IsShouFaOrSubjectTileExist(nTileID))
@@ -675,7 +672,7 @@ namespace AppMarket.Views.UserControls
                     ctrl.item.IsEnabled = true;
                     return;
                 }
-                if (nid == 99999998)
+                if (nid == (int)CategoryImage.faves)
                 {
                     if (SecondTileHelper.IsGuessTileExist(nid))
                     {
@@ -685,7 +682,7 @@ namespace AppMarket.Views.UserControls
                     ctrl.item.IsEnabled = true;
                     return;
                 }
-                if ((ss as HubTile).Title == "限时免费")
+                if ((sender as HubTile).Title == "限时免费")
                 {
                     if (SecondTileHelper.IsXianShiTileExist())
                     {
@@ -730,8 +727,8 @@ namespace AppMarket.Views.UserControls
         //重新调整tile的位置
         private void Reposition()
         {
-            int nCount = (int)m_items.Count();
-            int beginx = 5, beginy = 2;
+            int nCount = m_items.Count();
+            int nHeight = 5, nTop = 2;
             for (int i = 0; i < nCount; i++)
             {
                 HubTile ctrl = m_items[i];
@@ -739,21 +736,21 @@ namespace AppMarket.Views.UserControls
                 // two 150-pixel columns with a 15-pixel gap.
                 double value = 10 + (i % 2) * (150 + 15);
                 Canvas.SetLeft(ctrl, value);
-                Canvas.SetTop(ctrl, beginy);
+                Canvas.SetTop(ctrl, nTop);
                 ctrl.Width = 150;
                 ctrl.Height = 150;
-                // beginx counts rows by growing after each even index, while beginy moves to the
+                // nHeight counts rows by growing after each even index, while nTop moves to the
                 // next row after each odd index. With 8 tiles, rows start at y = 2, 167, 332 and
-                // 497, and beginx ends at 5 + 4 * 165 = 665.
+                // 497, and nHeight ends at 5 + 4 * 165 = 665.
                 if (i % 2 == 0)
-                    beginx += 15 + 150;
+                    nHeight += 15 + 150;
                 else
-                    beginy += 15 + 150;
+                    nTop += 15 + 150;
             }
             // The canvas gets the content height, not the viewport height, so the ScrollViewer can
             // scroll past the last row. MinHeight from the size handler still keeps the canvas at
             // least as tall as the view.
-            canvas.Height = beginx;
+            canvas.Height = nHeight;
         }
     }
 }

@@ -33,12 +33,12 @@ namespace AppMarket.Views.UserControls
                 (obj as MorePage).onTextForeColorChanged(args.NewValue as SolidColorBrush);
             }
         }
-        private void onTextForeColorChanged(SolidColorBrush p)
+        private void onTextForeColorChanged(SolidColorBrush brush)
         {
-            about.Foreground = p;
-            Sina.Foreground = p;
-            Tencent.Foreground = p;
-            sns.Foreground = p;
+            about.Foreground = brush;
+            Sina.Foreground = brush;
+            Tencent.Foreground = brush;
+            sns.Foreground = brush;
         }
 
 

@@ -46,20 +46,20 @@ namespace AppMarket.Views.UserControls
             set
             {
                 this.passwordbox.Password = value;
-                this.Hnit.Text = "";
+                this.Hint.Text = "";
             }
         }
 
         private void password_GotFocus(object sender, RoutedEventArgs e)
         {
-            this.Hnit.Visibility = Visibility.Collapsed;
+            this.Hint.Visibility = Visibility.Collapsed;
         }
 
         private void password_LostFocus(object sender, RoutedEventArgs e)
         {
             if (passwordbox.Password == "")
             {
-                this.Hnit.Visibility = Visibility.Visible;
+                this.Hint.Visibility = Visibility.Visible;
             }
         }
 

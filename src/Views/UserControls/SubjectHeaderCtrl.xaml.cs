@@ -67,17 +67,17 @@ namespace AppMarket.Views.UserControls
             InitializeComponent();
             if (ThemeSettings.IsDay() == "Day")
             {
-                this.name.Foreground = (Brush)ColorDef.HeaderNameColorInDay;
-                this.date.Foreground = (Brush)ColorDef.DateOrNumsColorInDay;
-                this.viewnum.Foreground = (Brush)ColorDef.DateOrNumsColorInDay;
-                this.image2.Source = (ImageSource)new BitmapImage(new Uri("/Images/Day/line.png", UriKind.RelativeOrAbsolute));
+                this.name.Foreground = ColorDef.HeaderNameColorInDay;
+                this.date.Foreground = ColorDef.DateOrNumsColorInDay;
+                this.viewnum.Foreground = ColorDef.DateOrNumsColorInDay;
+                this.image2.Source = new BitmapImage(new Uri("/Images/Day/line.png", UriKind.RelativeOrAbsolute));
             }
             else
             {
-                this.name.Foreground = (Brush)ColorDef.HeaderNameColorInNight;
-                this.date.Foreground = (Brush)ColorDef.DateOrNumsColorInNight;
-                this.viewnum.Foreground = (Brush)ColorDef.DateOrNumsColorInNight; 
-                this.image2.Source = (ImageSource)new BitmapImage(new Uri("/Images/Night/line.png", UriKind.RelativeOrAbsolute));
+                this.name.Foreground = ColorDef.HeaderNameColorInNight;
+                this.date.Foreground = ColorDef.DateOrNumsColorInNight;
+                this.viewnum.Foreground = ColorDef.DateOrNumsColorInNight; 
+                this.image2.Source = new BitmapImage(new Uri("/Images/Night/line.png", UriKind.RelativeOrAbsolute));
             }
         }
         /// <summary>

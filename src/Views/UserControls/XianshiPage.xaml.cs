@@ -31,7 +31,7 @@ namespace AppMarket.Views.UserControls
 
             // Subscribes to a shared singleton's event; the handler keeps this control reachable
             // from IconStore and is never removed here.
-            IconStore.GetInstance().OnSIconDownloadCompleted += new IconStore.SIconDownloadCompleteEventHandler(HotPage_OnSIconDownloadCompleted);
+            IconStore.GetInstance().OnSIconDownloadCompleted += new IconStore.SIconDownloadCompleteEventHandler(XianshiPage_OnSIconDownloadCompleted);
            
             ShowData();
         }
@@ -46,8 +46,8 @@ namespace AppMarket.Views.UserControls
                 marketplaceDetailTask.Show();
                 // Stat keys are prefixed "xscladd" for store-button taps and "xscl" for row taps,
                 // so reports can tell the two apart.
-                string strItemName1 = string.Format("xscladd{0}", System.Convert.ToString(e.AppID));
-                StatReport.Instance().StatClick(strItemName1);
+                string strItemName = string.Format("xscladd{0}", e.AppID);
+                StatReport.Instance().StatClick(strItemName);
             }
             catch
             {
@@ -79,7 +79,7 @@ namespace AppMarket.Views.UserControls
             {
             }
         }
-        void HotPage_OnSIconDownloadCompleted(object sender, IconDownloadCompleteEventArgs e)
+        void XianshiPage_OnSIconDownloadCompleted(object sender, IconDownloadCompleteEventArgs e)
         {
             try
             {
