@@ -80,7 +80,7 @@ namespace AppMarket
                 IsolatedStorageExtention.Instance().DeleteFile("evaluateInfos.json_tmp");
 
                 IsolatedStorageFileStream isfs = null;
-                if (IsolatedStorageExtention.Instance().CreatFile("evaluateInfos.json_tmp", out isfs))
+                if (IsolatedStorageExtention.Instance().CreateFile("evaluateInfos.json_tmp", out isfs))
                 {
                     ObjectToJsonStream(e.Result, isfs);
                     isfs.Close();
@@ -130,7 +130,7 @@ namespace AppMarket
                                             IsolatedStorageExtention.Instance().DeleteFile(strFileName);
                                             //写入文件
                                             IsolatedStorageFileStream filestream = null;
-                                            if (IsolatedStorageExtention.Instance().CreatFile(strFileName, out filestream))
+                                            if (IsolatedStorageExtention.Instance().CreateFile(strFileName, out filestream))
                                             {
                                                 filestream.SetLength(0);
                                                 filestream.BeginWrite(bBuf, 0, nRead, iiar =>

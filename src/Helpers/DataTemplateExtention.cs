@@ -25,17 +25,17 @@ namespace AppMarket.Helpers
                 var child = VisualTreeHelper.GetChild(targetElement, i);
                 if (child as Canvas != null)
                 {
-                    Canvas name = VisualTreeHelper.GetChild(child, 0) as Canvas;
+                    Canvas canvas = VisualTreeHelper.GetChild(child, 0) as Canvas;
                
-                    TextBlock name1 = VisualTreeHelper.GetChild(name, 2) as TextBlock;
+                    TextBlock textBlock = VisualTreeHelper.GetChild(canvas, 2) as TextBlock;
 
                     if (isDay == "Day")
                     {
-                        name1.Foreground = (Brush)new SolidColorBrush(Colors.Black);
+                        textBlock.Foreground = new SolidColorBrush(Colors.Black);
                     }
                     else
                     {
-                        name1.Foreground = (Brush)new SolidColorBrush(Colors.White);
+                        textBlock.Foreground = new SolidColorBrush(Colors.White);
 
                     }
                 }

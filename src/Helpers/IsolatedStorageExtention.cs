@@ -11,7 +11,7 @@ namespace AppMarket.Helpers
     {
         private static IsolatedStorageFile iso;
         private static IsolatedStorageSettings set;
-        private static IsolatedStorageExtention tmp;
+        private static IsolatedStorageExtention instance;
         private object sync = new object();
         public IsolatedStorageExtention()
         {
@@ -22,13 +22,13 @@ namespace AppMarket.Helpers
             if (iso == null)
             {
                 iso = IsolatedStorageFile.GetUserStoreForApplication();
-                if (tmp == null)
+                if (instance == null)
                 {
-                    tmp = new IsolatedStorageExtention();
+                    instance = new IsolatedStorageExtention();
                 }
             }
              
-            return tmp;
+            return instance;
         }
 
         public static IsolatedStorageExtention Instance(IsolatedStorageType type)
@@ -38,9 +38,9 @@ namespace AppMarket.Helpers
                  if (iso == null)
                  {
                      iso = IsolatedStorageFile.GetUserStoreForApplication();
-                     if (tmp == null)
+                     if (instance == null)
                      {
-                         tmp = new IsolatedStorageExtention();
+                         instance = new IsolatedStorageExtention();
                      }
                  } 
              }
@@ -49,13 +49,13 @@ namespace AppMarket.Helpers
                  if (set == null)
                  {
                      set = IsolatedStorageSettings.ApplicationSettings;
-                     if (tmp == null)
+                     if (instance == null)
                      {
-                         tmp = new IsolatedStorageExtention();
+                         instance = new IsolatedStorageExtention();
                      }
                  }
              }
-             return tmp;
+             return instance;
         }
 
         public IsolatedStorageFile GetIsolatedStorageFile()
@@ -83,8 +83,7 @@ namespace AppMarket.Helpers
         /// <returns>文件名的数组</returns>
         public string[] GetFilesFromDefaultDirectory()
         {
-            string[] isoPath = iso.GetFileNames();
-            return isoPath;
+            return iso.GetFileNames();
         }
 
         /// <summary>
@@ -120,8 +119,7 @@ namespace AppMarket.Helpers
         /// <returns>文件名的数组</returns>
         public string[] GetFilesFromDirectory(string directory)
         {
-            string[] isoPath = iso.GetFileNames(directory + @"\*");
-            return isoPath;
+            return iso.GetFileNames(directory + @"\*");
         }
 
         /// <summary>
@@ -158,7 +156,7 @@ namespace AppMarket.Helpers
         /// <param name="filePath">新创建的文件及其在隔离存储区的文件路径</param>
         /// <param name="fileStream">新创建的文件的流</param>
         /// <returns>是否创建成功</returns>
-        public bool CreatFile(string filePath, out IsolatedStorageFileStream fileStream)
+        public bool CreateFile(string filePath, out IsolatedStorageFileStream fileStream)
         {
             try
             {

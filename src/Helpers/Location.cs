@@ -106,14 +106,14 @@ namespace AppMarket.Helpers
         {
             // The lookup takes latitude first, so index 1 goes before index 0.
             string requestUri=string.Format("http://maps.google.com/maps/api/geocode/json?latlng={0},{1}&language=zh-CN&sensor=false",locations[1],locations[0]);
-            WebClient cilent = new WebClient();
-            cilent.DownloadStringAsync(new Uri(requestUri, UriKind.Absolute));
+            WebClient client = new WebClient();
+            client.DownloadStringAsync(new Uri(requestUri, UriKind.Absolute));
             // The completion handler is attached after the download starts; it still runs because
             // the result is delivered later on the dispatcher.
-            cilent.DownloadStringCompleted += new DownloadStringCompletedEventHandler(cilent_DownloadStringCompleted);
+            client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(client_DownloadStringCompleted);
         }
 
-        void cilent_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
+        void client_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
             // A failed request raises nothing, so GetCityName handlers never hear about failures.
             if (e.Error == null)

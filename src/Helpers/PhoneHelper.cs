@@ -27,11 +27,11 @@ namespace AppMarket.Helpers
                 // XmlXapResolver lets the relative name "WMAppManifest.xml" be resolved against
                 // files inside the XAP package.
                 settings.XmlResolver = new XmlXapResolver();
-                using (XmlReader r = XmlReader.Create("WMAppManifest.xml", settings))
+                using (XmlReader r = XmlReader.Create(AppManifestName, settings))
                 {
                     // When App is found the reader stops on its start tag; otherwise it ends up at
                     // end of file and IsStartElement is false.
-                    r.ReadToDescendant("App");
+                    r.ReadToDescendant(AppNodeName);
                     if (r.IsStartElement())
                     {
                         return r.GetAttribute(attributeName);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using Microsoft.Phone.Shell;
+using AppMarket.Views.UserControls;
 namespace AppMarket.Helpers
 {
     public static class SecondTileHelper
@@ -14,40 +15,40 @@ namespace AppMarket.Helpers
                                     Uri  newImageUri    //  背景图片
                                     )
         {
-            int i = -1;
-            if (tagid == 20)
+            int pivotIndex = -1;
+            if (tagid == (int)ImageListControl.CategoryImage.app)
             {
-                i = 0;
+                pivotIndex = 0;
             }
-            if (tagid == 1)
+            if (tagid == (int)ImageListControl.CategoryImage.game)
             {
-                i = 1;
+                pivotIndex = 1;
             }
-            if (tagid == 61)
+            if (tagid == (int)ImageListControl.CategoryImage.chinese)
             {
-                i = 2;
+                pivotIndex = 2;
             }
-            if (tagid == 60)
+            if (tagid == (int)ImageListControl.CategoryImage.bibei)
             {
-                i = 3;
+                pivotIndex = 3;
             }
 
-            Uri uri = UriUtility.GetTileUri(i);
+            Uri uri = UriUtility.GetTileUri(pivotIndex);
             //  猜你喜欢
-            if (tagid == 99999998)
+            if (tagid == (int)ImageListControl.CategoryImage.faves)
             {
                 uri = UriUtility.GetGuessPageUri(tagid);
             }
 
             //  手游猛版
-            if (tagid == 666)
+            if (tagid == (int)ImageListControl.CategoryImage.shoufa)
             {
-                uri = UriUtility.GetSubjectPageUri(666);
+                uri = UriUtility.GetSubjectPageUri((int)ImageListControl.CategoryImage.shoufa);
             }
             //  专题猛版
-            if (tagid == 444)
+            if (tagid == (int)ImageListControl.CategoryImage.subject)
             {
-                uri = UriUtility.GetSubjectPageUri(444);
+                uri = UriUtility.GetSubjectPageUri((int)ImageListControl.CategoryImage.subject);
             }
 
             // Tiles are matched by substring, so "id=1" also matches a tile whose URI contains
@@ -101,8 +102,7 @@ namespace AppMarket.Helpers
                 return false;
             }
 
-            StandardTileData tileData = null;
-            tileData = new StandardTileData()
+            StandardTileData tileData = new StandardTileData()
             {
                 BackgroundImage = imageUri,
                 Title = title,
@@ -116,7 +116,7 @@ namespace AppMarket.Helpers
                                     Uri imageUri,       //  图片
                                     string backTitle,   //  背面标题
                                     string backContent, //  背面文本
-                                    Uri TitlePanelUri,  //  背面大图
+                                    Uri backImageUri,  //  背面大图
                                     Uri url             //  跳转
                                     )
         {
@@ -128,15 +128,14 @@ namespace AppMarket.Helpers
                 return false;
             }
 
-            StandardTileData tileData = null;
-            tileData = new StandardTileData()
+            StandardTileData tileData = new StandardTileData()
             {
                 BackgroundImage = imageUri,
                 Title = title,
                 Count = 0,
                 BackTitle = backTitle,
                 BackContent = backContent,
-                BackBackgroundImage = TitlePanelUri,
+                BackBackgroundImage = backImageUri,
             };
 
             ShellTile.Create(url, tileData);

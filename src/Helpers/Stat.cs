@@ -162,14 +162,14 @@ namespace AppMarket.Helpers
                 Object obj;
                 if (DctKeyToValue.TryGetValue("_value", out obj) == false)
                 {
-                    DctKeyToValue["_value"] = (int)0;
+                    DctKeyToValue["_value"] = 0;
                 }
                 obj = DctKeyToValue["_value"];
                 // Counter example: the first event under a key stores 1 and the third stores 3.
                 if (obj is int)
                     DctKeyToValue["_value"] = (int)obj + 1;
                 else
-                    DctKeyToValue["_value"] = (int)1;
+                    DctKeyToValue["_value"] = 1;
             }
             else
             {
@@ -304,18 +304,18 @@ namespace AppMarket.Helpers
         {
             strJson = strJson + "[";
 
-            Dictionary<string, Object>.Enumerator epm = DctKeyToValue.GetEnumerator();
+            Dictionary<string, Object>.Enumerator enumerator = DctKeyToValue.GetEnumerator();
             bool bFirst = true;
-            while (epm.MoveNext())
+            while (enumerator.MoveNext())
             {
                 if (bFirst == false)
                 {
                     strJson = strJson + ", ";
                 }
                 bFirst = false;
-                KeyValuePair<string, object> e = epm.Current;
-                string keyname = e.Key;
-                Object obj = epm.Current.Value;
+                KeyValuePair<string, object> pair = enumerator.Current;
+                string keyname = pair.Key;
+                Object obj = enumerator.Current.Value;
                 if (obj is string)
                 {
                     string strresult = string.Format("{0}:\"{1}\"", keyname, obj as string);

@@ -13,8 +13,7 @@ namespace AppMarket.ValueConverter
             // The image folder comes from ThemeSettings.IsDay(), and the value is the file prefix;
             // a level of 4 gives a path such as "/Images/<IsDay result>/4fen.png".
             path = string.Format("/Images/{0}/{1}fen.png", ThemeSettings.IsDay(), path);
-            BitmapImage bit = new BitmapImage(new Uri(path, UriKind.Relative)); 
-            return bit;
+            return new BitmapImage(new Uri(path, UriKind.Relative));
             
        
         }

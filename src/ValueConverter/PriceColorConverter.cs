@@ -18,18 +18,13 @@ namespace AppMarket.ValueConverter
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             string str = value.ToString();
-            SolidColorBrush color = null;
 
             if (str == "$0.00")
             {
-                color = ColorDef.AppMianFeiColorBrush;
-
-                return color;
+                return ColorDef.AppMianFeiColorBrush;
             }
 
-            color = ColorDef.AppPriceColorBrush;
-
-            return color;
+            return ColorDef.AppPriceColorBrush;
         }
 
         /// <summary>

@@ -20,8 +20,7 @@ namespace AppMarket.ValueConverter
 
             if (str == "$0.00")
             {
-                str = "免费";
-                return str;
+                return "免费";
             }
 
             return value;

@@ -14,10 +14,9 @@ namespace AppMarket.ValueConverter
         {
             // The bound value is treated as an app id and placed into a store image URL asking for
             // a 120 by 120 resized image; a null value throws here.
-            string r = value.ToString();
-            r = string.Format("http://catalog.zune.net/v3.2/zh-cn/apps/{0}/primaryImage?width=120&height=120&resize=true", r); 
-            BitmapImage v = new BitmapImage(new Uri(r));
-            return v;  
+            string url = value.ToString();
+            url = string.Format("http://catalog.zune.net/v3.2/zh-cn/apps/{0}/primaryImage?width=120&height=120&resize=true", url); 
+            return new BitmapImage(new Uri(url));
         }
 
 
