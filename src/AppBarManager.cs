@@ -71,7 +71,7 @@ namespace AppMarket
         }
 
         // 创建AppBar
-        public BindableApplicationBar.BindableApplicationBar CreateAppBar(Action<BindableApplicationBar.BindableApplicationBarMenuItem> action, PhoneApplicationPage page, Action refleshData)
+        public BindableApplicationBar.BindableApplicationBar CreateAppBar(Action<BindableApplicationBar.BindableApplicationBarMenuItem> action, PhoneApplicationPage page, Action refreshData)
         {
             // 创建一个AppBar
             bindBar = new BindableApplicationBar.BindableApplicationBar();
@@ -133,7 +133,7 @@ namespace AppMarket
             {
                 bindBar.Buttons.Clear();
             }
-            // Order matters: SetAppBarStyle and ExcuteMenuItemCommand refer to items by index, and
+            // Order matters: SetAppBarStyle and ExecuteMenuItemCommand refer to items by index, and
             // index 2 must be the day/night item.
             bindBar.MenuItems.Add(btnSearch);
             bindBar.MenuItems.Add(setMenu);
@@ -187,7 +187,7 @@ namespace AppMarket
         }
 
         // 响应menuItemIndex项动作
-        public void ExcuteMenuItemCommand(Action<BindableApplicationBar.BindableApplicationBarMenuItem> action, int menuItemIndex)
+        public void ExecuteMenuItemCommand(Action<BindableApplicationBar.BindableApplicationBarMenuItem> action, int menuItemIndex)
         {
             // Indexes outside the menu are ignored without error.
             if (bindBar.MenuItems != null && bindBar.MenuItems.Count > 0 && (menuItemIndex >= 0 && menuItemIndex < bindBar.MenuItems.Count))
@@ -198,7 +198,7 @@ namespace AppMarket
         }
 
         // 目前已不再使用，使用的代码散落在各个需要AppBar的界面中
-        // 使用 App.AppBarManager.ExcuteMenuItemCommand(action, 1);
+        // 使用 App.AppBarManager.ExecuteMenuItemCommand(action, 1);
         // 替代
         public void SetAppBarStyle()
         {

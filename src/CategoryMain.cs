@@ -24,7 +24,7 @@ namespace AppMarket
         public event GuessLikeHandler OnGuessLike;
         public event NewClickHandler OnNewClick;
 
-        private Dictionary<int, CategoryItem> m_dictinary = new Dictionary<int, CategoryItem>();
+        private Dictionary<int, CategoryItem> m_dictionary = new Dictionary<int, CategoryItem>();
         private TextBlock                   m_text      = new TextBlock();
         private ProgressBar                 m_progBar   = new ProgressBar();
         private CategoryImageListControl    m_imageListControl = new CategoryImageListControl();        
@@ -64,7 +64,7 @@ namespace AppMarket
             else
             {
                 // The dictionary indexer throws for an unknown id rather than returning null.
-                CategoryItem category = m_dictinary[e.m_nid];
+                CategoryItem category = m_dictionary[e.m_nid];
                 if (category != null)
                 {
                     OnClickEvent(this, new CategoryClickEventArgs(category.name, category.id, category.num, category.search, category.subcatnum));
@@ -205,7 +205,7 @@ namespace AppMarket
                 delegate()
                 {                    
                     {
-                        var enumerator = m_dictinary.GetEnumerator();
+                        var enumerator = m_dictionary.GetEnumerator();
                         while (enumerator.MoveNext())
                         {
                             // Passing false means a file that is still missing is not downloaded
@@ -273,7 +273,7 @@ namespace AppMarket
                     CategoryItem item = items[i];
                     // Later items with the same id overwrite earlier ones in the dictionary, but
                     // each is still appended to the list.
-                    m_dictinary[item.id] = item;
+                    m_dictionary[item.id] = item;
                     
                     ImageSource source = GetImageSource(item.id, item.icon, true);
                     // A placeholder image is shown until the download completes and

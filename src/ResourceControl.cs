@@ -63,15 +63,15 @@ namespace AppMarket
 
             remove
             {
-                UpdateBeginHandler oldHander;
+                UpdateBeginHandler oldHandler;
                 UpdateBeginHandler assumed;
-                oldHander = this.m_updateBeginHandler;
+                oldHandler = this.m_updateBeginHandler;
                 do
                 {
-                    assumed = oldHander;
+                    assumed = oldHandler;
                     UpdateBeginHandler newHandler = (UpdateBeginHandler)Delegate.Remove(assumed, value);
-                    oldHander = System.Threading.Interlocked.CompareExchange<UpdateBeginHandler>(ref this.m_updateBeginHandler, newHandler, assumed);
-                } while (oldHander != assumed);
+                    oldHandler = System.Threading.Interlocked.CompareExchange<UpdateBeginHandler>(ref this.m_updateBeginHandler, newHandler, assumed);
+                } while (oldHandler != assumed);
             }
         }
 
@@ -93,15 +93,15 @@ namespace AppMarket
 
             remove
             {
-                UpdateErrorHandler oldHander;
+                UpdateErrorHandler oldHandler;
                 UpdateErrorHandler assumed;
-                oldHander = this.m_updateErrorHandler;
+                oldHandler = this.m_updateErrorHandler;
                 do
                 {
-                    assumed = oldHander;
+                    assumed = oldHandler;
                     UpdateErrorHandler newHandler = (UpdateErrorHandler)Delegate.Remove(assumed, value);
-                    oldHander = System.Threading.Interlocked.CompareExchange<UpdateErrorHandler>(ref this.m_updateErrorHandler, newHandler, assumed);
-                } while (oldHander != assumed);
+                    oldHandler = System.Threading.Interlocked.CompareExchange<UpdateErrorHandler>(ref this.m_updateErrorHandler, newHandler, assumed);
+                } while (oldHandler != assumed);
             }
         }
 
@@ -123,15 +123,15 @@ namespace AppMarket
 
             remove
             {
-                UpdateCompleteHandler oldHander;
+                UpdateCompleteHandler oldHandler;
                 UpdateCompleteHandler assumed;
-                oldHander = this.m_updateCompleteHandler;
+                oldHandler = this.m_updateCompleteHandler;
                 do
                 {
-                    assumed = oldHander;
+                    assumed = oldHandler;
                     UpdateCompleteHandler newHandler = (UpdateCompleteHandler)Delegate.Remove(assumed, value);
-                    oldHander = System.Threading.Interlocked.CompareExchange<UpdateCompleteHandler>(ref this.m_updateCompleteHandler, newHandler, assumed);
-                } while (oldHander != assumed);
+                    oldHandler = System.Threading.Interlocked.CompareExchange<UpdateCompleteHandler>(ref this.m_updateCompleteHandler, newHandler, assumed);
+                } while (oldHandler != assumed);
             }
         }       
 

@@ -588,7 +588,7 @@ namespace AppMarket
         /// <summary>
         /// Same mapping as DisplayData, but it replaces ItemsSource in one step. It only does so if
         /// a source is already bound; otherwise the built list is dropped. It does not reset
-        /// isFrist.
+        /// isFirst.
         /// </summary>
         public void RefreshData(ResourceInfo[] resourceInfo)
         {
@@ -606,13 +606,13 @@ namespace AppMarket
                 data.System = info.system;
                 data.m_nLanguage = info.language;
                 // For the "re" header, only the first item ever mapped keeps its IsShouFa flag,
-                // because isFrist is never reset, not even across reloads.
+                // because isFirst is never reset, not even across reloads.
                 if (m_StatHeader == "re")
                 {
-                    if (isFrist == true)
+                    if (isFirst == true)
                     {
                         data.IsShouFa = info.IsShouFa;
-                        isFrist = false;
+                        isFirst = false;
                     }
                     else 
                     {
@@ -656,7 +656,7 @@ namespace AppMarket
             }
         }
 
-        bool isFrist = true;
+        bool isFirst = true;
 
         /// <summary>
         /// Appends only the given items, but the more/end check uses the whole merged response, so
@@ -679,10 +679,10 @@ namespace AppMarket
                 data.m_nLanguage = info.language;
                 if (m_StatHeader == "re")
                 {
-                    if (isFrist == true)
+                    if (isFirst == true)
                     {
                         data.IsShouFa = info.IsShouFa;
-                        isFrist = false;
+                        isFirst = false;
                     }
                     else
                     {

@@ -132,7 +132,7 @@ namespace AppMarket
                     return "258,38,0,0";
                 }
             }
-            public string PirceMargin
+            public string PriceMargin
             {
                 get
                 {
