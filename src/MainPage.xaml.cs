@@ -21,7 +21,7 @@ namespace AppMarket
         {
         }
 
-        private RecommendPage m_recommandPage;
+        private RecommendPage m_recommendPage;
         private CategoryPage  m_categoryPage;
         private TagPage       m_tagPage;
         private NewResourcePage m_newPage;
@@ -45,7 +45,7 @@ namespace AppMarket
         /// </summary>
         private void Initialize()
         {
-            m_recommandPage = new RecommendPage(this, new SubjectList { app = new System.Collections.ObjectModel.ObservableCollection<Subject>(), game = new System.Collections.ObjectModel.ObservableCollection<Subject>() }, null, null);
+            m_recommendPage = new RecommendPage(this, new SubjectList { app = new System.Collections.ObjectModel.ObservableCollection<Subject>(), game = new System.Collections.ObjectModel.ObservableCollection<Subject>() }, null, null);
             m_categoryPage  = new CategoryPage(null, this);
             m_newPage       = new NewResourcePage(null, this);
             m_tagPage       = new TagPage(null, this);
@@ -62,7 +62,7 @@ namespace AppMarket
 
             PivotItem recommendItem   = new PivotItem();
             recommendItem.Header      = "精品聚焦";
-            recommendItem.Content     = new PageItem(null, this) { Children = { m_recommandPage } }; // each tab is a PageItem
+            recommendItem.Content     = new PageItem(null, this) { Children = { m_recommendPage } }; // each tab is a PageItem
             this.pivot.Items.Add(recommendItem);
 
             PivotItem rankingItem   = new PivotItem();
