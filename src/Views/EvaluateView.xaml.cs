@@ -25,7 +25,7 @@ namespace AppMarket.Views
         private string EvaluateID = string.Empty;
         public ResourceViewItemData AppInfo;
         private ResourceInfo ResourceInfo = null;
-        private bool isFrist = true;
+        private bool isFirst = true;
         private int commentNumbers = 0;
         private string evaluateName = string.Empty;
         private int index = 0;

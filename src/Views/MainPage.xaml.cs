@@ -299,7 +299,7 @@ namespace AppMarket.Views
         /// check against the first entry keeps a second call from inserting it twice. Both loops
         /// index infos[0], so each list needs at least one entry.
         /// </summary>
-        private void RefleshNewest(ShouFaItemData newestShouFa)
+        private void RefreshNewest(ShouFaItemData newestShouFa)
         {
             if (newestShouFa == null || newestShouFa.Visiable == 0)
             {
@@ -377,7 +377,7 @@ namespace AppMarket.Views
                     sb.Stop();
                 };
         }
-        private void FristAnimationAction()
+        private void FirstAnimationAction()
         {
             Storyboard sb = new Storyboard();
             DoubleAnimation opacityanimation = new DoubleAnimation
@@ -418,7 +418,7 @@ namespace AppMarket.Views
             if (element.Text == "夜间模式")
             {
                 ThemeSettings.SetTheme("Night");
-                IsInDayMode = ThemeSettings.GetTheme(panorama, phone, AnimationAction, FristAnimationAction);
+                IsInDayMode = ThemeSettings.GetTheme(panorama, phone, AnimationAction, FirstAnimationAction);
                 //是否是不是第一次事件
                 ChangeMorePageTheme(false);
                 //改变Panorama标题颜色
@@ -441,7 +441,7 @@ namespace AppMarket.Views
             else if (element.Text == "日间模式")
             {
                 ThemeSettings.SetTheme("Day");
-                IsInDayMode = ThemeSettings.GetTheme(panorama, phone, AnimationAction, FristAnimationAction);
+                IsInDayMode = ThemeSettings.GetTheme(panorama, phone, AnimationAction, FirstAnimationAction);
 
                 ChangeMorePageTheme(true);
                 SetPanoramaTitleColor(true);
@@ -625,7 +625,7 @@ namespace AppMarket.Views
 
         private void MainPage_OnShowAppChanged(object sender, EventArgs e)
         {
-            AdjuestSwitchBtn();
+            AdjustSwitchBtn();
         }
 
         /// <summary>
@@ -662,7 +662,7 @@ namespace AppMarket.Views
         /// <summary>
         /// Theme errors here are swallowed so the app bar is still restored below.
         /// </summary>
-        private void AdjuestSwitchBtn()
+        private void AdjustSwitchBtn()
         {
             try
             {
@@ -829,7 +829,7 @@ namespace AppMarket.Views
         {
             DataRequesting();
             InitAllData(data);
-            RefleshNewest(newestShouFa);
+            RefreshNewest(newestShouFa);
             SetParanomaItemContent();
             DataRequestComplete();
             m_bLoadData = true;
@@ -841,7 +841,7 @@ namespace AppMarket.Views
         }
         /// <summary>
         /// Sorts each AppCollects by its app flag and type: 1 is recommend, 2 is hot, 3 is new.
-        /// Every entry's IsShouFa is reset to Collapsed, so only the item inserted by RefleshNewest
+        /// Every entry's IsShouFa is reset to Collapsed, so only the item inserted by RefreshNewest
         /// shows the release marker. A type outside 1 to 3 is ignored.
         /// </summary>
         private void InitAllData(Data data)
@@ -1487,19 +1487,19 @@ namespace AppMarket.Views
                     // not rebuild the panorama items.
                     if (!m_bLoadData)
                         LoadData(strURL, data);
-                    var cachType = string.Empty;
+                    var cacheType = string.Empty;
                     // The URL is matched by its prefix because GetRequestParam appends a "?tick="
                     // query. The prefix length is that of the full-list address, so
                     // "resource_free.xml" URLs fall to the else branch.
                     if (strURL.Substring(0, "http://appserver.example/myapp/config/resource.xml".Count()) == "http://appserver.example/myapp/config/resource.xml")
                     {
-                        cachType = "resource.json";
+                        cacheType = "resource.json";
                     }
                     else
                     {
-                        cachType = "resource_free.json";
+                        cacheType = "resource_free.json";
                     }
-                    IsolatedStorageExtention.Instance().CreateNewCache(cachType);
+                    IsolatedStorageExtention.Instance().CreateNewCache(cacheType);
                     break;
                 case "newestshoufa.json_tmp":
                     this.newestShouFa = IsolatedStorageExtention.Instance().GetDataFromIso<ShouFaItemData>(strFileName);
@@ -1539,8 +1539,8 @@ namespace AppMarket.Views
         /// </summary>
         public void OnDownloadFailed(string strURL, string strFileName)
         {
-            var cachType = strFileName.Replace("_tmp", "");
-            switch (cachType)
+            var cacheType = strFileName.Replace("_tmp", "");
+            switch (cacheType)
             {
                 case "resource.json":
                     this.data = IsolatedStorageExtention.Instance().GetDataFromIso<Data>("resource.json");
@@ -1558,7 +1558,7 @@ namespace AppMarket.Views
                     break;
             }
             // This runs on the UI thread after each failure. The resource list is shown only once
-            // both it and the newest-release item are known, because RefleshNewest inserts that
+            // both it and the newest-release item are known, because RefreshNewest inserts that
             // item into the recommend lists.
             this.Dispatcher.BeginInvoke(() =>
                 {

@@ -28,7 +28,7 @@ namespace AppMarket.Views
     {
         private static Dictionary<string, ResourceInfo> sm_IdToResInfo = new Dictionary<string, ResourceInfo>();
         public  static BitmapImage appTmpImage = null;
-        bool isFrist;
+        bool isFirst;
         string strName, strDate, strViewNum, strId, strDesc;
         string m_strAppID=null;
         bool isFromMain;
@@ -45,7 +45,7 @@ namespace AppMarket.Views
 
             Loaded += new RoutedEventHandler(ShouFaSubjectPageView_loaded);
 
-            isFrist = true;
+            isFirst = true;
 
             Helpers.ThemeSettings.GetTheme(LayoutRoot, phone); 
             if (App.Mode == Mode.DAY)
@@ -181,7 +181,7 @@ namespace AppMarket.Views
         {
             // Loaded fires again each time the page returns to the visual tree; without this guard
             // the cards and images would be added to ContentPanel twice.
-            if (isFrist)//仅第一次加载时加载
+            if (isFirst)//仅第一次加载时加载
             {
                 if(!isFromMain)
                 {
@@ -264,9 +264,9 @@ namespace AppMarket.Views
                     {
                         if (piece.Contains(".png"))
                         {
-                            // Each image calls SetImgDispaly as a callback, which shows the
+                            // Each image calls SetImgDisplay as a callback, which shows the
                             // content and hides the progress bar.
-                            explainCtrl.AppendImage(new BitmapImage(new Uri("http://sj.quasalix.example/myapp/shoufasubjectimg/" + piece, UriKind.Absolute)), SetImgDispaly);
+                            explainCtrl.AppendImage(new BitmapImage(new Uri("http://sj.quasalix.example/myapp/shoufasubjectimg/" + piece, UriKind.Absolute)), SetImgDisplay);
                         }
                         else
                         {
@@ -278,10 +278,10 @@ namespace AppMarket.Views
                 }
                 // Set only after the whole build, so an exception above leaves the page to retry
                 // on the next Loaded.
-                isFrist = false;
+                isFirst = false;
             }
         }
-        public void SetImgDispaly()
+        public void SetImgDisplay()
         {
             progressBar.Visibility = Visibility.Collapsed;
             ContentPanel.Visibility = Visibility.Visible;

@@ -58,7 +58,7 @@ namespace AppMarket.Views
         
         Popup popTmp = new Popup();
         
-        bool isFrist = true;
+        bool isFirst = true;
         private bool disposed = false;
         public ResourceDetailPage()
         {
@@ -684,7 +684,7 @@ namespace AppMarket.Views
 
 
         bool isLoadComment = false;
-        bool isLoadRecomend = false;
+        bool isLoadRecommend = false;
         /// <summary>
         /// Each tab's control is built at most once. Both the isLoad flag and the null check guard
         /// against repeated LoadedPivotItem events. The work is queued to the thread pool and then
@@ -694,11 +694,11 @@ namespace AppMarket.Views
         void pivot_LoadedPivotItem(object sender, PivotItemEventArgs e)
         {
             PivotItem item = e.Item;
-            isFrist = false;
+            isFirst = false;
 
             // Tab names must match the XAML names "commentItem" and "recommentItem"; contents go
             // into pivot items 2 and 3 by index.
-            if (!isFrist && this.isLoadComment == false && item.Name == "commentItem")
+            if (!isFirst && this.isLoadComment == false && item.Name == "commentItem")
             {
                 progressBar1.Visibility = Visibility.Visible;
                 progressBar1.IsIndeterminate = true; 
@@ -718,7 +718,7 @@ namespace AppMarket.Views
                             });
                     });
             }
-            if (!isFrist && this.isLoadRecomend == false && item.Name == "recommentItem")
+            if (!isFirst && this.isLoadRecommend == false && item.Name == "recommentItem")
             {
                 progressBar1.Visibility = Visibility.Visible;
                 progressBar1.IsIndeterminate = true;
@@ -731,7 +731,7 @@ namespace AppMarket.Views
                             m_recommend = new UserControls.AppDetailRecommend(this, m_strGuid);
                             m_recommend.Foreground = phone.Foreground;
                             ((PivotItem)pivot.Items[3]).Content = m_recommend;
-                            isLoadRecomend = true;
+                            isLoadRecommend = true;
                             progressBar1.Visibility = Visibility.Collapsed;
                             progressBar1.IsIndeterminate = false;
                         }

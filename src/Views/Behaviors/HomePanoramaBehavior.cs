@@ -22,7 +22,7 @@ namespace AppMarket.Views.Behaviors
 
         public static PanoramaItem CurrentPanoramaItem;
 
-        private bool isFrist = true;
+        private bool isFirst = true;
 
 		/// <summary>
 		/// 加载
@@ -122,12 +122,12 @@ namespace AppMarket.Views.Behaviors
 
             // Loaded can fire again when the page is revisited. Later loads keep the stored
             // current item instead of resetting to the first one.
-            if (isFrist)
+            if (isFirst)
             {
                 SetPanoramaTitleColor(isDay, true);
                 // Static, so the value is shared by every panorama using this behavior.
                 CurrentPanoramaItem = Panorama.Items[0] as PanoramaItem;
-                isFrist = false;
+                isFirst = false;
             }
             else
             {
