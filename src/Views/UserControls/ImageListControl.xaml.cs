@@ -47,7 +47,7 @@ namespace AppMarket.Views.UserControls
         //image uri
         public Uri backImageUri { get; set; }
 
-        private Dictionary<int, CategoryItem> m_dictinary = new Dictionary<int, CategoryItem>();
+        private Dictionary<int, CategoryItem> m_dictionary = new Dictionary<int, CategoryItem>();
         //image cache
         private Dictionary<int, BitmapImage> TmpRandomImage = new Dictionary<int, BitmapImage>();
 
@@ -283,7 +283,7 @@ namespace AppMarket.Views.UserControls
                 for (int i = 0; i < nCount; i++)
                 {
                     CategoryItem item = items[i];
-                    m_dictinary[item.id] = item;
+                    m_dictionary[item.id] = item;
 
                     BitmapImage bitmap = GetImageSource(item.id, item.icon, true);
                     if (bitmap == null)
@@ -327,7 +327,7 @@ namespace AppMarket.Views.UserControls
         }
         private void PlayTileEffect(HubTile tile,double x,double y , CategoryClickEventHandler handler ,bool isHold=false)
         {
-            CategoryItem item = m_dictinary[int.Parse(tile.Tag.ToString())];
+            CategoryItem item = m_dictionary[int.Parse(tile.Tag.ToString())];
             Projection projection = tile.Projection;
 
             // Only five 55-pixel zones of the 150x150 tile react: the four corners and the centre
