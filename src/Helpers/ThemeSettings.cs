@@ -165,7 +165,7 @@ namespace AppMarket.Helpers
         /// <summary>
         /// 获取主题背景画刷
         /// </summary>
-        public static bool GetTheme(Panorama layout, PhoneApplicationPage phone, Action action = null, Action fristAction = null)
+        public static bool GetTheme(Panorama layout, PhoneApplicationPage phone, Action action = null, Action firstAction = null)
         {
             //只有在 Background 报错的时候才调用此方法进行判断
             AppThemeInit();
@@ -188,9 +188,9 @@ namespace AppMarket.Helpers
                             action();
                         }
                     };
-                    if (fristAction != null)
+                    if (firstAction != null)
                     {
-                        fristAction();
+                        firstAction();
                     }
                     layout.Background = day;
                     return true;
@@ -209,9 +209,9 @@ namespace AppMarket.Helpers
                             action();
                         }
                     };
-                    if (fristAction != null)
+                    if (firstAction != null)
                     {
-                        fristAction();
+                        firstAction();
                     }
                     layout.Background = night;
                     return false;
